@@ -1,0 +1,177 @@
+using App4legal.Model.Classes;
+using Microsoft.Office.Interop.Outlook;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using OutlookAddInApp4Legal;
+using OutlookAddInApp4LegalV._1._0._0.A4O_MailItem_Class;
+using System;
+using System.Collections.Generic;
+using System.Dynamic;
+using System.Linq;
+
+namespace OutlookAddInApp4LegalV._1._0._0
+{
+    public partial class DomManipulationDotnetInterop
+    {
+        /// <summary>
+        /// Runs as async void, so callers cannot await it and exceptions escape to the
+        /// synchronization context; progress is reported only through the static stepSyncNumber,
+        /// syncContactsRunningStateMsg and syncContactsUpdateResponse fields.
+        /// </summary>
+        private static async void syncOutlookContactsToServer()
+        {
+            syncContactsUpdateResponse = "Fetching Outlook contacts";
+
+            Microsoft.Office.Interop.Outlook.NameSpace outlookNamespace = ThisAddIn.m_Application.GetNamespace("MAPI");
+            Microsoft.Office.Interop.Outlook.MAPIFolder contactsFolder = outlookNamespace.GetDefaultFolder(Microsoft.Office.Interop.Outlook.OlDefaultFolders.olFolderContacts);
+            Microsoft.Office.Interop.Outlook.Items contactItems = contactsFolder.Items;
+
+            // The contact form endpoint is fetched first because it carries the category list
+            // needed to find the id of "Not Categorized".
+            string categoriesResult = await Web.sendRequestToGETtDataSync(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + App4Legal_API_Reference.addContactApi);
+
+            // An empty or null response ends the method without setting "stop", so a poller
+            // waiting on the running state keeps waiting.
+            if (categoriesResult?.Length > 0)
+            {
+                dynamic categoriesResponse = JsonConvert.DeserializeObject<dynamic>(categoriesResult);
+
+                List<Dictionary<string, string>> categories = ((JArray)categoriesResponse?.success?.data?.formData?.categories_data).ToObject<List<Dictionary<string, string>>>();
+
+                // First throws if no entry has keyName "Not Categorized", and the indexer throws
+                // if an entry lacks keyName.
+                Dictionary<string, string> notCategorized = categories?.Where(item => item["keyName"].Equals("Not Categorized")).First();
+
+                string categoryId = notCategorized["id"];
+                string insertQr = "";
+
+                if (contactItems.Count > 0)
+                {
+                    // Step 1 publishes the total item count, including items later skipped, as the
+                    // running-state message.
+                    stepSyncNumber = 1;
+                    syncContactsRunningStateMsg = contactItems.Count.ToString();
+
+                    int ctr = 0;
+                    int failed = 0;
+                    int nonValid = 0;
+
+                    // The foreach casts every item to ContactItem, so a distribution list or other
+                    // item type in the folder throws here.
+                    foreach (Microsoft.Office.Interop.Outlook.ContactItem contact in contactItems)
+                    {
+                        if (!string.IsNullOrEmpty(contact.FullName))
+                        {
+                            try
+                            {
+                                // Only reached when FullName is non-empty, so this condition is
+                                // always true and nonValid never increases.
+                                if (!(contact.FullName?.Length > 0 || contact.FirstName?.Length > 0 || contact.LastName?.Length > 0))
+                                {
+                                    nonValid++;
+                                    // The break ends the whole loop, not just this contact, so
+                                    // later contacts are not sent.
+                                    break;
+                                }
+                            }
+
+                            catch (System.Exception)
+                            {
+                                failed++;
+                                break;
+                            }
+
+                            // Each contact becomes a block of form fields indexed by ctr, e.g. the
+                            // third accepted contact writes contacts[2][firstName]=...; values are
+                            // appended without URL encoding.
+                            insertQr += "&contacts[" + ctr.ToString() + "][contact_category_id]=" + categoryId;
+                            insertQr += "&contacts[" + ctr.ToString() + "][firstName]=" + contact.FirstName;
+                            insertQr += "&contacts[" + ctr.ToString() + "][lastName]=" + contact.LastName;
+                            insertQr += "&contacts[" + ctr.ToString() + "][email]=" + contact.Email1Address;
+                            insertQr += "&contacts[" + ctr.ToString() + "][mobile]=" + contact.MobileTelephoneNumber;
+                            // Birthday is always formatted, so a contact with no birthday still
+                            // sends whatever date the property returns.
+                            insertQr += "&contacts[" + ctr.ToString() + "][dateOfBirth]=" + contact.Birthday.ToString("yyyy-MM-dd");
+                            insertQr += "&contacts[" + ctr.ToString() + "][website]=" + contact.BusinessHomePage;
+                            insertQr += "&contacts[" + ctr.ToString() + "][state]=" + contact.BusinessAddressState;
+                            insertQr += "&contacts[" + ctr.ToString() + "][city]=" + contact.BusinessAddressCity;
+                            insertQr += "&contacts[" + ctr.ToString() + "][address1]=" + contact.BusinessAddressStreet;
+                            insertQr += "&contacts[" + ctr.ToString() + "][address2]=" + contact.HomeAddressStreet;
+                            insertQr += "&contacts[" + ctr.ToString() + "][jobTitle]=" + contact.JobTitle;
+                            insertQr += "&contacts[" + ctr.ToString() + "][phone]=" + contact.BusinessTelephoneNumber;
+                            ctr += 1;
+                        }
+                    }
+
+                    stepSyncNumber = 2;
+                    syncContactsUpdateResponse = "Getting";
+
+                    // All accepted contacts go in one POST body; with none accepted the body is
+                    // empty.
+                    string result = await Web.sendRequestToPostDataSync(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + App4Legal_API_Reference.bulkContactsAddApi, insertQr);
+
+                    if (result?.Length > 0)
+                    {
+                        dynamic serverDt = JsonConvert.DeserializeObject<dynamic>(result);
+
+                        // The summary combines the local failed and nonValid counts with the
+                        // parsed server reply, and is published as JSON at step 3.
+                        ExpandoObject summary = new ExpandoObject();
+                        dynamic summaryData = summary;
+                        summaryData.failed = failed;
+                        summaryData.nonValid = nonValid;
+                        summaryData.dataFromServer = serverDt;
+
+                        string summaryJson = JsonConvert.SerializeObject(summary);
+
+                        stepSyncNumber = 3;
+                        syncContactsUpdateResponse = summaryJson;
+                        syncContactsRunningStateMsg = "stop";
+                    }
+
+                    // Set again so that the poller stops even when the server reply is empty.
+                    syncContactsRunningStateMsg = "stop";
+                }
+
+                else
+                {
+                    stepSyncNumber = 3;
+                    syncContactsRunningStateMsg = "stop";
+                }
+            }
+        }
+
+        private static string saveSelectedEmailsInTemp(Microsoft.Office.Interop.Outlook.Explorer currentExplorer)
+        {
+            string retuenValue;
+
+            // Selection is one-based, hence index 1.
+            if (currentExplorer.Selection.Count == 1)
+            {
+                object selobj = currentExplorer.Selection[1];
+                if (selobj is Microsoft.Office.Interop.Outlook.MailItem)
+                {
+                    // If the single selected item is not a mail, currentSelectedMail keeps its
+                    // previous value, which is then saved.
+                    currentSelectedMail = selobj as Microsoft.Office.Interop.Outlook.MailItem;
+                }
+
+                List<Microsoft.Office.Interop.Outlook.MailItem> msgLst = new List<Microsoft.Office.Interop.Outlook.MailItem>() { currentSelectedMail };
+                SaveSelectedEmailsInTemp(msgLst);
+                SaveEmailAttachmentInTemp(currentSelectedMail);
+                // The returned query string tells the caller whether one or several emails were
+                // saved; attachments are saved only in the single case.
+                retuenValue = "?email=single";
+            }
+            else
+            {
+                List<Microsoft.Office.Interop.Outlook.MailItem> msgLst = MailItemHelper.GetSelectedEmails();
+                currentSelectedMails = msgLst;
+                SaveSelectedEmailsInTemp(msgLst);
+                retuenValue = "?email=multi";
+            }
+
+            return retuenValue;
+        }
+    }
+}
