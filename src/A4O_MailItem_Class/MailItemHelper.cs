@@ -1,8 +1,8 @@
-using Jalretec.Model.Classes;
+using App4legal.Model.Classes;
 using Microsoft.Office.Interop.Outlook;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using OutlookAddInJalreTecV._1._0._0;
+using OutlookAddInApp4LegalV._1._0._0;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -257,7 +257,7 @@ namespace A4O_MailItem_Class
                         {
                             if (isCurentMailItemCheckboxChecked)
                             {
-                                response = Web.sendRequestToPostFormDataAddEmailAsNote(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL", false) + JalreTec_API_Reference.NewAddNoteApi, pathSaveAttachemnt, AddNoteparameters);
+                                response = Web.sendRequestToPostFormDataAddEmailAsNote(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + App4Legal_API_Reference.NewAddNoteApi, pathSaveAttachemnt, AddNoteparameters);
 
                                 JavaScriptSerializer jArray = new JavaScriptSerializer();
 

@@ -495,7 +495,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             logger = log4net.LogManager.GetLogger(typeof(CLogger));
 
             string codeBase = System.Reflection.Assembly.GetExecutingAssembly().CodeBase;
-            System.IO.FileInfo fileInfo = new System.IO.FileInfo(codeBase.Replace("file:///", String.Empty));
+            System.IO.FileInfo fileInfo = new System.IO.FileInfo(new Uri(codeBase).LocalPath);
 
 
             System.IO.FileInfo[] fiArr = fileInfo.Directory.GetFiles("log.config");

@@ -94,8 +94,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             catch (System.Exception e)
             {
                 // Any exception from any mail drops the whole result; no partial list is returned.
-                CLogger.WriteLog(Logging.ELogLevel.ERROR,"DomManipulationDotnetInterop:  getEmailContent - ERROR MESSAGE:: " + e.Message.ToString());
-                CLogger.WriteLog(Logging.ELogLevel.ERROR, "DomManipulationDotnetInterop:  getEmailContent - StackTrace:: " + e.StackTrace.ToString());
+                CLogger.WriteLog(ELogLevel.ERROR,"DomManipulationDotnetInterop:  getEmailContent - ERROR MESSAGE:: " + e.Message.ToString());
+                CLogger.WriteLog(ELogLevel.ERROR, "DomManipulationDotnetInterop:  getEmailContent - StackTrace:: " + e.StackTrace.ToString());
                 return null;
             }
 
@@ -119,8 +119,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             catch (System.Exception e)
             {
-                CLogger.WriteLog(Logging.ELogLevel.ERROR,"DomManipulationDotnetInterop:  closeTaskPane - ERROR MESSAGE:: " + e.Message.ToString());
-                CLogger.WriteLog(Logging.ELogLevel.ERROR,"DomManipulationDotnetInterop:  closeTaskPane - StackTrace:: " + e.StackTrace.ToString());
+                CLogger.WriteLog(ELogLevel.ERROR,"DomManipulationDotnetInterop:  closeTaskPane - ERROR MESSAGE:: " + e.Message.ToString());
+                CLogger.WriteLog(ELogLevel.ERROR,"DomManipulationDotnetInterop:  closeTaskPane - StackTrace:: " + e.StackTrace.ToString());
             }
         }
    

@@ -4,9 +4,6 @@ using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
 using Newtonsoft.Json;
 using A4O_MailItem_Class;
-using A4L_CodeBase_Operation;
-using static OutlookAddInApp.A4L_AddInV._1._0._0.RibbonHandler;
-using OutlookAddInApp;
 
 namespace OutlookAddInApp4LegalV._1._0._0
 {

@@ -203,7 +203,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         /// Returns an object whose "to" property holds the display name and SMTP address of each
         /// recipient of the given type. The property is named "to" whatever type is asked for.
         /// </summary>
-        public object GetSMTPAddressForRecipients(MailItem mail, OlMailRecipientType receiverType)
+        public dynamic GetSMTPAddressForRecipients(MailItem mail, OlMailRecipientType receiverType)
         {
             dynamic obj = new ExpandoObject();
             List<EmailSMTPRecipient> list = new List<EmailSMTPRecipient>();

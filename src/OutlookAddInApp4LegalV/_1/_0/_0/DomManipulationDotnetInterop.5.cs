@@ -1,15 +1,8 @@
-using App4legal.Model;
 using App4legal.Model.Classes;
-using App4legal.Model.Settings;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Web.WebView2.WinForms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using OutlookAddInApp4Legal;
-using OutlookAddInApp4Legal._1._0._0;
-using OutlookAddInApp4Legal._1._0._0.Classes;
-using OutlookAddInApp4Legal.Controls;
-using OutlookAddInApp4Legal.Forms;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

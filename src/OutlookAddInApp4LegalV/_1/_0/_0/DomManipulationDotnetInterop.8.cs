@@ -6,8 +6,6 @@ using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Tools.Outlook;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using OutlookAddInApp4Legal.CommonClasses;
-using OutlookAddInApp4Legal.CommonClasses.SessionManager;
 using OutlookAddInApp4LegalV._1._0._0;
 using System;
 using System.Net.Http;
@@ -15,7 +13,6 @@ using System.Net.Mime;
 using System.Runtime.CompilerServices;
 using System.Web;
 using System.Windows.Forms;
-using static OutlookAddInApp4Legal.CommonClasses.Log;
 using Office = Microsoft.Office.Core;
 using Outlook = Microsoft.Office.Interop.Outlook;
 

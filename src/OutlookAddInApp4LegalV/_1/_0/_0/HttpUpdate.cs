@@ -247,7 +247,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
         }
 
-        private void WorkerMethodDownloadingFiles(object sender, WaitWindowEventArgs e)
+        public void WorkerMethodDownloadingFiles(object sender, WaitWindowEventArgs e)
         {
             try
             {
@@ -347,7 +347,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         File.WriteAllText(ThisAddIn.langpath + "French.resx", Properties.Resources.French);
                         File.WriteAllText(ThisAddIn.langpath + "Spanish.resx", Properties.Resources.Spanish);
                     }
-                    ThisAddIn.SR.Invalidate();
+                    ThisAddIn.ribbonInstance.Invalidate();
                     return "";
                 }
                 else

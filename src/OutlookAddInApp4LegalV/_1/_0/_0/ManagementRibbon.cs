@@ -1,11 +1,9 @@
 using App4legal.Model.Classes;
 using A4O_MailItem_Class;
-using IntelliSense.Model.Classes;
 using Microsoft.Office.Core;
 using Microsoft.Office.Tools.Outlook;
 using Microsoft.Web.WebView2.Core;
 using Newtonsoft.Json;
-using OutlookAddInApp4LegalV._1._0._0.Controls;
 using OutlookAddInApp4LegalV._1._0._0.Forms;
 using System;
 using System.Collections.Generic;
@@ -18,24 +16,6 @@ using System.Runtime.InteropServices;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using System.CodeDom;
-using OutlookAddInApp4LegalV._1._0._0.Forms.Controls;
-using OutlookAddInApp4LegalV._1._0._0.Forms.Web;
-using OutlookAddInApp4LegalV._1._0._0.Forms.Web.AddNoteForm;
-using static OutlookAddInApp4LegalV._1._0._0.Forms.Web.AddNoteForm.TaskPaneInteropNoteOutlook;
-using A4O_MailItem_Cls;
-using OutlookAddInApp4LegalV._1._0._0.Forms.Web.AddTaskForm;
-using static OutlookAddInApp4LegalV._1._0._0.Forms.Web.AddTaskForm.TaskPaneInteropTaskOutlook;
-using static OutlookAddInApp4LegalV._1._0._0.Forms.Web.AddLegalMatterForm.TaskPaneInteropCorporateMatterOutlook;
-using OutlookAddInApp4LegalV._1._0._0.Forms.Web.AddLegalMatterForm;
-using OutlookAddInApp4LegalV._1._0._0.Forms.Web.AddLitigationForm;
-using static OutlookAddInApp4LegalV._1._0._0.Forms.Web.AddLitigationForm.TaskPaneInteropLitigationOutlook;
-using OutlookAddInApp4LegalV._1._0._0.Forms.Web.AddNewHearingForm;
-using static OutlookAddInApp4LegalV._1._0._0.Forms.Web.AddNewHearingForm.TaskPaneInteropAddNewHearingCaseOutlook;
-using OutlookAddInApp4LegalV._1._0._0.Forms.Web.AddMeetingForm;
-using static OutlookAddInApp4LegalV._1._0._0.Forms.Web.AddMeetingForm.TaskPaneInteropAddMeetingCaseOutlook;
-using static OutlookAddInApp4LegalV._1._0._0.Forms.Web.AddIPForm.TaskPaneInteropIPOutlook;
-using static OutlookAddInApp4LegalV._1._0._0.Forms.Web.AddIPForm.TaskPaneInteropAddIPCaseOutlook;
-using OutlookAddInApp4LegalV._1._0._0.Forms.Web.AddIPForm;
 using MailItem = Microsoft.Office.Interop.Outlook.MailItem;
 using Inspector = Microsoft.Office.Interop.Outlook.Inspector;
 namespace OutlookAddInApp4LegalV._1._0._0
@@ -276,7 +256,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
         /// <summary>
         /// Called once by Office when the ribbon XML is loaded. The handle is also copied into
-        /// ThisAddIn.r so code outside this class can invalidate the ribbon.
+        /// ThisAddIn.ribbonInstance so code outside this class can invalidate the ribbon.
         /// </summary>
         public void Ribbon_Load(IRibbonUI ribbonUI)
         {
@@ -284,7 +264,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             try
             {
                 ribbon = ribbonUI;
-                ThisAddIn.r = ribbon;
+                ThisAddIn.ribbonInstance = ribbon;
             }
             catch (Exception ex)
             {
@@ -368,9 +348,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // button would keep its old text.
                 ribbon.InvalidateControl("LoginORLogoutID");
                 ribbon.Invalidate();
-                // ThisAddIn.r is set to the same ribbon in Ribbon_Load, so this repeats the line
+                // ThisAddIn.ribbonInstance is set to the same ribbon in Ribbon_Load, so this repeats the line
                 // above.
-                ThisAddIn.r.Invalidate();
+                ThisAddIn.ribbonInstance.Invalidate();
             }
 
             catch (Exception e)

@@ -14,14 +14,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
     using OutlookAddInApp4LegalV._1._0._0.Properties;
     using Newtonsoft.Json.Linq;
     using System.Diagnostics;
-    using App4Legal_Add_In_XML_DLL;
-    using OutlookPartnerAddIn_DLL;
-    using System.IO.Packaging;
     using System.Reflection;
     using System.Web;
     using Newtonsoft.Json;
     using System.Net.Http;
-    using OutlookAddInApp4LegalV._1._0._0.Localization;
     using System.Resources;
 
     public partial class DomManipulationDotnetInterop

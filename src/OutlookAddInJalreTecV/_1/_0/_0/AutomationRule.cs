@@ -1,6 +1,6 @@
 using Microsoft.Office.Interop.Outlook;
 
-namespace OutlookAddInJalreTecV._1._0._0
+namespace OutlookAddInApp4LegalV._1._0._0
 {
     /// <summary>
     /// Property names are lower-case and match the JSON keys directly, so renaming one changes what

@@ -1,9 +1,8 @@
-using Jalretec.Model.Classes;
+using App4legal.Model.Classes;
 using A4O_MailItem_Class;
 using HtmlAgilityPack;
 using log4net;
 using log4net.Repository.Hierarchy;
-using Microsoft.VisualStudio.Tools.Applications.Runtime;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Outlook = Microsoft.Office.Interop.Outlook;
@@ -11,7 +10,6 @@ using Office = Microsoft.Office.Core;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.WinForms;
 using Newtonsoft.Json.Converters;
-using OutlookAddInJalreTec;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -27,11 +25,10 @@ using System.Windows.Forms;
 using System.Web.Script.Serialization;
 using System.Threading.Tasks;
 using System.Dynamic;
-using ExceptionHandling;
 using Microsoft.Office.Interop.Outlook;
-using OutlookAddInJalreTecV._1._0._0;
+using OutlookAddInApp4LegalV._1._0._0;
 
-namespace OutlookAddInJalreTecV._1._0._0
+namespace OutlookAddInApp4LegalV._1._0._0
 {
     public partial class DomManipulationDotnetInterop
     {

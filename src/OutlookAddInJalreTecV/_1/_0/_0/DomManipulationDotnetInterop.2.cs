@@ -12,7 +12,7 @@ using Microsoft.CSharp.RuntimeBinder;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
-namespace OutlookAddInJalreTecV._1._0._0
+namespace OutlookAddInApp4LegalV._1._0._0
 {
     public partial class DomManipulationDotnetInterop
     {
@@ -30,7 +30,7 @@ namespace OutlookAddInJalreTecV._1._0._0
 
                 // The file is written before the in-memory key, so a write failure leaves both on
                 // the old key.
-                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "JalreTecKey", userKey, false);
+                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", userKey, false);
                 //Reloading key in system variable
                 ThisAddIn.userKey = userKey;
                 FileUtility.exportLogFile("INFO", "DomManipulationInterop - setNewUserApiKey - END :  ");
@@ -374,12 +374,12 @@ namespace OutlookAddInJalreTecV._1._0._0
                     // get call, not from the property just found. If no get call has run for this
                     // mail, the cache may belong to another mail. If the cache is null,
                     // deserializing throws, and the catch returns "Error" with nothing saved.
-                    List<MailItemJalreTecData> deserializedProduct = JsonConvert.DeserializeObject<List<MailItemJalreTecData>>(availableNote);
+                    List<MailItemApp4LegalData> deserializedProduct = JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>(availableNote);
                     // Every entry whose guid equals acticityId is dropped, so duplicates go
                     // together. An unknown id leaves the list unchanged, but it is still written
                     // back.
-                    List<MailItemJalreTecData> allOtherActivities = deserializedProduct.Where(note => note.guid != acticityId).ToList();
-                    MailItemJalreTecData[] activityArray = allOtherActivities.ToArray();
+                    List<MailItemApp4LegalData> allOtherActivities = deserializedProduct.Where(note => note.guid != acticityId).ToList();
+                    MailItemApp4LegalData[] activityArray = allOtherActivities.ToArray();
                     // Serializing an array always yields at least "[]", so the two removals below
                     // always have brackets to strip.
                     string json = JsonConvert.SerializeObject(activityArray);
@@ -428,7 +428,7 @@ namespace OutlookAddInJalreTecV._1._0._0
             {
                 // Only the UserProperties collection is released here. The mail item and the
                 // property objects are not released in this method.
-                if (userProperties != null) Marshal.ReleaseComObject(userProperties);
+                if (userProperties != null) if (Marshal.IsComObject(userProperties)) Marshal.ReleaseComObject(userProperties);
             }
         }
 
@@ -473,7 +473,7 @@ namespace OutlookAddInJalreTecV._1._0._0
             }
             finally
             {
-                if (userProperties != null) Marshal.ReleaseComObject(userProperties);
+                if (userProperties != null) if (Marshal.IsComObject(userProperties)) Marshal.ReleaseComObject(userProperties);
             }
         }
 

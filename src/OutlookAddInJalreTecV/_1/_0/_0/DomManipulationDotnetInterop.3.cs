@@ -4,11 +4,9 @@ using System.IO;
 using System.Runtime.InteropServices;
 using HtmlAgilityPack;
 
-using A4LDataConverter;
 
 using A4O_MailItem_Class;
 
-using A4O_SpecialFolder_Class;
 
 using Microsoft.Office.Core;
 
@@ -29,7 +27,7 @@ using Application = Microsoft.Office.Interop.Outlook.Application;
 using Form = System.Windows.Forms.Form;
 using System.Net.Http;
 using System.Web;
-namespace OutlookAddInJalreTecV._1._0._0
+namespace OutlookAddInApp4LegalV._1._0._0
 {
     public partial class DomManipulationDotnetInterop
     {
@@ -173,12 +171,12 @@ namespace OutlookAddInJalreTecV._1._0._0
                         // collection, item, inspector) so Outlook does not keep the draft's
                         // objects alive.
                         if (attachment != null)
-                            Marshal.ReleaseComObject(attachment);
+                            if (Marshal.IsComObject(attachment)) Marshal.ReleaseComObject(attachment);
                         if (attachments != null)
-                            Marshal.ReleaseComObject(attachments);
-                        Marshal.ReleaseComObject(mailItemI);
+                            if (Marshal.IsComObject(attachments)) Marshal.ReleaseComObject(attachments);
+                        if (Marshal.IsComObject(mailItemI)) Marshal.ReleaseComObject(mailItemI);
                     }
-                    Marshal.ReleaseComObject(ins);
+                    if (Marshal.IsComObject(ins)) Marshal.ReleaseComObject(ins);
                 }
                 else
                 {
@@ -195,10 +193,10 @@ namespace OutlookAddInJalreTecV._1._0._0
                             var attachment = attachments.Add(newFilePath, OlAttachmentType.olByValue);
                             mailItemI.Save();
                             if (attachment != null)
-                                Marshal.ReleaseComObject(attachment);
+                                if (Marshal.IsComObject(attachment)) Marshal.ReleaseComObject(attachment);
 
                             if (attachments != null)
-                                Marshal.ReleaseComObject(attachments);
+                                if (Marshal.IsComObject(attachments)) Marshal.ReleaseComObject(attachments);
                         }
                     }
                 }
@@ -220,7 +218,7 @@ namespace OutlookAddInJalreTecV._1._0._0
                 // The contact sync runs on a separate thread so the caller returns immediately.
                 // Progress is polled through syncContactsRunningState, syncContactsUpdateMessage
                 // and syncContactsStepNumber.
-                Thread thread = new Thread(new ThreadStart(ContInt.startSync));
+                Thread thread = new Thread(new ThreadStart(syncOutlookContactsToServer));
                 thread.Start();
             }
             catch (Exception e)
@@ -228,7 +226,7 @@ namespace OutlookAddInJalreTecV._1._0._0
                 CLogger.WriteLog(ELogLevel.ERROR, "Dom manipulation Dotnet Interop -  AccessContacts - Error: " + e.Message.ToString());
                 CLogger.WriteLog(ELogLevel.ERROR, "Dom manipulation Dotnet Interop  -  AccessContacts - Error: " + e.StackTrace.ToString());
                 // Only a failure to start the thread is caught here, and it marks the sync as
-                // "stop". Errors inside startSync are not seen by this method.
+                // "stop". Errors inside syncOutlookContactsToServer are not seen by this method.
                 syncContactsRunningStateMsg = "stop";
             }
         }

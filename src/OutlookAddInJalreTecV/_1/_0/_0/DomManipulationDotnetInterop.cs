@@ -1,7 +1,7 @@
 using System;
 using System.Security.Cryptography.X509Certificates;
 
-namespace OutlookAddInJalreTecV._1._0._0
+namespace OutlookAddInApp4LegalV._1._0._0
 {
     public partial class DomManipulationDotnetInterop
     {
@@ -29,15 +29,15 @@ namespace OutlookAddInJalreTecV._1._0._0
                 String Url = obj.data.url;
 
 
-                XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "JalreTecURL", Url, false);
+                XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "App4LegalURL", Url, false);
                 // When no key is sent, the token is stored as the access key; line 38 must use the
                 // same fallback so memory and file agree.
-                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "JalreTecKey", Key_1 ?? token, false);
+                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", Key_1 ?? token, false);
                 XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Email", Username_1, true);
                 XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Password", Password_1, true);
                 XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "InstanceType", instanceType, false);
 
-                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "JalreTecLoginUserID", userId, false);
+                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalLoginUserID", userId, false);
 
                 ThisAddIn.userId = userId;
                 ThisAddIn.userKey = Key_1 ?? token;

@@ -1,8 +1,6 @@
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using OutlookAddInJalreTec;
-using OutlookAddInJalreTecV._1._0._0.Model;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -21,7 +19,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 
-namespace OutlookAddInJalreTecV._1._0._0
+namespace OutlookAddInApp4LegalV._1._0._0
 {
     internal class Helpers
     {
@@ -297,14 +295,14 @@ namespace OutlookAddInJalreTecV._1._0._0
             try
             {
                 string myResult = string.Empty;
-                string JalretecVersion = XMLParser.ReadTextNode(ThisAddIn.Versions, "JalretecVersion", false);
+                string JalretecVersion = XMLParser.ReadTextNode(ThisAddIn.Versions, "App4legalVersion", false);
 
                 using (var httpClient =new HttpClient())
                 {
                     httpClient.DefaultRequestHeaders.Add("User-Agent", "GOOGLE-CONNECT-VSTO");
                     httpClient.DefaultRequestHeaders.Add("Accept", "*/*");
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                    string JalreTecURL = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL", false);
+                    string JalreTecURL = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false);
 
                     var response = httpClient.GetAsync(JalreTecURL + "modules/api/administration/getOutlookValue/otaAutoUpdateURL").GetAwaiter().GetResult();
                     response.EnsureSuccessStatusCode();
@@ -318,7 +316,7 @@ namespace OutlookAddInJalreTecV._1._0._0
                 System.Web.Script.Serialization.JavaScriptSerializer js = new System.Web.Script.Serialization.JavaScriptSerializer();
                 
                 string js1 = Web.serializeJson(myResult);
-                Jalretec.Model.Classes.GetUrl credentials = js.Deserialize<Jalretec.Model.Classes.GetUrl>(js1);
+                App4legal.Model.Classes.GetUrl credentials = js.Deserialize<App4legal.Model.Classes.GetUrl>(js1);
        
                 return credentials.data.ToString();
             }
@@ -442,9 +440,9 @@ namespace OutlookAddInJalreTecV._1._0._0
 
         }
         // return a List of Fildnames and displayname of the mailItem
-        public static List<Jalretec.Model.Classes.VA> AttachGetListOfDisPlayNameAndFileName(Microsoft.Office.Interop.Outlook.MailItem item)
+        public static List<App4legal.Model.Classes.VA> AttachGetListOfDisPlayNameAndFileName(Microsoft.Office.Interop.Outlook.MailItem item)
         {
-            List<Jalretec.Model.Classes.VA> elem = new List<Jalretec.Model.Classes.VA>();
+            List<App4legal.Model.Classes.VA> elem = new List<App4legal.Model.Classes.VA>();
             if (item.Attachments.Count > 0)
             {
 
@@ -459,7 +457,7 @@ namespace OutlookAddInJalreTecV._1._0._0
                     }
                     else
                     {
-                        elem.Add(new Jalretec.Model.Classes.VA
+                        elem.Add(new App4legal.Model.Classes.VA
                         {
                             val = att.DisplayName,
                             attach = att.FileName
@@ -569,7 +567,7 @@ namespace OutlookAddInJalreTecV._1._0._0
                 System.IO.File.Delete(str);
             }
     
-            System.IO.File.WriteAllText(str, OutlookAddInJalreTecV._1._0._0.Properties.Resources.CleanCache);
+            System.IO.File.WriteAllText(str, OutlookAddInApp4LegalV._1._0._0.Properties.Resources.CleanCache);
             Process process = new Process();
             process.StartInfo.UseShellExecute = false;
             process.StartInfo.CreateNoWindow = true;
@@ -617,7 +615,7 @@ namespace OutlookAddInJalreTecV._1._0._0
                     File.Delete(pathToStoreIcon);
                 }
 
-                Icon iconn = global::OutlookAddInJalreTecV._1._0._0.Properties.Resources.Logo31;
+                Icon iconn = global::OutlookAddInApp4LegalV._1._0._0.Properties.Resources.Logo31;
                 using (FileStream fs = new FileStream(pathToStoreIcon, FileMode.Create, FileAccess.Write))
                 {
                     iconn.Save(fs);
@@ -742,17 +740,17 @@ namespace OutlookAddInJalreTecV._1._0._0
                 string apiVersion;
                 string productVersionresult = string.Empty;
 
-                productVersionresult = Web.sendRequestToPostData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL", false) + "modules/api/users/productVersion", "");
+                productVersionresult = Web.sendRequestToPostData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/users/productVersion", "");
 
 
                 string jsres = Web.serializeJson(productVersionresult);
 
                 System.Web.Script.Serialization.JavaScriptSerializer js = new System.Web.Script.Serialization.JavaScriptSerializer();
-                Jalretec.Model.Classes.ProductVersion credentials = js.Deserialize<Jalretec.Model.Classes.ProductVersion>(jsres);
+                App4legal.Model.Classes.ProductVersion credentials = js.Deserialize<App4legal.Model.Classes.ProductVersion>(jsres);
 
                 productVersion = credentials.data.productVersion;
                 apiVersion = credentials.data.apiVersion;
-                XMLParser.ChangeXmlNode(ThisAddIn.Versions, "JalretecVersion", productVersion, false);
+                XMLParser.ChangeXmlNode(ThisAddIn.Versions, "App4legalVersion", productVersion, false);
                 XMLParser.ChangeXmlNode(ThisAddIn.Versions, "apiVersion", apiVersion, false);
 
                 if (Helpers.IsNewerVersion("5.11.0", productVersion))
@@ -957,10 +955,10 @@ namespace OutlookAddInJalreTecV._1._0._0
             finally
             {
                 if (oUP != null)
-                    Marshal.ReleaseComObject(oUP);
+                    if (Marshal.IsComObject(oUP)) Marshal.ReleaseComObject(oUP);
 
                 if (mailUserProperties != null)
-                    Marshal.ReleaseComObject(mailUserProperties);
+                    if (Marshal.IsComObject(mailUserProperties)) Marshal.ReleaseComObject(mailUserProperties);
             }
             CLogger.WriteLog(ELogLevel.INFO, "End  Helper.cs - Function name: AddUserProperty . ");
         }
@@ -993,10 +991,10 @@ namespace OutlookAddInJalreTecV._1._0._0
             finally
             {
                 if (oUP != null)
-                    Marshal.ReleaseComObject(oUP);
+                    if (Marshal.IsComObject(oUP)) Marshal.ReleaseComObject(oUP);
 
                 if (mailUserProperties != null)
-                    Marshal.ReleaseComObject(mailUserProperties);
+                    if (Marshal.IsComObject(mailUserProperties)) Marshal.ReleaseComObject(mailUserProperties);
             }
         }
         // saving mail as attachment
@@ -1152,7 +1150,7 @@ namespace OutlookAddInJalreTecV._1._0._0
             }
         }
         // save Email Attachment In Temporary File
-        public static void SaveEmailAttachInTemporaryFileWeb(List<Jalretec.Model.Classes.VA> elem, Microsoft.Office.Interop.Outlook.MailItem Mitem)
+        public static void SaveEmailAttachInTemporaryFileWeb(List<App4legal.Model.Classes.VA> elem, Microsoft.Office.Interop.Outlook.MailItem Mitem)
         {
             try
             {
@@ -1189,7 +1187,7 @@ namespace OutlookAddInJalreTecV._1._0._0
 
             }
         }
-        public static void SaveExternalAttachmentsWeb(List<Jalretec.Model.Classes.VA> ExList)
+        public static void SaveExternalAttachmentsWeb(List<App4legal.Model.Classes.VA> ExList)
         {
             try
             {
@@ -1211,7 +1209,7 @@ namespace OutlookAddInJalreTecV._1._0._0
         {
             try
             {
-                List<Jalretec.Model.Classes.VA> elementsAttach = Helpers.AttachGetListOfDisPlayNameAndFileName(Mitem);
+                List<App4legal.Model.Classes.VA> elementsAttach = Helpers.AttachGetListOfDisPlayNameAndFileName(Mitem);
                 chkbxlst.DataSource = elementsAttach;
                 chkbxlst.DisplayMember = "attach";
                 chkbxlst.ValueMember = "val";
@@ -1816,13 +1814,13 @@ namespace OutlookAddInJalreTecV._1._0._0
         {
             try
             {
-                string JalreTecURL = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL", false);
+                string JalreTecURL = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false);
                 bool IsURLConfigAvaialble = (!string.IsNullOrEmpty(ConnectionStringProvider.jalreTec_instance_URL) && !string.IsNullOrWhiteSpace(ConnectionStringProvider.jalreTec_instance_URL));
                 bool IsURLEmpty = (!string.IsNullOrEmpty(JalreTecURL) && !string.IsNullOrWhiteSpace(JalreTecURL));
 
                 if (IsURLConfigAvaialble && IsURLEmpty == false)
                 {
-                    XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "JalreTecURL", ConnectionStringProvider.jalreTec_instance_URL, false);
+                    XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "App4LegalURL", ConnectionStringProvider.jalreTec_instance_URL, false);
                     XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "InstanceType", "0", false);
                 }
             }
@@ -1854,7 +1852,7 @@ namespace OutlookAddInJalreTecV._1._0._0
             try
             {
                 System.Xml.XmlDocument myXmlDoc = new System.Xml.XmlDocument();
-                var NodeNames = new List<string> { "JalreTecLogFilePath" };
+                var NodeNames = new List<string> { "App4LegalLogFilePath" };
                 if (File.Exists(ThisAddIn.pathConfigFile))
                 {
                     myXmlDoc.Load(ThisAddIn.pathConfigFile);
@@ -1920,7 +1918,7 @@ namespace OutlookAddInJalreTecV._1._0._0
         {
             try
             {
-                var soundFx = global::OutlookAddInJalreTecV._1._0._0.Properties.Resources.webresources;
+                var soundFx = global::OutlookAddInApp4LegalV._1._0._0.Properties.Resources.webresources;
                 File.WriteAllBytes(ThisAddIn.WebResourcePath + ".zip", soundFx);
                 using (var zip = Ionic.Zip.ZipFile.Read(ThisAddIn.WebResourcePath + ".zip"))
                 {
@@ -1969,6 +1967,9 @@ namespace OutlookAddInJalreTecV._1._0._0
                     case "15":
                         ThisOutlookVersionString = "2013";
                         break;
+                    case "16":
+                        ThisOutlookVersionString = "2016";
+                        break;
                     default:
                         ThisOutlookVersionString = "Too Old!";
                         break;
@@ -1995,9 +1996,9 @@ namespace OutlookAddInJalreTecV._1._0._0
             SetBrowserFeatureControlKey("FEATURE_AJAX_CONNECTIONEVENTS", fileName, 1);
             SetBrowserFeatureControlKey("FEATURE_ENABLE_CLIPCHILDREN_OPTIMIZATION", fileName, 1);
             SetBrowserFeatureControlKey("FEATURE_MANAGE_SCRIPT_CIRCULAR_REFS", fileName, 1);
-            SetBrowserFeatureControlKey("FEATURE_DOMSTORAGE ", fileName, 1);
-            SetBrowserFeatureControlKey("FEATURE_GPU_RENDERING ", fileName, 1);
-            SetBrowserFeatureControlKey("FEATURE_IVIEWOBJECTDRAW_DMLT9_WITH_GDI  ", fileName, 0);
+            SetBrowserFeatureControlKey("FEATURE_DOMSTORAGE", fileName, 1);
+            SetBrowserFeatureControlKey("FEATURE_GPU_RENDERING", fileName, 1);
+            SetBrowserFeatureControlKey("FEATURE_IVIEWOBJECTDRAW_DMLT9_WITH_GDI", fileName, 0);
             SetBrowserFeatureControlKey("FEATURE_DISABLE_LEGACY_COMPRESSION", fileName, 1);
             SetBrowserFeatureControlKey("FEATURE_LOCALMACHINE_LOCKDOWN", fileName, 0);
             SetBrowserFeatureControlKey("FEATURE_BLOCK_LMZ_OBJECT", fileName, 0);
@@ -2013,7 +2014,7 @@ namespace OutlookAddInJalreTecV._1._0._0
             SetBrowserFeatureControlKey("FEATURE_WEBOC_MOVESIZECHILD", fileName, 1);
             SetBrowserFeatureControlKey("FEATURE_ADDON_MANAGEMENT", fileName, 0); 
             SetBrowserFeatureControlKey("FEATURE_WEBSOCKET", fileName, 1);
-            SetBrowserFeatureControlKey("FEATURE_WINDOW_RESTRICTIONS ", fileName, 0);
+            SetBrowserFeatureControlKey("FEATURE_WINDOW_RESTRICTIONS", fileName, 0);
             SetBrowserFeatureControlKey("FEATURE_XMLHTTP", fileName, 1);
         }
 
@@ -2080,8 +2081,8 @@ namespace OutlookAddInJalreTecV._1._0._0
                     catch (Exception ex)
                     {
                     }
-                    CopyAndExtractWebResourseFolder();
                 }
+                CopyAndExtractWebResourseFolder();
             }
             catch (Exception e)
             {
@@ -2198,65 +2199,76 @@ namespace OutlookAddInJalreTecV._1._0._0
             return convertedFontSize;
         }
 
+        /// <summary>
+        /// The web app address of a created record and the words that come before its id, for the
+        /// form names ShowPopUPMsg takes. Meetings, hearings and tasks have no address.
+        /// </summary>
+        public static string GetCreatedRecordLink(string FormName, string ID, out string MsgDescription)
+        {
+            MsgDescription = string.Empty;
+            string Link = string.Empty;
+            if (FormName == "company")
+            {
+                MsgDescription = "Company ID is ";
+                Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "companies/tab_company/" + ID.Replace("COM", "");
+            }
+            else if (FormName == "contact")
+            {
+                MsgDescription = "Contact ID is ";
+                Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "contacts/edit/" + ID;
+            }
+            else if (FormName == "IP")
+            {
+                if (ThisAddIn.IsNewWebApp)
+                {
+                    MsgDescription = "Case ID is ";
+                    Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "intellectual_properties/edit/" + ID.Substring(1);
+                }
+                else
+                {
+                    MsgDescription = "Case ID is ";
+                    Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "cases/edit/" + ID.Substring(1);
+                }
+            }
+            else if (FormName == "legal")
+            {
+                MsgDescription = "Case ID is ";
+                Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "cases/edit/" + ID.Substring(1);
+            }
+            else if (FormName == "litigation")
+            {
+                MsgDescription = "Case ID is ";
+                Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "cases/edit/" + ID.Substring(1);
+            }
+            else if (FormName == "Casenote")
+            {
+                MsgDescription = "Case ID is ";
+                Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "cases/edit/" + ID.Substring(1);
+            }
+            else if (FormName == "meeting")
+            {
+                MsgDescription = "Meeting";
+                Link = "";
+            }
+            else if (FormName == "hearing")
+            {
+                MsgDescription = "Hearing";
+                Link = "";
+            }
+            else if (FormName == "task")
+            {
+                MsgDescription = "Task";
+                Link = "";
+            }
+            return Link;
+        }
+
         public static void ShowPopUPMsg(WebBrowser webbrs, string FormName, string ID)
         {
             try
             {
                 string MsgDescription = string.Empty;
-                string Link = string.Empty;
-                if (FormName == "company")
-                {
-                    MsgDescription = "Company ID is ";
-                    Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL", false) + "companies/tab_company/" + ID.Replace("COM", "");
-                }
-                else if (FormName == "contact")
-                {
-                    MsgDescription = "Contact ID is ";
-                    Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL", false) + "contacts/edit/" + ID;
-                }
-                else if (FormName == "IP")
-                {
-                    if (ThisAddIn.IsNewWebApp)
-                    {
-                        MsgDescription = "Case ID is ";
-                        Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL", false) + "intellectual_properties/edit/" + ID.Substring(1);
-                    }
-                    else
-                    {
-                        MsgDescription = "Case ID is ";
-                        Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL", false) + "cases/edit/" + ID.Substring(1);
-                    }
-                }
-                else if (FormName == "legal")
-                {
-                    MsgDescription = "Case ID is ";
-                    Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL", false) + "cases/edit/" + ID.Substring(1);
-                }
-                else if (FormName == "litigation")
-                {
-                    MsgDescription = "Case ID is ";
-                    Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL", false) + "cases/edit/" + ID.Substring(1);
-                }
-                else if (FormName == "Casenote")
-                {
-                    MsgDescription = "Case ID is ";
-                    Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL", false) + "cases/edit/" + ID.Substring(1);
-                }
-                else if (FormName == "meeting")
-                {
-                    MsgDescription = "Meeting";
-                    Link = "";
-                }
-                else if (FormName == "hearing")
-                {
-                    MsgDescription = "Hearing";
-                    Link = "";
-                }
-                else if (FormName == "task")
-                {
-                    MsgDescription = "Task";
-                    Link = "";
-                }
+                string Link = GetCreatedRecordLink(FormName, ID, out MsgDescription);
                 string divMsg = @"<div id=""aui-flag-container"" style=""left:35%;right:0""><div id=""PopUpMsg"" class=""aui-flag"" aria-hidden=""false""><div style=""width: 280px;"" class=""aui-message aui-message-success success closeable shadowed aui-will-close"">" + MsgDescription + @" <a id=""lnkIssueCreated"" class=""issue-created-key issue-link"" data-issue-key=""TEST-7"" href=""javascript:void(0)"">" + ID + @"</a> has been successfully created.<!-- .aui-message --><span id=""btnClose"" class=""aui-icon icon-close"" role=""button"" tabindex=""0"">X</span></div></div></div>";
 
                 HtmlElement head = webbrs.Document.GetElementById("bbdy");
@@ -2354,10 +2366,10 @@ namespace OutlookAddInJalreTecV._1._0._0
             if (!Directory.Exists(ThisAddIn.langpath))
             {
                 Directory.CreateDirectory(ThisAddIn.langpath);
-                File.WriteAllText(ThisAddIn.langpath + "English.resx", OutlookAddInJalreTecV._1._0._0.Properties.Resources.English);
-                File.WriteAllText(ThisAddIn.langpath + "Arabic.resx", OutlookAddInJalreTecV._1._0._0.Properties.Resources.Arabic);
-                File.WriteAllText(ThisAddIn.langpath + "French.resx", OutlookAddInJalreTecV._1._0._0.Properties.Resources.French);
-                File.WriteAllText(ThisAddIn.langpath + "Spanish.resx", OutlookAddInJalreTecV._1._0._0.Properties.Resources.Spanish);
+                File.WriteAllText(ThisAddIn.langpath + "English.resx", OutlookAddInApp4LegalV._1._0._0.Properties.Resources.English);
+                File.WriteAllText(ThisAddIn.langpath + "Arabic.resx", OutlookAddInApp4LegalV._1._0._0.Properties.Resources.Arabic);
+                File.WriteAllText(ThisAddIn.langpath + "French.resx", OutlookAddInApp4LegalV._1._0._0.Properties.Resources.French);
+                File.WriteAllText(ThisAddIn.langpath + "Spanish.resx", OutlookAddInApp4LegalV._1._0._0.Properties.Resources.Spanish);
             }
         }
 
@@ -2557,9 +2569,9 @@ namespace OutlookAddInJalreTecV._1._0._0
                 XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Email", null, true);
                 XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Password", null, false);
                 
-                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "JalreTecLoginUserID", empty_userId, false);
+                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalLoginUserID", empty_userId, false);
                 ThisAddIn.userId = empty_userId;
-                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "JalreTecKey", empty_userKey, false);
+                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", empty_userKey, false);
                 ThisAddIn.userKey = empty_userKey;
          
                 SetupWebForm wndw1 = new SetupWebForm();
@@ -2613,7 +2625,7 @@ namespace OutlookAddInJalreTecV._1._0._0
             ThisAddIn.BlockUserAction = false;
             try
             {
-                string v = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL", false);
+                string v = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false);
                 string instanceType = XMLParser.ReadTextNode(ThisAddIn.pathXMLCredentals, "InstanceType", false);
                 string reqURL = v + "modules/outlook/license/checkAvailability";
    
@@ -2667,13 +2679,13 @@ namespace OutlookAddInJalreTecV._1._0._0
         {
             try
             {
-                string v = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "JalreTecURL", false);
+                string v = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false);
                 if (!string.IsNullOrEmpty(v) && !string.IsNullOrWhiteSpace(v))
                 {
                     if (v.Contains("casehub.example/site/"))
                     {
                         var nurl = v.Replace("https://www.casehub.example/site/", "https://site.casehub.example/");
-                        XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "JalreTecURL", nurl, false);
+                        XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "App4LegalURL", nurl, false);
                     }
                 }
             }

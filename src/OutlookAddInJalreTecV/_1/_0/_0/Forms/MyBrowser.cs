@@ -1,4 +1,4 @@
-namespace OutlookAddInJalreTecV._1._0._0.Forms
+namespace OutlookAddInApp4LegalV._1._0._0.Forms
 {
     /// <summary>
     /// Derives from WinForms WebBrowser, so it inherits the IE-based control's behaviour.
