@@ -176,11 +176,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         if (!string.IsNullOrEmpty(item.Value))
                             LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + item.Value.Replace("\\", "") + "\" },";
                     }
-                    // Each item ends with a comma, so the last one is trimmed before the list is
-                    // closed. An empty list stays "[", which becomes "[]".
-                    LoadJsonData = LoadJsonData.TrimEnd(new Char[] { ',' });
-                    LoadJsonData += "],";
                 }
+                // Each item ends with a comma, so the last one is trimmed before the list is
+                // closed. An empty or missing list stays "[", which becomes "[]".
+                LoadJsonData = LoadJsonData.TrimEnd(new Char[] { ',' });
+                LoadJsonData += "],";
 
                 if (CompanyInfoVariablesData.data.Companies != null)
                 {
@@ -415,7 +415,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     // Every company is posted with category Internal and status Active, whatever
                     // the form contains.
                     dataToPost = title + shortName + "&category=Internal&status=Active" + companyContainer + reference + category + selectSubCategory + nationality
-        + companyLegalType + object_company + AddressHtml + capital + currency + crReleasedOn + registrationNb + comments+ users + shareWith+ comments;
+        + companyLegalType + object_company + AddressHtml + capital + currency + crReleasedOn + registrationNb + comments+ users + shareWith;
 
                     // The body goes to the worker through the dataToPost field, so it must be set
                     // before the wait window starts.

@@ -208,6 +208,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     catch (Exception)
                     {
                         Msg = language.get("Alert_Please_contact _your_OTA_administrator");
+                        return Msg;
                     }
 
                     #endregion
@@ -414,7 +415,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 string enFilePath = ThisAddIn.langpath + "English.resx";
                 string alias = string.Empty;
                 ResXResourceReader rsxr = null;
-                if (!Directory.Exists(path))
+                if (!File.Exists(path))
                 {
                     rsxr = new ResXResourceReader(enFilePath);
                 }

@@ -99,11 +99,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 Helpers.CheckWebIsNewerVersion();
                 Helpers.checkOTALicence();
             }
+            // The ribbon's buttons answer only once the add-in has loaded.
+            XMLParser.ChangeXmlNode(pathConfigFile, "OTAStatus", "1");
             CLogger.WriteLog(ELogLevel.INFO, "ThisAddIn_Startup - End");
         }
 
         private void ThisAddIn_Shutdown(object sender, EventArgs e)
         {
+            XMLParser.ChangeXmlNode(pathConfigFile, "OTAStatus", "0");
             CLogger.WriteLog(ELogLevel.INFO, "ThisAddIn_Shutdown");
         }
 

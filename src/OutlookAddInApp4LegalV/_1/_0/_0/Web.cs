@@ -304,6 +304,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 Stream resStream = kygo.GetResponseStream();
                 StreamReader rdr = new StreamReader(resStream);
                 string resStr = rdr.ReadToEnd();
+                // Closing the response frees its connection for the next request to the server.
+                kygo.Close();
                strResultStreamContent = resStr.ToString();
 
                 //Procedure to check refresh_key_required
@@ -348,6 +350,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 Stream resStream = kygo.GetResponseStream();
                 StreamReader rdr = new StreamReader(resStream);
                 string resStr = rdr.ReadToEnd();
+                kygo.Close();
                 strResultStreamContent = resStr.ToString();
 
             }
@@ -452,6 +455,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                 req.Headers["X-api-key"] = ThisAddIn.userKey;
                 req.Headers["x-api-channel"] = "outlook";
+                // The POST has no body; its length is sent as 0.
+                req.ContentLength = 0;
 
                 HttpWebResponse response = (HttpWebResponse)req.GetResponse() as HttpWebResponse;
                 if (response != null)

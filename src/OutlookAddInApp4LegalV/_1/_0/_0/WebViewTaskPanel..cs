@@ -69,6 +69,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 try
                 {
+                    // The whole temporary folder is uploaded, so files of an earlier mail are removed first.
+                    A4O_MailItem_Class.MailItemHelper.DeleteFilesInTempDirectory();
                     if (mailItem.Attachments.Count > 0)
                     {
                         foreach (Microsoft.Office.Interop.Outlook.Attachment attachment in mailItem.Attachments)

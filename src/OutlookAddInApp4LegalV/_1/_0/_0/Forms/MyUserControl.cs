@@ -23,6 +23,9 @@ namespace OutlookAddInApp4LegalV._1._0._0.Forms
             StartWebView();
         }
 
+        /// <summary>The address of the page the pane shows.</summary>
+        public string Address => pageUrl;
+
         /// <summary>
         /// The address of a web app page: the HostedAppURL config value, then the page and query,
         /// for example "note?email=single".

@@ -1,0 +1,52 @@
+// The Outlook stand-in host's console program: Outlook's UI thread (an STA thread with a message
+// loop, so the windows the add-in shows are live) runs the Host; standard input is read on another
+// thread and each line is run on the UI thread. End of input is taken as quit.
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace OutlookHost
+{
+    public static class Program
+    {
+        [STAThread]
+        public static int Main()
+        {
+            var host = new Host(Console.Out);
+            var ui = new Control();
+            _ = ui.Handle; // the window that commands are sent to
+            host.Start();
+            bool echo = Console.IsInputRedirected;
+            var reader = new Thread(() =>
+            {
+                bool running = true;
+                var pending = new List<IAsyncResult>();
+                while (running)
+                {
+                    pending.RemoveAll(c => c.AsyncWaitHandle.WaitOne(500));
+                    if (!echo) Console.Write("> ");
+                    string line = Console.ReadLine() ?? "quit";
+                    if (echo) Console.WriteLine("> " + line);
+                    IAsyncResult command = ui.BeginInvoke(new Func<bool>(() => host.Execute(line)));
+                    // A window shown with ShowDialog runs its own message loop: the next commands
+                    // run inside it (dismiss closes it), and this command ends when it closes.
+                    while (!command.AsyncWaitHandle.WaitOne(300))
+                    {
+                        string modal = (string)ui.Invoke(new Func<string>(host.ModalWindow));
+                        if (modal == null) continue;
+                        Console.WriteLine("(" + modal + " is open with ShowDialog: the command goes on when it closes; dismiss closes it)");
+                        pending.Add(command);
+                        break;
+                    }
+                    running = !command.IsCompleted || (bool)ui.EndInvoke(command);
+                }
+                foreach (IAsyncResult command in pending) command.AsyncWaitHandle.WaitOne(10000);
+                ui.BeginInvoke(new Action(Application.ExitThread));
+            }) { IsBackground = true };
+            reader.Start();
+            Application.Run();
+            return 0;
+        }
+    }
+}
