@@ -62,6 +62,21 @@ namespace Tests
             get { lock (log) return log.ToArray(); }
         }
 
+        /// <summary>
+        /// The log once the server has printed all it received so far: it answers a typed "help"
+        /// after those lines.
+        /// </summary>
+        public string[] LogSoFar()
+        {
+            int answers = Log.Count(line => line.StartsWith("commands: "));
+            Type("help");
+            for (int i = 0; i < 200 && Log.Count(line => line.StartsWith("commands: ")) == answers; i++)
+            {
+                Thread.Sleep(50);
+            }
+            return Log;
+        }
+
         /// <summary>A line typed on the server's input.</summary>
         public void Type(string line)
         {
@@ -72,6 +87,7 @@ namespace Tests
         {
             ThisAddIn.Stat = false;
             ThisAddIn.userKey = null;
+            XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", "");
             if (!process.HasExited)
             {
                 process.Kill();

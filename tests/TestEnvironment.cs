@@ -1,11 +1,16 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using Microsoft.Office.Interop.Outlook;
 using OutlookAddInApp4LegalV._1._0._0;
 using OutlookHost;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestFramework("Tests.TestFramework", "Tests")]
 
 namespace Tests
 {
@@ -44,6 +49,30 @@ namespace Tests
             MailItem mail = outlook.AddInboxMail("Ann Smith <ann@example.com>", "Bob <bob@example.com>", "Contract review", "Please review.", "<p>Please review.</p>", "Cy <cy@example.com>", null, attachmentFiles);
             outlook.Select(mail);
             return mail;
+        }
+
+        /// <summary>Runs the action, closing each message box it shows as the user does with OK.</summary>
+        public static void ClickingOk(Action action)
+        {
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += (sender, e) => System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault(f => f.Modal)?.Close();
+                timer.Start();
+                action();
+            }
+        }
+    }
+
+    /// <summary>
+    /// xunit's test framework, made before any test class is loaded. The add-in's folders are
+    /// fixed when ThisAddIn is first touched, which Mono may do while it compiles a method naming
+    /// it, before that method runs: so the test folder is set up here, first.
+    /// </summary>
+    public class TestFramework : XunitTestFramework
+    {
+        public TestFramework(IMessageSink messageSink) : base(messageSink)
+        {
+            RuntimeHelpers.RunClassConstructor(typeof(TestEnvironment).TypeHandle);
         }
     }
 }

@@ -213,14 +213,16 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
         }
         /// <summary>
-        /// With no linked record in the conversation, a new corporate matter is created and the
-        /// e-mail is tagged with its id. Otherwise the e-mail is added as a note to the first
-        /// stored activity whose type is "corporate".
+        /// With no corporate matter linked in the conversation (none linked, or only records of
+        /// other types), a new corporate matter is created and the e-mail is tagged with its id.
+        /// Otherwise the e-mail is added as a note to the first stored activity whose type is
+        /// "corporate".
         /// </summary>
         public override void CreateNewMatter()
         {
             string getActivitiesReult = CreateNew.getActivities(mailItem);
-            if (string.IsNullOrEmpty(getActivitiesReult)) {
+            MailItemApp4LegalData linkedRecord = string.IsNullOrEmpty(getActivitiesReult) ? null : JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>(getActivitiesReult).Where(item => item.type == "corporate").FirstOrDefault();
+            if (linkedRecord == null) {
                 string postData = "&case_type_id=" + matterClass.case_type_id + "&description="
                              + matterClass.description + "&priority=medium&assignedTo="
                              + matterClass.assignedTo + "&caseArrivalDate="
@@ -254,12 +256,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 MailItemApp4LegalData mailItemApp4LegalData = new MailItemApp4LegalData()
                 {
                     guid = guidAsString,
-                    date = DateTime.Now.ToString("yyyy-dd-MM HH:mm:ss"),
+                    date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
                     id = (string)json["success"]?["data"]?["case_id"],
                     type = matterType.ToString(),
                     subject = matterClass.subject,
                     priority = "medium",
-                    modifiedOn = DateTime.Now.ToString("yyyy-dd-MM HH:mm:ss"),
+                    modifiedOn = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
                     description = matterClass.description
                 };
 
@@ -281,11 +283,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
             }
             else {
-               List<MailItemApp4LegalData> mailItemApp4LegalDataList = JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>(getActivitiesReult);
-               // Picks the first stored activity of type "corporate"; activities of other types on
-               // the same conversation are ignored here.
-               MailItemApp4LegalData mailItemApp4LegalData= mailItemApp4LegalDataList.Where(item => item.type == "corporate").FirstOrDefault();
-                CreateNew.addComment(mailItem, ModuleType.corporate, mailItemApp4LegalData.id);
+                // addComment posts matter notes for ModuleType.legal_matter; the tag keeps the
+                // type "corporate" looked up above.
+                CreateNew.addComment(mailItem, ModuleType.legal_matter, linkedRecord.id);
             }
 
 
@@ -314,7 +314,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
         public override void CreateNewMatter()
         {
             string getActivitiesReult = CreateNew.getActivities(mailItem);
-            if (string.IsNullOrEmpty (getActivitiesReult))
+            // Only an activity with type "litigation" is matched, which is the string produced
+            // by ModuleType.litigation.ToString() when the record was tagged.
+            MailItemApp4LegalData linkedRecord = string.IsNullOrEmpty(getActivitiesReult) ? null : JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>(getActivitiesReult).Where(item => item.type == "litigation").FirstOrDefault();
+            if (linkedRecord == null)
             {
                 string postData = "case_type_id=" + matterClass.case_type_id + "&description="
                              + matterClass.description + "&priority=medium&assignedTo="
@@ -342,12 +345,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 MailItemApp4LegalData mailItemApp4LegalData = new MailItemApp4LegalData()
                 {
                     guid = guidAsString,
-                    date = DateTime.Now.ToString("yyyy-dd-MM HH:mm:ss"),
+                    date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
                     id = (string)json["success"]?["data"]?["case_id"],
                     type = matterType.ToString(),
                     subject = matterClass.subject,
                     priority = "medium",
-                    modifiedOn = DateTime.Now.ToString("yyyy-dd-MM HH:mm:ss"),
+                    modifiedOn = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
                     description = matterClass.description
                 };
 
@@ -363,11 +366,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
             }
             else {
-                List<MailItemApp4LegalData> mailItemApp4LegalDataList = JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>(getActivitiesReult);
-                // Only an activity with type "litigation" is matched, which is the string produced
-                // by ModuleType.litigation.ToString() when the record was tagged.
-                MailItemApp4LegalData mailItemApp4LegalData = mailItemApp4LegalDataList.Where(item => item.type == "litigation").FirstOrDefault();
-                CreateNew.addComment(mailItem, ModuleType.litigation, mailItemApp4LegalData.id);
+                CreateNew.addComment(mailItem, ModuleType.litigation, linkedRecord.id);
 
             }
         }
@@ -405,14 +404,15 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
            
         /// <summary>
-        /// Creates a contract when the conversation has no linked record, tags the e-mail, and can
-        /// upload the saved attachments against the new contract id. If a record is already linked,
-        /// it adds the e-mail as a note to the first stored "contract" activity.
+        /// Creates a contract when the conversation has no linked contract, tags the e-mail, and
+        /// can upload the saved attachments against the new contract id. If a contract is already
+        /// linked, it adds the e-mail as a note to the first stored "contract" activity.
         /// </summary>
         public  override void CreateNewContract()
         {
             string getActivitiesReult = CreateNew.getActivities(mailItem);
-            if (string.IsNullOrEmpty(getActivitiesReult))
+            MailItemApp4LegalData linkedRecord = string.IsNullOrEmpty(getActivitiesReult) ? null : JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>(getActivitiesReult).Where(item => item.type == "contract").FirstOrDefault();
+            if (linkedRecord == null)
             {
                 // A missing requester is sent as an empty requester_id rather than failing the
                 // lookup.
@@ -474,9 +474,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             else
             {
-                List<MailItemApp4LegalData> mailItemApp4LegalDataList = JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>(getActivitiesReult);
-                MailItemApp4LegalData mailItemApp4LegalData = mailItemApp4LegalDataList.Where(item => item.type == "contract" ).FirstOrDefault();
-                CreateNew.addComment(mailItem, ModuleType.contract, mailItemApp4LegalData.id);
+                CreateNew.addComment(mailItem, ModuleType.contract, linkedRecord.id);
             }
         }
 

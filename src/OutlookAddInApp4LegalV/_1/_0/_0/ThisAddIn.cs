@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using Automation;
 using Microsoft.Office.Core;
+using Newtonsoft.Json;
+using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace OutlookAddInApp4LegalV._1._0._0
 {
@@ -51,6 +55,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
         public static string themeObj = string.Empty;
         public static IRibbonUI ribbonInstance;
         public static Microsoft.Office.Interop.Outlook.Application m_Application;
+        // Held in a field: an Items object only a local refers to is collected, and its ItemAdd
+        // handler with it.
+        private Outlook.Items inboxItems;
 
         public ThisAddIn()
         {
@@ -99,9 +106,57 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 Helpers.CheckWebIsNewerVersion();
                 Helpers.checkOTALicence();
             }
+            inboxItems = Application.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderInbox).Items;
+            inboxItems.ItemAdd += InboxItems_ItemAdd;
             // The ribbon's buttons answer only once the add-in has loaded.
             XMLParser.ChangeXmlNode(pathConfigFile, "OTAStatus", "1");
             CLogger.WriteLog(ELogLevel.INFO, "ThisAddIn_Startup - End");
+        }
+
+        /// <summary>
+        /// A new mail in the Inbox: each stored automation rule that matches it creates its record
+        /// from the rule and the mail, or adds the mail as a note to the record of that type
+        /// already linked to its conversation.
+        /// </summary>
+        private void InboxItems_ItemAdd(object Item)
+        {
+            Outlook.MailItem mail = Item as Outlook.MailItem;
+            if (mail == null)
+            {
+                return;
+            }
+            List<AutomationRule> rules = JsonConvert.DeserializeObject<List<AutomationRule>>(new DomManipulationDotnetInterop().getRulesData());
+            foreach (AutomationRule rule in rules ?? new List<AutomationRule>())
+            {
+                try
+                {
+                    if (!rule.Matches(mail))
+                    {
+                        continue;
+                    }
+                    CLogger.WriteLog(ELogLevel.INFO, "ThisAddIn - InboxItems_ItemAdd - rule " + rule.ruleName + " (" + rule.moduleType + ") matches: " + mail.Subject);
+                    MatterClass matter = new MatterClass { case_type_id = rule.practiceArea, subject = mail.Subject, description = mail.Body, assignedTo = (string)rule.assignee?["id"],
+                        caseArrivalDate = mail.ReceivedTime.ToString("yyyy-MM-dd"), externalizeLawyers = "no", provider_group_id = (string)rule.assignedTeam?["id"] };
+                    switch (rule.moduleType)
+                    {
+                        case "litigation":
+                            new LitigationMatter(matter, mail).CreateNewMatter();
+                            break;
+                        case "corporate":
+                        case "legal_matter":
+                            new CorporateMatter(matter, mail).CreateNewMatter();
+                            break;
+                        case "contract":
+                            new NewContract(new ContractClass { name = mail.Subject, description = mail.Body, type_id = rule.contractType, requester = rule.requester,
+                                assigned_team_id = matter.provider_group_id, assignee_id = matter.assignedTo }, mail).CreateNewContract();
+                            break;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    CLogger.WriteLog(ELogLevel.ERROR, "ThisAddIn - InboxItems_ItemAdd - rule " + rule.ruleName + " - Error: " + ex.Message);
+                }
+            }
         }
 
         private void ThisAddIn_Shutdown(object sender, EventArgs e)

@@ -1,4 +1,6 @@
 using Microsoft.Office.Interop.Outlook;
+using System;
+using System.Linq;
 
 namespace OutlookAddInApp4LegalV._1._0._0
 {
@@ -34,5 +36,23 @@ namespace OutlookAddInApp4LegalV._1._0._0
         public string practiceArea { get; set; }
         public Newtonsoft.Json.Linq.JObject assignedTeam { get; set; }
         public Newtonsoft.Json.Linq.JObject assignee { get; set; }
+
+        /// <summary>
+        /// A criterion counts when its show flag is set and it has patterns; it holds when the
+        /// mail's sender, recipients (names and addresses), subject or body contains one of them,
+        /// case ignored. The rule matches when it has a counted criterion and all of them hold.
+        /// </summary>
+        public bool Matches(MailItem mail)
+        {
+            string recipientsText = string.Join(" ", mail.Recipients.Cast<Recipient>().Select(r => r.Name + " " + (string)r.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x39FE001E")));
+            var criteria = new[]
+            {
+                new { show = showSender, patterns = sender, text = new Helpers().GetSenderSMTPAddress(mail) + " " + mail.SenderName },
+                new { show = showRecipients, patterns = recipients, text = recipientsText },
+                new { show = showSubject, patterns = subject, text = mail.Subject },
+                new { show = showBody, patterns = body, text = mail.Body },
+            }.Where(c => c.show && c.patterns != null && c.patterns.Any(p => !string.IsNullOrEmpty(p))).ToList();
+            return criteria.Count > 0 && criteria.All(c => c.patterns.Any(p => !string.IsNullOrEmpty(p) && (c.text ?? "").IndexOf(p, StringComparison.OrdinalIgnoreCase) >= 0));
+        }
     }
 }
