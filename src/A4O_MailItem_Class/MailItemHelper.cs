@@ -406,6 +406,7 @@ namespace A4O_MailItem_Class
             try
             {
                 DateTime dateExtracted = Convert.ToDateTime(dateAsString);
+                reactDateFormat = dateExtracted.ToString("yyyy-MM-ddTHH:mm:ssK");
             }
             catch (System.Exception e)
             {

@@ -210,10 +210,11 @@ namespace Microsoft.Office.Interop.Outlook
 
     public class AccountClass : Account
     {
-        internal AccountClass(Store store, string userName, string smtpAddress) { DeliveryStore = store; UserName = userName; SmtpAddress = smtpAddress; }
+        internal AccountClass(Store store, string userName, string smtpAddress) { DeliveryStore = store; UserName = userName; SmtpAddress = DisplayName = smtpAddress; }
         public OlAccountType AccountType => OlAccountType.olPop3;
         public Store DeliveryStore { get; }
-        public string DisplayName => SmtpAddress;
+        /// <summary>The account's name in Outlook's account settings: its address until the user renames it.</summary>
+        public string DisplayName { get; set; }
         public string SmtpAddress { get; }
         public string UserName { get; }
     }

@@ -69,8 +69,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                         sb.AppendFormat("UserName: {0}\n", account.UserName);
                         sb.AppendFormat("SmtpAddress: {0}\n", account.SmtpAddress);
-                        // emailAddress is set from DisplayName, not SmtpAddress.
-                        accountInfo.emailAddress = account.DisplayName;
+                        accountInfo.emailAddress = account.SmtpAddress;
                         sb.Append("AccountType: ");
                         accountInfo.accountType = account.AccountType.ToString();
                         switch (account.AccountType)
@@ -121,13 +120,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
             previousSelectedMail = currentSelectedMail;
             currentSelectedMails = null;
             currentSelectedMail = null;
-            // The temp cleanup is started and not awaited, so it can still be running while the
-            // new files are being saved below.
-            Task.Run(() =>
-            {
-                A4O_MailItem_Class.MailItemHelper.DeleteFilesInTempDirectory();
-                A4O_MailItem_Class.MailItemHelper.DeleteSelectedEmailInTempDirectory();
-            });
+            // The temp folders are emptied before anything is saved, so the cleanup cannot remove
+            // the new files.
+            A4O_MailItem_Class.MailItemHelper.DeleteFilesInTempDirectory();
+            A4O_MailItem_Class.MailItemHelper.DeleteSelectedEmailInTempDirectory();
             string retuenValue = "?email=no";
 
             try

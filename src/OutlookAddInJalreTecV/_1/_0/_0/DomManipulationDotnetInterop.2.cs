@@ -92,8 +92,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
         /// <summary>
         /// Returns the resolved activities of the mail picked by emailType and caches them in
-        /// RecentEmailActivities for deleteActivity. The result stays null when there is no mail,
-        /// the property is "", or an error occurs.
+        /// RecentEmailActivities. The result stays null when there is no mail, the property is "",
+        /// or an error occurs.
         /// </summary>
         public string getActivities(string emailType = null)
         {
@@ -128,8 +128,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
         /// <summary>
         /// Same lookup as getActivities, but it resolves through LatestResolveOldActivitySaved. It
-        /// still overwrites RecentEmailActivities, which deleteActivity later uses as the full
-        /// list.
+        /// still overwrites RecentEmailActivities.
         /// </summary>
         public string getLatestActivity(string emailType = null)
         {
@@ -363,18 +362,16 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 Microsoft.Office.Interop.Outlook.MailItem mailItem = GetMailItemToBeUsed(emailType);
 
 
-                string availableNote = RecentEmailActivities;
                 if (mailItem != null)
                 {
                     userProperties = mailItem.UserProperties;
 
                     Microsoft.Office.Interop.Outlook.UserProperty oldNoteProperty = userProperties.Find("OTACases");
 
-                    // The list is rebuilt from RecentEmailActivities, the text cached by the last
-                    // get call, not from the property just found. If no get call has run for this
-                    // mail, the cache may belong to another mail. If the cache is null,
-                    // deserializing throws, and the catch returns "Error" with nothing saved.
-                    List<MailItemApp4LegalData> deserializedProduct = JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>(availableNote);
+                    // The list is rebuilt from the activities stored on this mail. If the mail has
+                    // none, reading the property throws, and the catch returns "Error" with nothing
+                    // saved.
+                    List<MailItemApp4LegalData> deserializedProduct = JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>("[" + oldNoteProperty.Value + "]");
                     // Every entry whose guid equals acticityId is dropped, so duplicates go
                     // together. An unknown id leaves the list unchanged, but it is still written
                     // back.

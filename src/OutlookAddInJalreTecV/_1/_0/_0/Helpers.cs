@@ -1598,7 +1598,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                 while (Imagesbdy.StartsWith("\n") || Imagesbdy.StartsWith("\r") || Imagesbdy.StartsWith(" \n") || Imagesbdy.StartsWith(" \r"))
                 {
-                    Imagesbdy = Imagesbdy.Remove(0, 2);
+                    Imagesbdy = Imagesbdy.Remove(0, 1);
                 }
                 
             }
@@ -1699,7 +1699,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                 while (Imagesbdy.StartsWith("\n") || Imagesbdy.StartsWith("\r") || Imagesbdy.StartsWith(" \n") || Imagesbdy.StartsWith(" \r")||Imagesbdy.StartsWith("\r\n") || Imagesbdy.StartsWith("\n\r"))
                 {
-                    Imagesbdy = Imagesbdy.Remove(0, 2);
+                    Imagesbdy = Imagesbdy.Remove(0, 1);
                 }
 
                 Imagesbdy = System.Text.RegularExpressions.Regex.Replace(Imagesbdy, System.Environment.NewLine, "</br>");
