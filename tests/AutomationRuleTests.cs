@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -9,8 +10,9 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// New mail in the Inbox runs the stored automation rules: the add-in is started on a fresh
-    /// Outlook, as Outlook starts it, and the mails are delivered as new mail.
+    /// New mail in the Inbox runs the stored automation rules for a licensed user: the add-in is
+    /// started on a fresh Outlook, as Outlook starts it. The licence stand-in refuses every
+    /// licence, so the rule path is called past that check, as new mail of a licensed user runs it.
     /// </summary>
     public class AutomationRuleTests
     {
@@ -23,11 +25,11 @@ namespace Tests
             new ThisAddIn().RunStartup();
         }
 
-        /// <summary>Delivers a new mail; the message boxes the add-in shows meanwhile are closed as the user would.</summary>
-        private static MailItem Deliver(string from, string subject, string body)
+        /// <summary>A new mail, run through the rules; the message boxes the add-in shows meanwhile are closed as the user would.</summary>
+        private static MailItem Deliver(string from, string subject, string body, params string[] attachmentFiles)
         {
-            MailItem mail = null;
-            TestEnvironment.ClickingOk(() => mail = OutlookStandIn.Current.DeliverNewMail(from, "Legal <legal@example.com>", subject, body));
+            MailItem mail = OutlookStandIn.Current.AddInboxMail(from, "Legal <legal@example.com>", subject, body, null, null, null, attachmentFiles);
+            TestEnvironment.ClickingOk(() => ThisAddIn.RunAutomationRules(mail));
             return mail;
         }
 
@@ -35,6 +37,26 @@ namespace Tests
         private static string[] Requests(ServerStandIn server, string path)
         {
             return server.LogSoFar().Where(line => line.Contains(" /modules/api/" + path + " ")).ToArray();
+        }
+
+        [Fact]
+        public void NewMailRunsNoRuleWhileTheAddInIsUnlicensed()
+        {
+            using (ServerStandIn server = new ServerStandIn())
+            {
+                Assert.True(page.setRulesData("{\"guid\":\"lit\",\"ruleName\":\"Court\",\"moduleType\":\"litigation\",\"newItem\":\"yes\",\"sender\":[\"court.example\"],\"showSender\":true,\"practiceArea\":\"3\"}"));
+                try
+                {
+                    TestEnvironment.ClickingOk(() => OutlookStandIn.Current.DeliverNewMail("Clerk <clerk@court.example>", "Legal <legal@example.com>", "Hearing date", "On Monday."));
+
+                    Assert.True(ThisAddIn.Stat);
+                    Assert.Empty(Requests(server, "cases/add_litigation"));
+                }
+                finally
+                {
+                    page.removeRulesData("lit");
+                }
+            }
         }
 
         [Fact]
@@ -95,6 +117,40 @@ namespace Tests
                 }
                 finally
                 {
+                    page.removeRulesData("deal");
+                    page.removeRulesData("corp");
+                }
+            }
+        }
+
+        [Fact]
+        public void RecordsMadeByRulesGetTheAttachmentsOfTheirOwnMailOnly()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            string[] files = new[] { "engagement.txt", "annex-a.csv", "receipt.pdf" }.Select(name => Path.Combine(folder, name)).ToArray();
+            foreach (string file in files) File.WriteAllText(file, "Content of " + Path.GetFileName(file));
+            using (ServerStandIn server = new ServerStandIn())
+            {
+                page.setUploadEmailAttachmentInAutoMatedRulesData("yes");
+                Assert.True(page.setRulesData("{\"guid\":\"corp\",\"moduleType\":\"corporate\",\"newItem\":\"yes\",\"subject\":[\"retainer\"],\"showSubject\":true,\"practiceArea\":\"2\"}"));
+                Assert.True(page.setRulesData("{\"guid\":\"deal\",\"moduleType\":\"contract\",\"newItem\":\"yes\",\"subject\":[\"supply\"],\"showSubject\":true,\"contractType\":\"4\"}"));
+                Assert.True(page.setRulesData("{\"guid\":\"lit\",\"moduleType\":\"litigation\",\"newItem\":\"yes\",\"subject\":[\"fee\"],\"showSubject\":true,\"practiceArea\":\"3\"}"));
+                try
+                {
+                    Deliver("Ann <ann@example.com>", "Retainer", "Signed.", files[0]);
+                    Deliver("Ann <ann@example.com>", "Supply terms", "The annex.", files[1]);
+                    Deliver("Clerk <clerk@court.example>", "Court fee", "Paid.", files[2]);
+
+                    string[] caseUploads = Requests(server, "cases/add_attachment");
+                    Assert.Equal(2, caseUploads.Length);
+                    Assert.Matches(@"legal_case_id=1 files=\[\w+:engagement.txt \d+ B\] -> 200 1 file\(s\) on case 1$", caseUploads[0]);
+                    Assert.Matches(@"legal_case_id=2 files=\[\w+:receipt.pdf \d+ B\] -> 200 1 file\(s\) on case 2$", caseUploads[1]);
+                    Assert.Matches(@"files=\[\w+:annex-a.csv \d+ B\] -> 200 1 file\(s\) on contract 1$", Assert.Single(Requests(server, "documents/contract_upload_file")));
+                }
+                finally
+                {
+                    page.setUploadEmailAttachmentInAutoMatedRulesData("no");
+                    page.removeRulesData("lit");
                     page.removeRulesData("deal");
                     page.removeRulesData("corp");
                 }

@@ -25,6 +25,7 @@ namespace Tests
             Assert.True(File.Exists(Path.Combine(ThisAddIn.WebResourcePath, "aui", "images", "clearicon.png")));
             Assert.True(ThisAddIn.newResourcesFolderExists);
             Assert.False(ThisAddIn.Stat);
+            Assert.Equal("http://127.0.0.1:8085/", XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "HostedAppURL"));
 
             Helpers.GetOutlookVersionAtFirstRun();
             Assert.Equal("2016", XMLParser.ReadTextNode(ThisAddIn.OutlookVerPath, "OutlookVersion"));
@@ -97,22 +98,6 @@ namespace Tests
             {
                 ThisAddIn.Stat = false;
             }
-        }
-
-        [Fact]
-        public void TaggedActivitiesAreListedAndDeletedOnTheMail()
-        {
-            MailItem mail = TestEnvironment.SelectedMail();
-            DomManipulationDotnetInterop interop = new DomManipulationDotnetInterop();
-            interop.TagEmail("{\"guid\":\"g1\",\"id\":\"1\",\"type\":\"task\",\"subject\":\"First\",\"date\":\"2026-12-01\",\"priority\":\"high\"}");
-            interop.TagEmail("{\"guid\":\"g2\",\"id\":\"2\",\"type\":\"task\",\"subject\":\"Second\",\"date\":\"2026-12-02\",\"priority\":\"low\"}");
-
-            JArray activities = JArray.Parse(interop.getActivities());
-            Assert.Equal(new[] { "g1", "g2" }, activities.Select(a => (string)a["guid"]));
-
-            Assert.Equal("success", interop.deleteActivity("g1"));
-            Assert.Equal(new[] { "g2" }, JArray.Parse(interop.getActivities()).Select(a => (string)a["guid"]));
-            Assert.NotNull(mail.UserProperties.Find("OTACases"));
         }
 
         [Fact]

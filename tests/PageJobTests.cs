@@ -117,7 +117,7 @@ namespace Tests
         }
 
         [Fact]
-        public void VersionProbesAndTheUpdateComeFromTheUpdateServer()
+        public void VersionProbesAndTheUpdateComeFromTheUpdateServerAndAnUnreachableOneIsReported()
         {
             DomManipulationDotnetInterop page = new DomManipulationDotnetInterop();
             Assert.Equal(ThisAddIn.version, page.getAppVersion());
@@ -130,7 +130,7 @@ namespace Tests
             {
                 try
                 {
-                    XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "OTAUpdateUrl", server.Url + "updates/");
+                    XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "OTAUpdateUrl", Helpers.GetHttpUrl());
                     Assert.Equal(new Language("English").get("Alert_New_OTA_version_detected_updatenow"), page.checkForUpdate());
                     Assert.True(page.isSystemUpdateAvailable());
                     Assert.Equal("9.9.9.9", page.getAppNewVersion());
@@ -146,6 +146,12 @@ namespace Tests
                     }
                     Assert.Contains(server.Log, line => line.Contains("GET /updates/update.zip"));
                     Assert.StartsWith("Update 9.9.9.9", File.ReadAllText(unpacked));
+
+                    // The server stops: nothing answers at its update address.
+                    server.Dispose();
+                    ThisAddIn.IsUpdateFound = false;
+                    Assert.Equal("Please contact your administrator.", new HttpUpdate().SettingCheckForUpdates(Config("OTAUpdateUrl"), true));
+                    Assert.False(ThisAddIn.IsUpdateFound);
                 }
                 finally
                 {
@@ -281,7 +287,7 @@ namespace Tests
         }
 
         [Fact]
-        public void DeleteActivityRewritesTheActivitiesOfTheMailItChanges()
+        public void TaggedActivitiesAreListedAndDeleteRewritesTheActivitiesOfTheMailItChanges()
         {
             OutlookStandIn outlook = OutlookStandIn.Reset();
             MailItem first = outlook.AddInboxMail("ann@example.com", "bob@example.com", "First", "One");
@@ -292,6 +298,8 @@ namespace Tests
             outlook.Select(second);
             page.TagEmail(Activity("b1"));
             page.TagEmail(Activity("b2"));
+            Assert.Equal(new[] { "b1", "b2" }, JArray.Parse(page.getActivities()).Select(a => (string)a["guid"]));
+            Assert.NotNull(second.UserProperties.Find("OTACases"));
 
             // The page last read the first mail's activities, then deletes one of the second's.
             outlook.Select(first);

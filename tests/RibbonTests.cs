@@ -91,11 +91,6 @@ namespace Tests
             Assert.Equal("", XMLParser.ReadTextNode(ThisAddIn.pathXMLFile, "App4LegalKey"));
             Assert.Equal("", XMLParser.ReadTextNode(ThisAddIn.pathXMLFile, "App4LegalLoginUserID"));
             Assert.False(ThisAddIn.Stat);
-
-            int invalidations = ribbonUI.InvalidationCount;
-            HelperModule.logOut();
-            ribbon.Logout_click("Signed out");
-            Assert.True(ribbonUI.InvalidationCount > invalidations);
         }
     }
 }

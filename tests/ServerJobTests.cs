@@ -98,40 +98,44 @@ namespace Tests
                 Assert.Equal(ThisAddIn.userKey, XMLParser.ReadTextNode(ThisAddIn.pathXMLFile, "App4LegalKey"));
                 LogLine(server, "-> 200 contact categories");
                 Assert.Equal(2, server.Log.Count(line => line.Contains(" POST /modules/api/users/refresh_api_key ") && line.Contains("-> 200 new key")));
-                Assert.Equal(new[] { "key needs refresh", "versions 6.0.0/1.0", "key needs refresh", "contact categories" },
+                Assert.Equal(new[] { "key needs refresh", "versions 6.0.0/6.1", "key needs refresh", "contact categories" },
                     server.Log.Where(line => line.Contains(" /modules/api/users/productVersion ") || line.Contains(" /modules/api/contacts/add ")).Select(line => line.Substring(line.IndexOf("-> 200 ") + 7)));
             }
         }
 
         [Fact]
-        public void UpdateCheckFindsTheNewerVersionOnTheServerAndReportsAnUnreachableOne()
+        public void SignedInStartUpTakesTheNewestFormsKeepsTheLicenceGateAndShowsTheUpdate()
         {
-            HttpUpdate update = new HttpUpdate();
-            string updateUrl;
-            try
+            using (var server = new ServerStandIn("--update-version", "9.9.9.9"))
             {
-                using (var server = new ServerStandIn("--update-version", "9.9.9.9"))
+                try
                 {
-                    updateUrl = Helpers.GetHttpUrl();
-                    string message = update.SettingCheckForUpdates(updateUrl, true);
+                    XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "OTAUpdateUrl", server.Url + "updates/");
 
-                    Assert.Equal("A new version of the add-in has been detected. Update now?", message);
+                    // The licence refusal's message box is closed as the user does.
+                    TestEnvironment.ClickingOk(() => new ThisAddIn().RunStartup());
+
+                    Assert.False(ThisAddIn.IsNewApiVersion);
+                    Assert.True(ThisAddIn.IsApiVersionAbove3);
+                    Assert.False(ThisAddIn.isLicenced);
                     Assert.True(ThisAddIn.IsUpdateFound);
-                    Assert.Equal("9.9.9.9", ThisAddIn.newVersion);
                     Assert.Contains("-> 200 config.xml", LogLine(server, " GET /updates/config.xml "));
+                    // The update window opens on its own thread, without a click.
+                    OTAUpdateMessageBoxWebForm window = null;
+                    for (int i = 0; i < 100 && window == null; i++)
+                    {
+                        Thread.Sleep(50);
+                        window = System.Windows.Forms.Application.OpenForms.OfType<OTAUpdateMessageBoxWebForm>().FirstOrDefault();
+                    }
+                    Assert.NotNull(window);
+                    window.Invoke(new Action(window.Close));
                 }
-                ThisAddIn.IsUpdateFound = false;
-
-                // The server has stopped: nothing answers at its update address.
-                string failure = update.SettingCheckForUpdates(updateUrl, true);
-
-                Assert.Equal("Please contact your administrator.", failure);
-                Assert.False(ThisAddIn.IsUpdateFound);
-            }
-            finally
-            {
-                ThisAddIn.IsUpdateFound = false;
-                ThisAddIn.newVersion = string.Empty;
+                finally
+                {
+                    XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "OTAUpdateUrl", "");
+                    ThisAddIn.IsUpdateFound = false;
+                    ThisAddIn.newVersion = string.Empty;
+                }
             }
         }
 

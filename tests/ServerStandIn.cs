@@ -86,7 +86,7 @@ namespace Tests
         public void Dispose()
         {
             ThisAddIn.Stat = false;
-            ThisAddIn.userKey = null;
+            ThisAddIn.userKey = "";
             XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", "");
             if (!process.HasExited)
             {

@@ -51,7 +51,7 @@ namespace Server
         private static readonly object gate = new object();
         private static string updatesFolder;
         private static string productVersion = "6.0.0";
-        private static string apiVersion = "1.0";
+        private static string apiVersion = "6.1";
 
         public static int Main(string[] args)
         {

@@ -221,7 +221,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
         public override void CreateNewMatter()
         {
             string getActivitiesReult = CreateNew.getActivities(mailItem);
-            MailItemApp4LegalData linkedRecord = string.IsNullOrEmpty(getActivitiesReult) ? null : JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>(getActivitiesReult).Where(item => item.type == "corporate").FirstOrDefault();
+            List<MailItemApp4LegalData> mailItemApp4LegalDataList = string.IsNullOrEmpty(getActivitiesReult) ? new List<MailItemApp4LegalData>() : JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>(getActivitiesReult);
+            // Picks the first stored activity of type "corporate"; activities of other types on
+            // the same conversation are ignored here.
+            MailItemApp4LegalData linkedRecord = mailItemApp4LegalDataList.Where(item => item.type == "corporate").FirstOrDefault();
             if (linkedRecord == null) {
                 string postData = "&case_type_id=" + matterClass.case_type_id + "&description="
                              + matterClass.description + "&priority=medium&assignedTo="
@@ -274,11 +277,13 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                 if (is_body_attachment_saved == "yes")
                 {
+                    A4O_MailItem_Class.MailItemHelper.DeleteFilesInTempDirectory();
                     DomManipulationDotnetInterop.SaveEmailAttachmentInTemp(mailItem);
-                    // The file list is read after the attachments are saved, so it reflects this
-                    // e-mail's files together with anything already in the directory.
+                    // The directory is emptied before the attachments are saved, so the file list
+                    // holds this e-mail's files only.
                     string[] files = Directory.GetFiles(ThisAddIn.pathTemporaryDirectory);
-                   
+                    string AttachmentsTemporaryDirectoryPath = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "AttachmentsTemporaryDirectoryPath", false);
+                    Web.sentRequestToPostFormDataANDMultipleFiles(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + App4Legal_API_Reference.caseAttachmentAdd, AttachmentsTemporaryDirectoryPath, "legal_case_id=" + mailItemApp4LegalData.id);
                 }
 
             }
@@ -314,9 +319,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
         public override void CreateNewMatter()
         {
             string getActivitiesReult = CreateNew.getActivities(mailItem);
+            List<MailItemApp4LegalData> mailItemApp4LegalDataList = string.IsNullOrEmpty(getActivitiesReult) ? new List<MailItemApp4LegalData>() : JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>(getActivitiesReult);
             // Only an activity with type "litigation" is matched, which is the string produced
             // by ModuleType.litigation.ToString() when the record was tagged.
-            MailItemApp4LegalData linkedRecord = string.IsNullOrEmpty(getActivitiesReult) ? null : JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>(getActivitiesReult).Where(item => item.type == "litigation").FirstOrDefault();
+            MailItemApp4LegalData linkedRecord = mailItemApp4LegalDataList.Where(item => item.type == "litigation").FirstOrDefault();
             if (linkedRecord == null)
             {
                 string postData = "case_type_id=" + matterClass.case_type_id + "&description="
@@ -359,9 +365,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 string includeEmailAttachmentInAutomatedRules = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "includeEmailAttachmentInAutomatedRules", false);
                 if (includeEmailAttachmentInAutomatedRules == "yes")
                 {
-
+                    A4O_MailItem_Class.MailItemHelper.DeleteFilesInTempDirectory();
                     DomManipulationDotnetInterop.SaveEmailAttachmentInTemp(mailItem);
              string[] files = Directory.GetFiles(ThisAddIn.pathTemporaryDirectory);
+                    string AttachmentsTemporaryDirectoryPath = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "AttachmentsTemporaryDirectoryPath", false);
+                    Web.sentRequestToPostFormDataANDMultipleFiles(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + App4Legal_API_Reference.caseAttachmentAdd, AttachmentsTemporaryDirectoryPath, "legal_case_id=" + mailItemApp4LegalData.id);
                 }
 
             }
@@ -411,7 +419,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
         public  override void CreateNewContract()
         {
             string getActivitiesReult = CreateNew.getActivities(mailItem);
-            MailItemApp4LegalData linkedRecord = string.IsNullOrEmpty(getActivitiesReult) ? null : JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>(getActivitiesReult).Where(item => item.type == "contract").FirstOrDefault();
+            List<MailItemApp4LegalData> mailItemApp4LegalDataList = string.IsNullOrEmpty(getActivitiesReult) ? new List<MailItemApp4LegalData>() : JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>(getActivitiesReult);
+            MailItemApp4LegalData linkedRecord = mailItemApp4LegalDataList.Where(item => item.type == "contract" ).FirstOrDefault();
             if (linkedRecord == null)
             {
                 // A missing requester is sent as an empty requester_id rather than failing the
@@ -460,7 +469,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 string includeEmailAttachmentInAutomatedRules = XMLParser.ReadTextNode(ThisAddIn .pathConfigFile, "includeEmailAttachmentInAutomatedRules", false);
                 if (includeEmailAttachmentInAutomatedRules == "yes")
                 {
-                    
+                    A4O_MailItem_Class.MailItemHelper.DeleteFilesInTempDirectory();
                  DomManipulationDotnetInterop.SaveEmailAttachmentInTemp(mailItem);
              string[] files = Directory.GetFiles(ThisAddIn.pathTemporaryDirectory);
                     string AttachmentsTemporaryDirectoryPath = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "AttachmentsTemporaryDirectoryPath", false);

@@ -3454,13 +3454,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     {
                         navigateToTaskPane("intellectualProperty", openEmailItemThread);
                     }
-                    else if (ThisAddIn.IsNewWebApp)
-                    {
-                        AddIntellectualPropertyCaseWebFormv2 AddIPCaseWebForm = new AddIntellectualPropertyCaseWebFormv2(openEmailItemThread, false);
-                        Helpers.OpenForm(AddIPCaseWebForm);
-                    }
                     else
                     {
+                        // The legacy path always uses the first-generation IP form, unlike
+                        // IP_ID_click, which checks IsNewWebApp.
                         AddIntellectualPropertyCaseWebForm AddIPCaseWebForm = new AddIntellectualPropertyCaseWebForm(openEmailItemThread, false);
                         Helpers.OpenForm(AddIPCaseWebForm);
                     }
@@ -3575,7 +3572,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
             try
             {
                 string responseJSON = string.Empty;
-                if (!string.IsNullOrEmpty(ThisAddIn.userKey))
+                // Throws if userKey is null. The catch below logs this, and the ribbon is then not
+                // invalidated.
+                if (!ThisAddIn.userKey.Equals(""))
                 {
                     if (File.Exists(ThisAddIn.pathXMLFile))
                     {

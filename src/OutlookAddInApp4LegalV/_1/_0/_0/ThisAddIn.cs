@@ -33,11 +33,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
         public static string pathLogFile = logFolderpath + "App4LegalOutlook.log";
 
         public static string version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-        public static string ApiVersion = "1.0";
+        // The newest API this add-in knows: above 6.0, where CompanyForm_click opens AddCompanyV8.
+        public static string ApiVersion = "6.1";
         public static string newVersion = string.Empty;
 
         public static bool Stat = false;
-        public static string userKey;
+        public static string userKey = string.Empty;
         public static string userId;
         public static bool isReactSupported = false;
         public static bool IsNewWebApp = true;
@@ -105,6 +106,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 Helpers.CheckWebIsNewerVersion();
                 Helpers.checkOTALicence();
+                string updateUrl = XMLParser.ReadTextNode(pathConfigFile, "OTAUpdateUrl");
+                if (!string.IsNullOrEmpty(updateUrl))
+                {
+                    new HttpUpdate().CheckForUpdates(updateUrl, true);
+                }
             }
             inboxItems = Application.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderInbox).Items;
             inboxItems.ItemAdd += InboxItems_ItemAdd;
@@ -114,17 +120,25 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
 
         /// <summary>
-        /// A new mail in the Inbox: each stored automation rule that matches it creates its record
-        /// from the rule and the mail, or adds the mail as a note to the record of that type
-        /// already linked to its conversation.
+        /// A new mail in the Inbox runs the automation rules, for a signed-in, licensed user only
+        /// (the condition ManagementRibbon.GetEnabled enables the ribbon's controls on).
         /// </summary>
         private void InboxItems_ItemAdd(object Item)
         {
             Outlook.MailItem mail = Item as Outlook.MailItem;
-            if (mail == null)
+            if (mail != null && Stat && isLicenced)
             {
-                return;
+                RunAutomationRules(mail);
             }
+        }
+
+        /// <summary>
+        /// Each stored automation rule that matches the mail creates its record from the rule and
+        /// the mail, or adds the mail as a note to the record of that type already linked to its
+        /// conversation.
+        /// </summary>
+        internal static void RunAutomationRules(Outlook.MailItem mail)
+        {
             List<AutomationRule> rules = JsonConvert.DeserializeObject<List<AutomationRule>>(new DomManipulationDotnetInterop().getRulesData());
             foreach (AutomationRule rule in rules ?? new List<AutomationRule>())
             {

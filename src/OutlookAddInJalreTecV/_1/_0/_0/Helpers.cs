@@ -2199,76 +2199,65 @@ namespace OutlookAddInApp4LegalV._1._0._0
             return convertedFontSize;
         }
 
-        /// <summary>
-        /// The web app address of a created record and the words that come before its id, for the
-        /// form names ShowPopUPMsg takes. Meetings, hearings and tasks have no address.
-        /// </summary>
-        public static string GetCreatedRecordLink(string FormName, string ID, out string MsgDescription)
-        {
-            MsgDescription = string.Empty;
-            string Link = string.Empty;
-            if (FormName == "company")
-            {
-                MsgDescription = "Company ID is ";
-                Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "companies/tab_company/" + ID.Replace("COM", "");
-            }
-            else if (FormName == "contact")
-            {
-                MsgDescription = "Contact ID is ";
-                Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "contacts/edit/" + ID;
-            }
-            else if (FormName == "IP")
-            {
-                if (ThisAddIn.IsNewWebApp)
-                {
-                    MsgDescription = "Case ID is ";
-                    Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "intellectual_properties/edit/" + ID.Substring(1);
-                }
-                else
-                {
-                    MsgDescription = "Case ID is ";
-                    Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "cases/edit/" + ID.Substring(1);
-                }
-            }
-            else if (FormName == "legal")
-            {
-                MsgDescription = "Case ID is ";
-                Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "cases/edit/" + ID.Substring(1);
-            }
-            else if (FormName == "litigation")
-            {
-                MsgDescription = "Case ID is ";
-                Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "cases/edit/" + ID.Substring(1);
-            }
-            else if (FormName == "Casenote")
-            {
-                MsgDescription = "Case ID is ";
-                Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "cases/edit/" + ID.Substring(1);
-            }
-            else if (FormName == "meeting")
-            {
-                MsgDescription = "Meeting";
-                Link = "";
-            }
-            else if (FormName == "hearing")
-            {
-                MsgDescription = "Hearing";
-                Link = "";
-            }
-            else if (FormName == "task")
-            {
-                MsgDescription = "Task";
-                Link = "";
-            }
-            return Link;
-        }
-
         public static void ShowPopUPMsg(WebBrowser webbrs, string FormName, string ID)
         {
             try
             {
                 string MsgDescription = string.Empty;
-                string Link = GetCreatedRecordLink(FormName, ID, out MsgDescription);
+                string Link = string.Empty;
+                if (FormName == "company")
+                {
+                    MsgDescription = "Company ID is ";
+                    Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "companies/tab_company/" + ID.Replace("COM", "");
+                }
+                else if (FormName == "contact")
+                {
+                    MsgDescription = "Contact ID is ";
+                    Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "contacts/edit/" + ID;
+                }
+                else if (FormName == "IP")
+                {
+                    if (ThisAddIn.IsNewWebApp)
+                    {
+                        MsgDescription = "Case ID is ";
+                        Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "intellectual_properties/edit/" + ID.Substring(1);
+                    }
+                    else
+                    {
+                        MsgDescription = "Case ID is ";
+                        Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "cases/edit/" + ID.Substring(1);
+                    }
+                }
+                else if (FormName == "legal")
+                {
+                    MsgDescription = "Case ID is ";
+                    Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "cases/edit/" + ID.Substring(1);
+                }
+                else if (FormName == "litigation")
+                {
+                    MsgDescription = "Case ID is ";
+                    Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "cases/edit/" + ID.Substring(1);
+                }
+                else if (FormName == "Casenote")
+                {
+                    MsgDescription = "Case ID is ";
+                    Link = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "cases/edit/" + ID.Substring(1);
+                }
+                else if (FormName == "meeting")
+                {
+                    MsgDescription = "Meeting";
+                    Link = "";
+                }
+                else if (FormName == "hearing")
+                {
+                    MsgDescription = "Hearing";
+                    Link = "";
+                }
+                else if (FormName == "task")
+                {
+                    MsgDescription = "Task";
+                    Link = "";
+                }
                 string divMsg = @"<div id=""aui-flag-container"" style=""left:35%;right:0""><div id=""PopUpMsg"" class=""aui-flag"" aria-hidden=""false""><div style=""width: 280px;"" class=""aui-message aui-message-success success closeable shadowed aui-will-close"">" + MsgDescription + @" <a id=""lnkIssueCreated"" class=""issue-created-key issue-link"" data-issue-key=""TEST-7"" href=""javascript:void(0)"">" + ID + @"</a> has been successfully created.<!-- .aui-message --><span id=""btnClose"" class=""aui-icon icon-close"" role=""button"" tabindex=""0"">X</span></div></div></div>";
 
                 HtmlElement head = webbrs.Document.GetElementById("bbdy");

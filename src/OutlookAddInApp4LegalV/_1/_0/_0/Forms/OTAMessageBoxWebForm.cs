@@ -9,8 +9,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
     }
 
     /// <summary>
-    /// The records a message can link to. Each name is the form name Helpers.GetCreatedRecordLink
-    /// (and ShowPopUPMsg) takes.
+    /// The records a message can link to. Each name is the form name Helpers.ShowPopUPMsg takes.
     /// </summary>
     public enum FormNameEnum
     {
@@ -33,11 +32,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 AddText(blockMsg);
             }
-            if (formName != null && !string.IsNullOrEmpty(id))
+            if (formName == FormNameEnum.company && !string.IsNullOrEmpty(id))
             {
-                string description;
-                string link = Helpers.GetCreatedRecordLink(formName.ToString(), id, out description);
-                AddLink(description + id, link);
+                AddLink("Company ID is " + id, XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "companies/tab_company/" + id.Replace("COM", ""));
             }
             AddCloseButton();
         }
