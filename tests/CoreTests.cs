@@ -137,6 +137,7 @@ namespace Tests
             Language english = new Language("English");
             Assert.False(string.IsNullOrEmpty(english.get("PleaseSelectAnEmail")));
             Assert.Equal(english.get("PleaseSelectAnEmail"), new Language("Klingon").get("PleaseSelectAnEmail"));
+            Assert.Equal("Veuillez sélectionner un e-mail.", new Language("French").get("PleaseSelectAnEmail"));
         }
     }
 }
