@@ -103,6 +103,20 @@ namespace Tests
             }
         }
 
+        /// <summary>The first open window that fits, once it has opened (on any thread), closed as the user closes it.</summary>
+        private static Form Closed(Func<Form, bool> fits)
+        {
+            Form window = null;
+            for (int i = 0; i < 200 && window == null; i++)
+            {
+                Thread.Sleep(50);
+                window = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(fits);
+            }
+            Assert.NotNull(window);
+            window.Invoke(new Action(window.Close));
+            return window;
+        }
+
         [Fact]
         public void SignedInStartUpTakesTheNewestFormsKeepsTheLicenceGateAndShowsTheUpdate()
         {
@@ -112,23 +126,22 @@ namespace Tests
                 {
                     XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "OTAUpdateUrl", server.Url + "updates/");
 
-                    // The licence refusal's message box is closed as the user does.
-                    TestEnvironment.ClickingOk(() => new ThisAddIn().RunStartup());
+                    new ThisAddIn().RunStartup();
 
                     Assert.False(ThisAddIn.IsNewApiVersion);
                     Assert.True(ThisAddIn.IsApiVersionAbove3);
-                    Assert.False(ThisAddIn.isLicenced);
                     Assert.True(ThisAddIn.IsUpdateFound);
                     Assert.Contains("-> 200 config.xml", LogLine(server, " GET /updates/config.xml "));
-                    // The update window opens on its own thread, without a click.
-                    OTAUpdateMessageBoxWebForm window = null;
-                    for (int i = 0; i < 100 && window == null; i++)
-                    {
-                        Thread.Sleep(50);
-                        window = System.Windows.Forms.Application.OpenForms.OfType<OTAUpdateMessageBoxWebForm>().FirstOrDefault();
-                    }
-                    Assert.NotNull(window);
-                    window.Invoke(new Action(window.Close));
+                    // The update window opens on its own thread, without a click; the licence
+                    // check's refusal follows in a message box.
+                    Closed(window => window is OTAUpdateMessageBoxWebForm);
+                    Closed(window => window.Text == "A4O Licence");
+                    Assert.False(ThisAddIn.isLicenced);
+
+                    // The server's default API version opens the newest company form (its own
+                    // licence check's message box closed with OK).
+                    TestEnvironment.ClickingOk(ManagementRibbon.CompanyForm_click);
+                    Closed(window => window is AddCompanyV8);
                 }
                 finally
                 {

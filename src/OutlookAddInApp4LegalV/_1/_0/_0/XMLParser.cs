@@ -13,34 +13,40 @@ namespace OutlookAddInApp4LegalV._1._0._0
     class XMLParser
     {
         private const string RootName = "settings";
+        // One file access at a time: a write (which empties the file first) meeting a read on
+        // another thread fails with a sharing violation under Mono and leaves the file empty.
+        private static readonly object fileLock = new object();
 
         public static string ReadTextNode(string file, string node, bool protect = false)
         {
-            try
+            lock (fileLock)
             {
-                if (!File.Exists(file))
+                try
                 {
+                    if (!File.Exists(file))
+                    {
+                        return string.Empty;
+                    }
+                    XmlDocument myXmlDoc = new XmlDocument();
+                    myXmlDoc.Load(file);
+                    XmlNodeList xmlNodes = myXmlDoc.GetElementsByTagName(node);
+                    if (xmlNodes.Count == 0)
+                    {
+                        return string.Empty;
+                    }
+                    string text = xmlNodes[0].InnerText;
+                    if (protect && !string.IsNullOrEmpty(text))
+                    {
+                        byte[] data = Helpers.Unprotect(Convert.FromBase64String(text));
+                        return data == null ? string.Empty : Encoding.UTF8.GetString(data);
+                    }
+                    return text;
+                }
+                catch (Exception ex)
+                {
+                    CLogger.WriteLog(ELogLevel.ERROR, "XMLParser.cs - ReadTextNode - node: " + node + " - Error: " + ex.Message);
                     return string.Empty;
                 }
-                XmlDocument myXmlDoc = new XmlDocument();
-                myXmlDoc.Load(file);
-                XmlNodeList xmlNodes = myXmlDoc.GetElementsByTagName(node);
-                if (xmlNodes.Count == 0)
-                {
-                    return string.Empty;
-                }
-                string text = xmlNodes[0].InnerText;
-                if (protect && !string.IsNullOrEmpty(text))
-                {
-                    byte[] data = Helpers.Unprotect(Convert.FromBase64String(text));
-                    return data == null ? string.Empty : Encoding.UTF8.GetString(data);
-                }
-                return text;
-            }
-            catch (Exception ex)
-            {
-                CLogger.WriteLog(ELogLevel.ERROR, "XMLParser.cs - ReadTextNode - node: " + node + " - Error: " + ex.Message);
-                return string.Empty;
             }
         }
 
@@ -50,23 +56,26 @@ namespace OutlookAddInApp4LegalV._1._0._0
         /// </summary>
         public static void ChangeXmlNode(string file, string node, string value, bool protect = false)
         {
-            try
+            lock (fileLock)
             {
-                XmlDocument myXmlDoc = LoadOrCreate(file);
-                XmlNodeList xmlNodes = myXmlDoc.GetElementsByTagName(node);
-                XmlNode target = xmlNodes.Count > 0 ? xmlNodes[0] : myXmlDoc.DocumentElement.AppendChild(myXmlDoc.CreateElement(node));
-                string text = value ?? string.Empty;
-                if (protect && text.Length > 0)
+                try
                 {
-                    // A failed protection returns null, so ToBase64String throws and nothing is written.
-                    text = Convert.ToBase64String(Helpers.Protect(Encoding.UTF8.GetBytes(text)));
+                    XmlDocument myXmlDoc = LoadOrCreate(file);
+                    XmlNodeList xmlNodes = myXmlDoc.GetElementsByTagName(node);
+                    XmlNode target = xmlNodes.Count > 0 ? xmlNodes[0] : myXmlDoc.DocumentElement.AppendChild(myXmlDoc.CreateElement(node));
+                    string text = value ?? string.Empty;
+                    if (protect && text.Length > 0)
+                    {
+                        // A failed protection returns null, so ToBase64String throws and nothing is written.
+                        text = Convert.ToBase64String(Helpers.Protect(Encoding.UTF8.GetBytes(text)));
+                    }
+                    target.InnerText = text;
+                    myXmlDoc.Save(file);
                 }
-                target.InnerText = text;
-                myXmlDoc.Save(file);
-            }
-            catch (Exception ex)
-            {
-                CLogger.WriteLog(ELogLevel.ERROR, "XMLParser.cs - ChangeXmlNode - node: " + node + " - Error: " + ex.Message);
+                catch (Exception ex)
+                {
+                    CLogger.WriteLog(ELogLevel.ERROR, "XMLParser.cs - ChangeXmlNode - node: " + node + " - Error: " + ex.Message);
+                }
             }
         }
 
@@ -75,18 +84,21 @@ namespace OutlookAddInApp4LegalV._1._0._0
         /// </summary>
         public static void CreateXMLSettingsApp(string path)
         {
-            try
+            lock (fileLock)
             {
-                XmlDocument myXmlDoc = LoadOrCreate(path);
-                if (myXmlDoc.GetElementsByTagName("rules").Count == 0)
+                try
                 {
-                    myXmlDoc.DocumentElement.AppendChild(myXmlDoc.CreateElement("rules"));
+                    XmlDocument myXmlDoc = LoadOrCreate(path);
+                    if (myXmlDoc.GetElementsByTagName("rules").Count == 0)
+                    {
+                        myXmlDoc.DocumentElement.AppendChild(myXmlDoc.CreateElement("rules"));
+                    }
+                    myXmlDoc.Save(path);
                 }
-                myXmlDoc.Save(path);
-            }
-            catch (Exception ex)
-            {
-                CLogger.WriteLog(ELogLevel.ERROR, "XMLParser.cs - CreateXMLSettingsApp - Error: " + ex.Message);
+                catch (Exception ex)
+                {
+                    CLogger.WriteLog(ELogLevel.ERROR, "XMLParser.cs - CreateXMLSettingsApp - Error: " + ex.Message);
+                }
             }
         }
 
