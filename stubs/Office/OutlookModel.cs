@@ -427,6 +427,8 @@ namespace Microsoft.Office.Interop.Outlook
         public string BusinessAddressStreet { get; set; } = "";
         public string BusinessHomePage { get; set; } = "";
         public string BusinessTelephoneNumber { get; set; } = "";
+        /// <summary>Not read by the add-in; the host keeps what the user types.</summary>
+        public string CompanyName { get; set; } = "";
         public string Email1Address { get; set; } = "";
         public string FirstName { get; set; } = "";
         public string FullName { get => fullName ?? (FirstName + " " + LastName).Trim(); set => fullName = value; }

@@ -16,25 +16,33 @@ using Microsoft.Office.Tools;
 using Newtonsoft.Json;
 using OutlookAddInApp4LegalV._1._0._0;
 using OutlookAddInApp4LegalV._1._0._0.Forms;
+using Word = Microsoft.Office.Interop.Word;
 
 namespace OutlookHost
 {
     public class Host
     {
-        const string Help = @"Commands (quote values with spaces; a JSON argument may be written as it is):
+        const string Help = @"Commands (quote values with spaces, \"" for a quote inside ""...""; a JSON argument may be written as it is):
   addmail from=ADDR to=A;B cc=A;B subject=TEXT body=TEXT html=HTML attach=FILE;FILE
                         put a mail into the Inbox (ADDR is ""Name <a@x>"" or a@x)
   newmail ...           the same, delivered as new mail (Inbox ItemAdd, then NewMailEx)
+  addcontact first=TEXT last=TEXT email=ADDR mobile=TEL phone=TEL company=TEXT job=TEXT
+             city=TEXT street=TEXT birthday=YYYY-MM-DD
+                        save a contact into the Contacts folder
   list                  the Inbox, numbered (* = selected)
   select N [N...]       select Inbox mails in the explorer
   ribbon                the current ribbon: each control, its label and enabled state
   click ID              call the onAction of a control of the current ribbon
   context TAG           call a context-menu entry (tag or id) for the selected mails
   open N                open Inbox mail N in an inspector: its read-mail ribbon becomes current
-  close                 close the inspector: the explorer ribbon becomes current
+  compose               open a new mail in an inspector: the compose ribbon becomes current
+  reply N               select Inbox mail N and start an inline reply to it in the reading pane
+  seltext TEXT          select TEXT in the Word editor of the open inspector or inline reply
+  close                 close the inspector (else the inline reply): the explorer ribbon becomes current
   panes                 the add-in's custom task panes and their page addresses
-  windows               the windows that are open
-  dismiss               close the window the add-in shows with ShowDialog (as the user would)
+  windows               the windows that are open, with caption and texts (a message box's too)
+  dismiss               close the window the add-in shows with ShowDialog (as the user would);
+                        a window that the command then shows is announced as the first was
   page [METHOD [ARGS]]  call a DomManipulationDotnetInterop method as the page does (no METHOD: list them)
   message JSON          hand the task pane a message as the page posts it
   quit                  run the add-in's shut-down and end";
@@ -44,6 +52,7 @@ namespace OutlookHost
         readonly Dictionary<CustomTaskPane, Form> paneWindows = new Dictionary<CustomTaskPane, Form>();
         DomManipulationDotnetInterop page;
         MyUserControl signInPane;
+        LoadedRibbon inspectorRibbon;
 
         public Host(TextWriter output)
         {
@@ -54,8 +63,9 @@ namespace OutlookHost
         public Microsoft.Office.Core.IRibbonExtensibility RibbonObject { get; private set; }
         public LoadedRibbon ExplorerRibbon { get; private set; }
         public LoadedRibbon ReadMailRibbon { get; private set; }
-        /// <summary>The read-mail ribbon while an inspector is open, else the explorer ribbon.</summary>
-        public LoadedRibbon CurrentRibbon => Outlook.ActiveInspector != null && ReadMailRibbon != null ? ReadMailRibbon : ExplorerRibbon;
+        public LoadedRibbon ComposeRibbon { get; private set; }
+        /// <summary>The ribbon of the open inspector (read-mail or compose), else the explorer ribbon.</summary>
+        public LoadedRibbon CurrentRibbon => Outlook.ActiveInspector != null && inspectorRibbon != null ? inspectorRibbon : ExplorerRibbon;
         static OutlookStandIn Outlook => OutlookStandIn.Current;
 
         /// <summary>Registers the CLSIDs, starts the add-in and loads the explorer ribbon, as Outlook does at start.</summary>
@@ -85,13 +95,17 @@ namespace OutlookHost
                 {
                     case "help": output.WriteLine(Help); break;
                     case "addmail": case "newmail": AddMail(command == "newmail", args); break;
+                    case "addcontact": AddContact(args); break;
                     case "list": List(); break;
                     case "select": Select(args); break;
                     case "ribbon": PrintRibbon(); break;
                     case "click": Click(args.FirstOrDefault(), false); break;
                     case "context": Click(args.FirstOrDefault(), true); break;
                     case "open": Open(args); break;
-                    case "close": Outlook.CloseInspector(); output.WriteLine("inspector closed; the explorer ribbon is current"); break;
+                    case "compose": Compose(); break;
+                    case "reply": Reply(args); break;
+                    case "seltext": SelText(string.Join(" ", args)); break;
+                    case "close": Close(); break;
                     case "panes": Panes(); break;
                     case "windows": Windows(System.Windows.Forms.Application.OpenForms.Cast<Form>()); break;
                     case "dismiss": Dismiss(); break;
@@ -120,11 +134,17 @@ namespace OutlookHost
             return inbox[n - 1];
         }
 
-        void AddMail(bool deliver, List<string> args)
+        static Dictionary<string, string> Fields(List<string> args, params string[] names)
         {
             var values = args.Select(a => a.Split(new[] { '=' }, 2)).ToDictionary(p => p[0].ToLowerInvariant(), p => p.Length > 1 ? p[1] : "");
-            string unknown = values.Keys.FirstOrDefault(k => !new[] { "from", "to", "cc", "subject", "body", "html", "attach" }.Contains(k));
+            string unknown = values.Keys.FirstOrDefault(k => !names.Contains(k));
             if (unknown != null) throw new ArgumentException("unknown field " + unknown + " (help shows them)");
+            return values;
+        }
+
+        void AddMail(bool deliver, List<string> args)
+        {
+            var values = Fields(args, "from", "to", "cc", "subject", "body", "html", "attach");
             string V(string key) => values.TryGetValue(key, out string v) ? v : null;
             string[] files = (V("attach") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(Path.GetFullPath).ToArray();
             string body = V("body") ?? (V("html") == null ? "" : null);
@@ -132,6 +152,25 @@ namespace OutlookHost
                 ? Outlook.DeliverNewMail(V("from") ?? "", V("to") ?? "", V("subject") ?? "", body, V("html"), V("cc"), null, files)
                 : Outlook.AddInboxMail(V("from") ?? "", V("to") ?? "", V("subject") ?? "", body, V("html"), V("cc"), null, files);
             output.WriteLine("mail " + Inbox().Count + (deliver ? " delivered" : " added") + ": " + mail.Subject);
+        }
+
+        void AddContact(List<string> args)
+        {
+            var values = Fields(args, "first", "last", "email", "mobile", "phone", "company", "job", "city", "street", "birthday");
+            string V(string key) => values.TryGetValue(key, out string v) ? v : "";
+            var contact = (ContactItemClass)AddIn.Application.CreateItem(OlItemType.olContactItem);
+            contact.FirstName = V("first");
+            contact.LastName = V("last");
+            contact.Email1Address = V("email");
+            contact.MobileTelephoneNumber = V("mobile");
+            contact.BusinessTelephoneNumber = V("phone");
+            contact.CompanyName = V("company");
+            contact.JobTitle = V("job");
+            contact.BusinessAddressCity = V("city");
+            contact.BusinessAddressStreet = V("street");
+            if (V("birthday") != "") contact.Birthday = DateTime.ParseExact(V("birthday"), "yyyy-MM-dd", CultureInfo.InvariantCulture);
+            contact.Save();
+            output.WriteLine("contact " + Outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderContacts).Items.Count + " added: " + contact.FullName);
         }
 
         void List()
@@ -204,12 +243,55 @@ namespace OutlookHost
         {
             MailItem mail = InboxMail(args.FirstOrDefault());
             Outlook.OpenInspector(mail);
-            if (ReadMailRibbon == null)
-            {
-                ReadMailRibbon = new LoadedRibbon(RibbonObject, "Microsoft.Outlook.Mail.Read", () => AddIn.Application.ActiveInspector());
-                output.WriteLine("read-mail ribbon loaded: " + ReadMailRibbon.Controls.Count + " controls, onLoad called");
-            }
+            inspectorRibbon = ReadMailRibbon = ReadMailRibbon ?? InspectorRibbon("Microsoft.Outlook.Mail.Read", "read-mail");
             output.WriteLine("opened \"" + mail.Subject + "\" in an inspector; the read-mail ribbon is current (close returns to the explorer)");
+        }
+
+        void Compose()
+        {
+            Outlook.OpenInspector(AddIn.Application.CreateItem(OlItemType.olMailItem));
+            inspectorRibbon = ComposeRibbon = ComposeRibbon ?? InspectorRibbon("Microsoft.Outlook.Mail.Compose", "compose");
+            output.WriteLine("new mail opened in an inspector; the compose ribbon is current (close ends it)");
+        }
+
+        LoadedRibbon InspectorRibbon(string ribbonId, string name)
+        {
+            var ribbon = new LoadedRibbon(RibbonObject, ribbonId, () => AddIn.Application.ActiveInspector());
+            output.WriteLine(name + " ribbon loaded: " + ribbon.Controls.Count + " controls, onLoad called");
+            return ribbon;
+        }
+
+        void Reply(List<string> args)
+        {
+            MailItem mail = InboxMail(args.FirstOrDefault());
+            var reply = (MailItem)AddIn.Application.CreateItem(OlItemType.olMailItem);
+            reply.Subject = "RE: " + mail.Subject;
+            reply.To = mail.SenderEmailAddress;
+            Outlook.Select(mail);
+            ((ExplorerClass)Outlook.Explorer).ActiveInlineResponse = reply;
+            output.WriteLine("inline reply \"" + reply.Subject + "\" started in the reading pane of mail " + args[0] + " (close ends it)");
+        }
+
+        /// <summary>Sets Word's selected text in the open inspector, else in the reading pane that holds the
+        /// inline reply (its Word editor is reached through the mail shown there, as the add-in reaches it).</summary>
+        void SelText(string text)
+        {
+            object editor = Outlook.ActiveInspector?.WordEditor
+                ?? (Outlook.Explorer.ActiveInlineResponse != null ? ((MailItem)Outlook.Explorer.Selection[1]).GetInspector.WordEditor : null)
+                ?? throw new InvalidOperationException("no inspector or inline reply is open (open N, compose or reply N first)");
+            ((Word.Document)editor).Application.Selection.Text = text;
+            output.WriteLine("selected in the Word editor: " + text);
+        }
+
+        void Close()
+        {
+            var mail = (MailItem)(Outlook.ActiveInspector?.CurrentItem ?? Outlook.Explorer.ActiveInlineResponse)
+                ?? throw new InvalidOperationException("no inspector or inline reply is open");
+            string what = (Outlook.ActiveInspector != null ? "inspector" : "inline reply") + " closed: \"" + mail.Subject + "\""
+                + (mail.Attachments.Count > 0 ? " (attachments: " + string.Join(", ", mail.Attachments.Cast<Attachment>().Select(a => a.FileName)) + ")" : "");
+            if (Outlook.ActiveInspector != null) Outlook.CloseInspector();
+            else ((ExplorerClass)Outlook.Explorer).ActiveInlineResponse = null;
+            output.WriteLine(what + "; the explorer ribbon is current");
         }
 
         void Panes()
@@ -245,35 +327,35 @@ namespace OutlookHost
 
         void Windows(IEnumerable<Form> forms, string prefix = "")
         {
-            foreach (Form form in forms.ToList())
-            {
-                var texts = new List<string>();
-                void Collect(Control parent)
-                {
-                    foreach (Control c in parent.Controls)
-                    {
-                        if (c is Label && !string.IsNullOrWhiteSpace(c.Text)) texts.Add(c.Text.Trim());
-                        Collect(c);
-                    }
-                }
-                Collect(form);
-                output.WriteLine(prefix + form.GetType().Name + " \"" + form.Text + "\"" + (texts.Count > 0 ? ": " + string.Join(" | ", texts) : ""));
-            }
+            foreach (Form form in forms.ToList()) output.WriteLine(prefix + Describe(form));
         }
 
-        /// <summary>The window shown with ShowDialog that the running command waits for, or null.</summary>
-        public string ModalWindow()
+        /// <summary>The window's type, caption and texts: those of its labels, or the text that Mono's
+        /// MessageBox form draws itself (kept in its private field msgbox_text).</summary>
+        public static string Describe(Form form)
         {
-            Form form = System.Windows.Forms.Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
-            return form == null ? null : form.GetType().Name + " \"" + form.Text + "\"";
+            var texts = new List<string>();
+            void Collect(Control parent)
+            {
+                foreach (Control c in parent.Controls)
+                {
+                    if (c is Label && !string.IsNullOrWhiteSpace(c.Text)) texts.Add(c.Text.Trim());
+                    Collect(c);
+                }
+            }
+            Collect(form);
+            if (form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) is string text && text.Trim() != "") texts.Add(text.Trim());
+            return form.GetType().Name + " \"" + form.Text + "\"" + (texts.Count > 0 ? ": " + string.Join(" | ", texts) : "");
         }
+
+        /// <summary>The last window shown with ShowDialog that is still open, or null.</summary>
+        public Form ModalWindow() => System.Windows.Forms.Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
 
         void Dismiss()
         {
-            Form form = System.Windows.Forms.Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal)
-                ?? throw new InvalidOperationException("no window is open with ShowDialog");
+            Form form = ModalWindow() ?? throw new InvalidOperationException("no window is open with ShowDialog");
             Windows(new[] { form }, "closing: ");
-            form.Close();
+            form.Invoke(new Action(form.Close)); // on the thread that shows it (the licence check shows its message box on a worker thread)
         }
 
         /// <summary>Calls a public method of the page's DomManipulationDotnetInterop by name and argument count.</summary>
@@ -333,8 +415,8 @@ namespace OutlookHost
             output.WriteLine("ThisAddIn shut down");
         }
 
-        /// <summary>Splits a command line into words: quotes ("..." or '...') group words with spaces, and a
-        /// word starting with { or [ runs to its closing bracket, as a JSON value.</summary>
+        /// <summary>Splits a command line into words: quotes ("..." or '...', \" for a quote inside "...") group
+        /// words with spaces, and a word starting with { or [ runs to its closing bracket, as a JSON value.</summary>
         public static List<string> Words(string line)
         {
             var words = new List<string>();
@@ -369,7 +451,7 @@ namespace OutlookHost
                     }
                     for (; i < line.Length && line[i] != c; i++)
                     {
-                        if (c == '"' && line[i] == '\\' && i + 1 < line.Length) i++;
+                        if (c == '"' && line[i] == '\\' && i + 1 < line.Length && line[i + 1] == '"') i++;
                         word.Append(line[i]);
                     }
                     i++;

@@ -3,6 +3,7 @@
 // thread and each line is run on the UI thread. End of input is taken as quit.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -22,21 +23,25 @@ namespace OutlookHost
             {
                 bool running = true;
                 var pending = new List<IAsyncResult>();
+                var announced = new HashSet<Form>();
                 while (running)
                 {
-                    pending.RemoveAll(c => c.AsyncWaitHandle.WaitOne(500));
                     if (!echo) Console.Write("> ");
                     string line = Console.ReadLine() ?? "quit";
                     if (echo) Console.WriteLine("> " + line);
                     IAsyncResult command = ui.BeginInvoke(new Func<bool>(() => host.Execute(line)));
-                    // A window shown with ShowDialog runs its own message loop: the next commands
-                    // run inside it (dismiss closes it), and this command ends when it closes.
-                    while (!command.AsyncWaitHandle.WaitOne(300))
+                    pending.Add(command);
+                    // A window shown with ShowDialog runs its own message loop: the next commands run
+                    // inside it (dismiss closes it), and the command that showed it goes on when it
+                    // closes, perhaps to show another. Wait until the commands end or wait for a window.
+                    while (pending.Count > 0)
                     {
-                        string modal = (string)ui.Invoke(new Func<string>(host.ModalWindow));
+                        bool ended = WaitHandle.WaitAny(pending.Select(c => c.AsyncWaitHandle).ToArray(), 300) != WaitHandle.WaitTimeout;
+                        pending.RemoveAll(c => c.IsCompleted);
+                        if (ended) continue;
+                        Form modal = (Form)ui.Invoke(new Func<Form>(host.ModalWindow));
                         if (modal == null) continue;
-                        Console.WriteLine("(" + modal + " is open with ShowDialog: the command goes on when it closes; dismiss closes it)");
-                        pending.Add(command);
+                        if (announced.Add(modal)) Console.WriteLine("(" + ui.Invoke(new Func<string>(() => Host.Describe(modal))) + " is open with ShowDialog: the command goes on when it closes; dismiss closes it)");
                         break;
                     }
                     running = !command.IsCompleted || (bool)ui.EndInvoke(command);
