@@ -104,7 +104,7 @@ namespace Tests
         }
 
         /// <summary>The first open window that fits, once it has opened (on any thread), closed as the user closes it.</summary>
-        private static Form Closed(Func<Form, bool> fits)
+        private static void Closed(Func<Form, bool> fits)
         {
             Form window = null;
             for (int i = 0; i < 200 && window == null; i++)
@@ -114,7 +114,6 @@ namespace Tests
             }
             Assert.NotNull(window);
             window.Invoke(new Action(window.Close));
-            return window;
         }
 
         [Fact]
