@@ -51,6 +51,8 @@ namespace OutlookHost
             }) { IsBackground = true };
             reader.Start();
             Application.Run();
+            // Outlook's process ends with every thread of its add-ins, windows they show later included.
+            Environment.Exit(0);
             return 0;
         }
     }
