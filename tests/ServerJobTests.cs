@@ -103,17 +103,27 @@ namespace Tests
             }
         }
 
-        /// <summary>The first open window that fits, once it has opened (on any thread), closed as the user closes it.</summary>
+        /// <summary>
+        /// The first open window that fits, once it has opened (on any thread), closed as the user
+        /// closes it; the test's thread pumps its messages meanwhile, as Outlook's UI thread does.
+        /// Under Mono the end of a message box can leave the form under it disabled, and a disabled
+        /// form ignores Close: such a window is disposed, so that no later test finds it open.
+        /// </summary>
         private static void Closed(Func<Form, bool> fits)
         {
             Form window = null;
             for (int i = 0; i < 200 && window == null; i++)
             {
+                System.Windows.Forms.Application.DoEvents();
                 Thread.Sleep(50);
                 window = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(fits);
             }
             Assert.NotNull(window);
             window.Invoke(new Action(window.Close));
+            if (System.Windows.Forms.Application.OpenForms.Cast<Form>().Contains(window))
+            {
+                window.Invoke(new Action(window.Dispose));
+            }
         }
 
         [Fact]
