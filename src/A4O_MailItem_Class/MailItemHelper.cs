@@ -194,6 +194,7 @@ namespace A4O_MailItem_Class
             string response = string.Empty;
 
             string emailName = string.Empty;
+            bool externalAttachmentSent = false;
             try
             {                
                 Language _Language = new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage", false));
@@ -227,8 +228,8 @@ namespace A4O_MailItem_Class
                             // delete files in temp directory
                             DeleteFilesInTempDirectory();
 
-                            // save external attachment in temp directory
-                            if(i == 0)
+                            // save external attachment in temp directory, until a checked mail sends it
+                            if(!externalAttachmentSent)
                             {
                                 Helpers.SaveExternalAttachmentsWeb(externalAttachment);
 
@@ -247,6 +248,7 @@ namespace A4O_MailItem_Class
                                 if (checkboxAttribute == "true")
                                 {
                                     isCurentMailItemCheckboxChecked = true;
+                                    externalAttachmentSent = true;
                                 }
                             }
                         }));
@@ -288,6 +290,7 @@ namespace A4O_MailItem_Class
                                                 message = errorsave.error.ToString(),
                                                 emailName = emailName
                                             });
+                                            continue;
                                         }
                                     }
                                     catch (System.Exception) { }
@@ -318,7 +321,7 @@ namespace A4O_MailItem_Class
                                                 }
                                                 else
                                                 {
-                                                    errorMessage = item.Value;
+                                                    errorMessage += Environment.NewLine + "            -" + item.Value;
                                                 }
 
                                                 CLogger.WriteLog(ELogLevel.ERROR, "Add Note to Matter - Error: " + item.Key.ToString() + " : " + errorMessage);
@@ -364,6 +367,12 @@ namespace A4O_MailItem_Class
             }
             catch (System.Exception ex)
             {
+                requestResponse.Add(new requestResponseObj
+                {
+                    status = false,
+                    message = ex.Message.ToString(),
+                    emailName = emailName
+                });
                 CLogger.WriteLog(ELogLevel.ERROR, "addMailItemSelected - Error: " + ex.Message.ToString());
             }
 
