@@ -315,17 +315,19 @@ namespace Tests
         [Fact]
         public void StagingTheSelectedMailEmptiesTheTempFoldersBeforeSavingIntoThem()
         {
-            string attachment = Path.Combine(Path.GetTempPath(), "brief.txt");
+            string attachment = Path.Combine(Path.GetTempPath(), "brief.txt"), memo = Path.Combine(Path.GetTempPath(), "memo.txt");
             File.WriteAllText(attachment, "Brief");
-            TestEnvironment.SelectedMail(attachment);
+            File.WriteAllText(memo, "Memo");
+            // An ordinary attachment has no content id: Outlook refuses to read one.
+            ((AttachmentClass)TestEnvironment.SelectedMail(attachment, memo).Attachments[1]).ContentId = null;
             File.WriteAllText(Path.Combine(ThisAddIn.pathTemporaryDirectory, "old.txt"), "");
 
-            // On a pool thread the save that the call waits for runs at once on that thread, so a
-            // cleanup the call left to the pool would run after the save; the pause gives it time.
+            // Called on a pool thread, a cleanup the call left to the pool would run after the
+            // save; the pause gives it time.
             Assert.Equal("?email=single", Task.Run(() => DomManipulationDotnetInterop.GetParams("task")).Result);
             Thread.Sleep(500);
 
-            Assert.Equal(new[] { "brief.txt" }, Directory.GetFiles(ThisAddIn.pathTemporaryDirectory).Select(Path.GetFileName));
+            Assert.Equal(new[] { "brief.txt", "memo.txt" }, Directory.GetFiles(ThisAddIn.pathTemporaryDirectory).Select(Path.GetFileName).OrderBy(n => n));
             Assert.Equal(new[] { "Contract review.eml" }, Directory.GetFiles(ThisAddIn.selectedEmailsTempPath).Select(Path.GetFileName));
         }
 

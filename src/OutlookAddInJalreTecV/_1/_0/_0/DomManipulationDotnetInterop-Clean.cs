@@ -130,11 +130,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 Language language = new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage"));
                 CLogger.WriteLog(ELogLevel.INFO, "checkEmailItems Selected - Begin");
-                // ActiveExplorer is called twice, and the second call is not null-checked. With no
-                // explorer, the folder read throws, and the catch returns "?email=no" before the
-                // null test below is reached.
+                // With no explorer, the folder stays null and the null test below shows the warning.
                 Outlook.Explorer currentExplorer = Globals.ThisAddIn.Application.ActiveExplorer() as Outlook.Explorer;
-                Outlook.MAPIFolder currentFolder = Globals.ThisAddIn.Application.ActiveExplorer().CurrentFolder;
+                Outlook.MAPIFolder currentFolder = Globals.ThisAddIn.Application.ActiveExplorer()?.CurrentFolder;
                 if (currentExplorer != null)
                 {
                     if (currentExplorer.Selection != null)
@@ -145,11 +143,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             // warning and save nothing.
                             if(currentExplorer.Selection.Count <= 10)
                             {
-                                // The save work runs on a pool thread, and the caller waits for it
-                                // through Result, so this method still returns only after the
-                                // files are written. Exceptions from the task reach the catch
-                                // below wrapped in an AggregateException.
-                                Task<string> task = Task.Run(() =>
+                                // The save work runs on the calling thread, which Outlook's
+                                // objects need, so this method returns only after the files are
+                                // written. Exceptions from it reach the catch below.
+                                Func<string> task = () =>
                                 {
                                     if (currentExplorer.Selection.Count == 1)
                                     {
@@ -181,8 +178,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                         retuenValue = "?email=multi";
                                     }
                                     return retuenValue;
-                                });
-                                var result = task.Result;
+                                };
+                                var result = task();
                                 return result;
                             }
                             else
@@ -280,9 +277,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         {
 
                             Outlook.PropertyAccessor accessor = attachment.PropertyAccessor;
-                            // The MAPI property 0x3712001E is read as a string. If the read fails,
-                            // the catch below stops the loop for the remaining attachments.
-                            string cid = (string)accessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3712001E");
+                            // The MAPI property 0x3712001E is read as a string; an attachment with
+                            // no content id gives "".
+                            string cid = Helpers.GetAttachmentContentId(accessor);
 
                             string cid_ = "email_" + attachment.Index.ToString();
                             string attachmentPath = GetAttachmentTempPath(attachment.FileName);

@@ -476,17 +476,17 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
         /// <summary>
         /// Chooses the mail item that activity calls work on. A null, empty or any value other than
-        /// "open" takes the explorer selection, so the "multi" test below is only reached for
-        /// "open". "open" takes the item held by ManagementRibbon.openMailItemInSingleThread. The
-        /// result is null when nothing fits, and callers treat null as "nothing to do".
+        /// "open" and "multi" takes the explorer selection; "multi" gives null. "open" takes the
+        /// item held by ManagementRibbon.openMailItemInSingleThread. The result is null when
+        /// nothing fits, and callers treat null as "nothing to do".
         /// </summary>
         private static Microsoft.Office.Interop.Outlook.MailItem GetMailItemToBeUsed(string emailType = null)
         {
             Microsoft.Office.Interop.Outlook.MailItem mailItem = null;
-            if (string.IsNullOrEmpty(emailType) || (!string.IsNullOrEmpty(emailType) && emailType != "open"))
+            if (string.IsNullOrEmpty(emailType) || (!string.IsNullOrEmpty(emailType) && emailType != "open" && emailType != "multi"))
             {
                 Microsoft.Office.Interop.Outlook.Explorer activeExplorer = Globals.ThisAddIn.Application.ActiveExplorer();
-                Microsoft.Office.Interop.Outlook.MAPIFolder currentfolder = Globals.ThisAddIn.Application.ActiveExplorer().CurrentFolder;
+                Microsoft.Office.Interop.Outlook.MAPIFolder currentfolder = Globals.ThisAddIn.Application.ActiveExplorer()?.CurrentFolder;
                 if (activeExplorer != null && activeExplorer.Selection != null && activeExplorer.Selection.Count > 0)
                 {
                     // Only a single selection counts. Two or more selected items give null, so no

@@ -397,9 +397,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             catch (Exception e)
             {
                 CLogger.WriteLog(ELogLevel.ERROR, "Dom Manipulatiom Interop -  getLanguageSelected - Error:: " + e.Message.ToString());
-                // The error path returns "en-US", a different format from the lowercase language
-                // names returned on success.
-                return "en-US";
+                // The error path falls back to "english", as an unknown value does.
+                return "english";
             }
         }
 
@@ -444,11 +443,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
         
         public string GetCurrentUserInfo()
         {
-            // This creates a new Application object rather than using
-            // Globals.ThisAddIn.Application. ActiveExplorer() can be null when no explorer window
-            // is open.
-            Application objApplication = new Application();
-            var currentFolder = objApplication.ActiveExplorer().CurrentFolder as Folder;
+            // ActiveExplorer() can be null when no explorer window is open; GetAccountForFolder
+            // then returns null.
+            Application objApplication = Globals.ThisAddIn.Application;
+            var currentFolder = objApplication.ActiveExplorer()?.CurrentFolder as Folder;
             return GetAccountForFolder(currentFolder);
         }
     }

@@ -101,9 +101,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 request.UseBinary = true;
                 request.KeepAlive = false;
 
-                FtpWebResponse response = (FtpWebResponse)request.GetResponse();
-                System.IO.Stream stream = response.GetResponseStream();
-                version = readCurrentVersion(stream);
+                using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
+                using (System.IO.Stream stream = response.GetResponseStream())
+                {
+                    version = readCurrentVersion(stream);
+                }
             }
             catch (Exception)
             {
@@ -131,10 +133,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
         //unzip files after downloading from server
         public static void Unzip(string ZipToUnpack, string TargetDir)
         {
-            Ionic.Zip.ZipFile zipFile = Ionic.Zip.ZipFile.Read(ZipToUnpack);
-            foreach (Ionic.Zip.ZipEntry theEntry in zipFile)
+            using (Ionic.Zip.ZipFile zipFile = Ionic.Zip.ZipFile.Read(ZipToUnpack))
             {
-                theEntry.Extract(TargetDir, Ionic.Zip.ExtractExistingFileAction.OverwriteSilently);
+                foreach (Ionic.Zip.ZipEntry theEntry in zipFile)
+                {
+                    theEntry.Extract(TargetDir, Ionic.Zip.ExtractExistingFileAction.OverwriteSilently);
+                }
             }
         }
         // compare two version and return true or false as a result 
@@ -392,6 +396,18 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 CLogger.WriteLog(ELogLevel.ERROR, "Helpers.cs function Files Error-" + err);
             }
         }
+        // the content id (MAPI property 0x3712001E) of an attachment; "" for an ordinary attachment, which has none
+        public static string GetAttachmentContentId(Microsoft.Office.Interop.Outlook.PropertyAccessor accessor)
+        {
+            try
+            {
+                return accessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3712001E") ?? "";
+            }
+            catch (System.Runtime.InteropServices.COMException)
+            {
+                return "";
+            }
+        }
         // copy the inline images of the item to the temp Dir 
         public static void AddInlineImageToTempDir(Microsoft.Office.Interop.Outlook.MailItem item)
         {
@@ -402,7 +418,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     foreach (Microsoft.Office.Interop.Outlook.Attachment att in item.Attachments)
                     {
                         Microsoft.Office.Interop.Outlook.PropertyAccessor accessor = att.PropertyAccessor;
-                        string ss = accessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3712001E");
+                        string ss = GetAttachmentContentId(accessor);
                         if (item.HTMLBody.Contains(ss) && ss != "")
                         {
                             att.SaveAsFile(ThisAddIn.pathTemporaryDirectory + "/" + att.FileName);
@@ -426,7 +442,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
 
                     Microsoft.Office.Interop.Outlook.PropertyAccessor accessor = att.PropertyAccessor;
-                    string ss = accessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3712001E");
+                    string ss = GetAttachmentContentId(accessor);
                     if (item.HTMLBody.Contains(ss) && ss != "")
                     {
 
@@ -450,7 +466,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
 
                     Microsoft.Office.Interop.Outlook.PropertyAccessor accessor = att.PropertyAccessor;
-                    string ss = accessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3712001E");
+                    string ss = GetAttachmentContentId(accessor);
                     if (item.HTMLBody.Contains(ss) && ss != "")
                     {
 
@@ -1195,7 +1211,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     foreach (var item in ExList)
                     {
-                        File.Copy(item.attach, ThisAddIn.pathTemporaryDirectory + "/" + item.val);
+                        File.Copy(item.attach, ThisAddIn.pathTemporaryDirectory + "/" + item.val, true);
                     }
                 }
             }
@@ -2273,7 +2289,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     HtmlElementClose.AttachEventHandler("onclick", (se, ar) =>
                     {
-                        Process.Start(Link);
+                        if (Link != "")
+                        {
+                            Process.Start(Link);
+                        }
 
                         HtmlElement div = webbrs.Document.GetElementById("PopUpMsg");
                         if (div != null)
