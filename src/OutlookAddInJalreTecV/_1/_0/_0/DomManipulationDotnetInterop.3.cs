@@ -91,9 +91,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
             activityOfEmail = null;
             Explorer sender = Globals.ThisAddIn.Application.ActiveExplorer();
             sender = Globals.ThisAddIn.Application.ActiveExplorer();
-            // The 'is' test already returns false for null, so the inner null check never changes
-            // the outcome.
-            if (sender.ActiveInlineResponse is MailItem)
+            // The 'is' test already returns false for null (also with no explorer), so the inner
+            // null check never changes the outcome.
+            if (sender?.ActiveInlineResponse is MailItem)
             {
                 if (sender.ActiveInlineResponse != null)
                 {
