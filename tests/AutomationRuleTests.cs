@@ -114,6 +114,11 @@ namespace Tests
                     Deliver("Ann <ann@example.com>", "RE: Supply deal", "The signed agreement.");
                     Assert.Contains("contract_id=1", Assert.Single(Requests(server, "contracts/add_email_note")));
                     Assert.Contains("case_id=1", Assert.Single(Requests(server, "cases/add_note")));
+
+                    // A mail with no subject: the server refuses both records, and the mail is not tagged.
+                    MailItem untitled = Deliver("Ann <ann@example.com>", "", "The draft agreement.");
+                    Assert.Contains("refused: name", Requests(server, "contracts/add").Last());
+                    Assert.Null(untitled.UserProperties.Find("OTACases"));
                 }
                 finally
                 {

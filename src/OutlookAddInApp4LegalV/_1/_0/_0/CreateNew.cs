@@ -240,7 +240,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 JToken error = json["error"];
                 // The API reports "error" either as a string, where an empty value means success
                 // and the success message is shown, or as an object of field errors, which is
-                // shown as raw JSON. The tagging below runs in both cases.
+                // shown as raw JSON. The tagging below runs only when a case_id came back.
                 if (error.Type == JTokenType.String)
                 {
                     if (!string.IsNullOrEmpty((string)json["error"]) && !string.IsNullOrWhiteSpace((string)json["error"]))
@@ -267,6 +267,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     modifiedOn = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
                     description = matterClass.description
                 };
+                if (mailItemApp4LegalData.id == null) return;
 
                 // Tagging writes this record into the e-mail, so a later getActivities on the same
                 // conversation finds it and takes the add-note path instead of creating again.
@@ -359,7 +360,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     modifiedOn = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
                     description = matterClass.description
                 };
-
+                if (mailItemApp4LegalData.id == null) return;
 
                 CreateNew.TagEmail(mailItem, mailItemApp4LegalData);
                 string includeEmailAttachmentInAutomatedRules = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "includeEmailAttachmentInAutomatedRules", false);
@@ -450,6 +451,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // Read once and reused both for the tag and for the attachment upload, so both
                 // refer to the same new contract.
                 string contractId = (string)json?["success"]?["data"]?["contract_id"];
+                if (contractId == null) return;
                 string guidAsString = Guid.NewGuid().ToString();
                 MailItemApp4LegalData mailItemApp4LegalData = new MailItemApp4LegalData()
                 {
@@ -473,8 +475,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                  DomManipulationDotnetInterop.SaveEmailAttachmentInTemp(mailItem);
              string[] files = Directory.GetFiles(ThisAddIn.pathTemporaryDirectory);
                     string AttachmentsTemporaryDirectoryPath = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "AttachmentsTemporaryDirectoryPath", false);
-                    // The upload is tied to the new contract only through module_record_id. When
-                    // creation failed and contractId is null, the field is sent empty.
+                    // The upload is tied to the new contract only through module_record_id.
                     string postDataAttachmentUplaodForNewC= "module_record_id=" + contractId ;
                   // Uploads every file in the configured temp directory in one multipart request.
                   string responceOfPostCall= Web.sentRequestToPostFormDataANDMultipleFiles(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/documents/contract_upload_file", AttachmentsTemporaryDirectoryPath, postDataAttachmentUplaodForNewC);
