@@ -114,6 +114,15 @@ namespace Tests
                     Deliver("Ann <ann@example.com>", "RE: Supply deal", "The signed agreement.");
                     Assert.Contains("contract_id=1", Assert.Single(Requests(server, "contracts/add_email_note")));
                     Assert.Contains("case_id=1", Assert.Single(Requests(server, "cases/add_note")));
+
+                    // "&", "=" and "+" in the mail reach the server as written.
+                    Deliver("Ann <ann@example.com>", "R&D supply", "The R&D agreement: 2+1=3 years.");
+                    Assert.Contains("name=R&D supply description=The R&D agreement: 2+1=3 years. priority=medium", Requests(server, "contracts/add")[1]);
+                    Assert.Matches("description=The R&D agreement: 2\\+1=3 years\\. .* subject=R&D supply provider_group_id=", Requests(server, "cases/add_legal_matter")[1]);
+                    Deliver("Ann <ann@example.com>", "RE: R&D supply", "Signed: 2+1 copies.");
+                    string note = Requests(server, "cases/add_note")[1];
+                    Assert.Contains(" comment=Signed: 2+1 copies.", note);
+                    Assert.Contains(" email_subject=RE: R&D supply case_id=2 ", note);
                 }
                 finally
                 {

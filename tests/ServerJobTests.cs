@@ -191,12 +191,13 @@ namespace Tests
         public void ContactSyncSendsTheOutlookContactsToTheServer()
         {
             OutlookStandIn.Reset();
-            foreach (string[] person in new[] { new[] { "Dana", "Ross", "dana@example.com" }, new[] { "Omar", "Haddad", "omar@example.com" } })
+            foreach (string[] person in new[] { new[] { "Dana", "Ross", "dana@example.com", "Head of R&D + IP" }, new[] { "Omar", "Haddad", "omar@example.com", "" } })
             {
                 ContactItem contact = (ContactItem)ThisAddIn.m_Application.CreateItem(OlItemType.olContactItem);
                 contact.FirstName = person[0];
                 contact.LastName = person[1];
                 contact.Email1Address = person[2];
+                contact.JobTitle = person[3];
                 contact.Save();
             }
             DomManipulationDotnetInterop interop = new DomManipulationDotnetInterop();
@@ -214,6 +215,7 @@ namespace Tests
                     Assert.Contains("-> 200 contact categories", LogLine(server, " GET /modules/api/contacts/add "));
                     string sent = LogLine(server, " POST /modules/api/contacts/bulk_add ");
                     Assert.Contains("contacts[0][contact_category_id]=1 contacts[0][firstName]=Dana contacts[0][lastName]=Ross contacts[0][email]=dana@example.com", sent);
+                    Assert.Contains(" contacts[0][jobTitle]=Head of R&D + IP contacts[0][phone]= ", sent);
                     Assert.Contains("-> 200 2 contact(s) added, 0 already there, 0 refused.", sent);
                 }
                 finally

@@ -213,10 +213,10 @@ namespace A4O_MailItem_Class
                         emailInformation += "&email_from=" + HttpUtility.UrlEncode(_helper.GetSenderSMTPAddress(MailItemsSelected[i]));
                         emailInformation += "&email_from_name=" + HttpUtility.UrlEncode(MailItemsSelected[i].SenderName);
                         emailInformation += "&email_date=" + reformatDate(MailItemsSelected[i].ReceivedTime.ToString());
-                        emailInformation += "&email_subject=" + Helpers.getValidSubjectName(MailItemsSelected[i]);
+                        emailInformation += "&email_subject=" + HttpUtility.UrlEncode(Helpers.getValidSubjectName(MailItemsSelected[i]));
 
 
-                        string AddNoteparameters = ("&comment=" + Environment.NewLine + note + Environment.NewLine + BodyContent + Environment.NewLine + "Added By JalreTec for Outlook." + CustomerPortal + "&case_id=" + CaseSubject + emailInformation);
+                        string AddNoteparameters = ("&comment=" + HttpUtility.UrlEncode(Environment.NewLine + note + Environment.NewLine + BodyContent + Environment.NewLine + "Added By JalreTec for Outlook.") + CustomerPortal + "&case_id=" + HttpUtility.UrlEncode(CaseSubject) + emailInformation);
                         string pathSaveAttachemnt = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "AttachmentsTemporaryDirectoryPath", false);
 
                        

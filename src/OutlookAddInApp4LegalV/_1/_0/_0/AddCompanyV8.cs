@@ -415,7 +415,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     // Every company is posted with category Internal and status Active, whatever
                     // the form contains.
                     dataToPost = title + shortName + "&category=Internal&status=Active" + companyContainer + reference + category + selectSubCategory + nationality
-        + companyLegalType + object_company + AddressHtml + capital + currency + crReleasedOn + registrationNb + comments+ users + shareWith+ comments;
+        + companyLegalType + object_company + AddressHtml + capital + currency + crReleasedOn + registrationNb + comments+ users + shareWith;
 
                     // The body goes to the worker through the dataToPost field, so it must be set
                     // before the wait window starts.

@@ -97,10 +97,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // becomes a single "\n" rather than "\n\r\n". Reordering them changes the spacing
                 // of the note.
                 emailBodyWithGoodLines = emailBodyWithGoodLines.Replace("\r\n\r\n\r\n", "\n").Replace("\r\n\u00A0\r\n\r\n\r\n", "\n").Replace("\r\n\r\n", "\n").Replace("\r\n \r\n\r\n\r\n", "\r\n").Replace("<br>\r\n", "<br>").Replace("\r\n<br>", "<br>").Replace("\r\n\r\n\r\n<br>", "<br>");
-                // The body travels inside an "&"-separated form string, so a literal "&" or "="
-                // would split it into false fields. They are spelled out as words and "?" is
-                // dropped. This runs after HtmlDecode, so entities such as "&amp;" are also turned
-                // into " and ".
+                // A literal "&" or "=" is spelled out as words and "?" is dropped. This runs
+                // after HtmlDecode, so entities such as "&amp;" are also turned into " and ".
                 emailBodyWithGoodLines = emailBodyWithGoodLines.Replace("&", " and ").Replace("=", " equal ").Replace("?", "");
 
 
@@ -125,11 +123,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
             stringToSaveAsComment += "&email_date=" + reformatDate(mailItem.ReceivedTime.ToString());
             stringToSaveAsComment += "&isVisibleToCP=no";
 
-            stringToSaveAsComment += "&email_subject=" + Helpers .getValidSubjectName(mailItem);
+            stringToSaveAsComment += "&email_subject=" + HttpUtility.UrlEncode(Helpers .getValidSubjectName(mailItem));
             // The body is put first as the "comment" field and the header fields follow it, so the
             // note text always comes before email_to, email_from and the rest in the posted
             // string.
-            stringToSaveAsComment = "&comment=" + Environment.NewLine + emailBodyWithGoodLines + Environment.NewLine + Environment.NewLine + "Added By App4Legal for Outlook." + stringToSaveAsComment;
+            stringToSaveAsComment = "&comment=" + HttpUtility.UrlEncode(Environment.NewLine + emailBodyWithGoodLines + Environment.NewLine + Environment.NewLine + "Added By App4Legal for Outlook.") + stringToSaveAsComment;
             // A note is posted only for legal_matter, litigation and contract. Matters and
             // litigation share one endpoint keyed by case_id; contracts use their own endpoint
             // keyed by contract_id. Any other module type builds the string but sends nothing.
@@ -227,11 +225,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
             MailItemApp4LegalData linkedRecord = mailItemApp4LegalDataList.Where(item => item.type == "corporate").FirstOrDefault();
             if (linkedRecord == null) {
                 string postData = "&case_type_id=" + matterClass.case_type_id + "&description="
-                             + matterClass.description + "&priority=medium&assignedTo="
+                             + HttpUtility.UrlEncode(matterClass.description) + "&priority=medium&assignedTo="
                              + matterClass.assignedTo + "&caseArrivalDate="
                              + matterClass.caseArrivalDate + "&externalizeLawyers="
                              + matterClass.externalizeLawyers + "&subject="
-                             + matterClass.subject + "&provider_group_id="
+                             + HttpUtility.UrlEncode(matterClass.subject) + "&provider_group_id="
                              + matterClass.provider_group_id;
                 // The request goes to the server configured in App4LegalURL; the response must be
                 // a JSON object, since it is parsed with JObject.Parse.
@@ -326,11 +324,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
             if (linkedRecord == null)
             {
                 string postData = "case_type_id=" + matterClass.case_type_id + "&description="
-                             + matterClass.description + "&priority=medium&assignedTo="
+                             + HttpUtility.UrlEncode(matterClass.description) + "&priority=medium&assignedTo="
                              + matterClass.assignedTo + "&caseArrivalDate="
                              + matterClass.caseArrivalDate + "&externalizeLawyers="
                              + matterClass.externalizeLawyers + "&subject="
-                             + matterClass.subject + "&provider_group_id="
+                             + HttpUtility.UrlEncode(matterClass.subject) + "&provider_group_id="
                              + matterClass.provider_group_id;
                 var apiResult = Web.sendRequestToPostData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/cases/add_litigation", postData);
                 var json = JObject.Parse(apiResult);
@@ -426,8 +424,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // A missing requester is sent as an empty requester_id rather than failing the
                 // lookup.
                 String requester_id = newContract.requester == null ? "" : (string)newContract.requester["id"];
-                String postDataAddNewContract = "name=" + newContract.name + "&description=" +
-                    newContract.description + "&priority=medium&type_id=" + newContract.type_id +
+                String postDataAddNewContract = "name=" + HttpUtility.UrlEncode(newContract.name) + "&description=" +
+                    HttpUtility.UrlEncode(newContract.description) + "&priority=medium&type_id=" + newContract.type_id +
                     "&requester_id=" + requester_id + "&workflow_id=1" +
                     "&status_id=1&status=Active&assigned_team_id=" + newContract.assigned_team_id +
                     "&assignee_id=" + newContract.assignee_id;

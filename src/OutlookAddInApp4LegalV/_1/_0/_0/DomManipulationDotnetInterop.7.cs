@@ -81,23 +81,23 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             }
 
                             // Each contact becomes a block of form fields indexed by ctr, e.g. the
-                            // third accepted contact writes contacts[2][firstName]=...; values are
-                            // appended without URL encoding.
+                            // third accepted contact writes contacts[2][firstName]=...; the contact's
+                            // values are URL-encoded.
                             insertQr += "&contacts[" + ctr.ToString() + "][contact_category_id]=" + categoryId;
-                            insertQr += "&contacts[" + ctr.ToString() + "][firstName]=" + contact.FirstName;
-                            insertQr += "&contacts[" + ctr.ToString() + "][lastName]=" + contact.LastName;
-                            insertQr += "&contacts[" + ctr.ToString() + "][email]=" + contact.Email1Address;
-                            insertQr += "&contacts[" + ctr.ToString() + "][mobile]=" + contact.MobileTelephoneNumber;
+                            insertQr += "&contacts[" + ctr.ToString() + "][firstName]=" + System.Web.HttpUtility.UrlEncode(contact.FirstName);
+                            insertQr += "&contacts[" + ctr.ToString() + "][lastName]=" + System.Web.HttpUtility.UrlEncode(contact.LastName);
+                            insertQr += "&contacts[" + ctr.ToString() + "][email]=" + System.Web.HttpUtility.UrlEncode(contact.Email1Address);
+                            insertQr += "&contacts[" + ctr.ToString() + "][mobile]=" + System.Web.HttpUtility.UrlEncode(contact.MobileTelephoneNumber);
                             // Birthday is always formatted, so a contact with no birthday still
                             // sends whatever date the property returns.
                             insertQr += "&contacts[" + ctr.ToString() + "][dateOfBirth]=" + contact.Birthday.ToString("yyyy-MM-dd");
-                            insertQr += "&contacts[" + ctr.ToString() + "][website]=" + contact.BusinessHomePage;
-                            insertQr += "&contacts[" + ctr.ToString() + "][state]=" + contact.BusinessAddressState;
-                            insertQr += "&contacts[" + ctr.ToString() + "][city]=" + contact.BusinessAddressCity;
-                            insertQr += "&contacts[" + ctr.ToString() + "][address1]=" + contact.BusinessAddressStreet;
-                            insertQr += "&contacts[" + ctr.ToString() + "][address2]=" + contact.HomeAddressStreet;
-                            insertQr += "&contacts[" + ctr.ToString() + "][jobTitle]=" + contact.JobTitle;
-                            insertQr += "&contacts[" + ctr.ToString() + "][phone]=" + contact.BusinessTelephoneNumber;
+                            insertQr += "&contacts[" + ctr.ToString() + "][website]=" + System.Web.HttpUtility.UrlEncode(contact.BusinessHomePage);
+                            insertQr += "&contacts[" + ctr.ToString() + "][state]=" + System.Web.HttpUtility.UrlEncode(contact.BusinessAddressState);
+                            insertQr += "&contacts[" + ctr.ToString() + "][city]=" + System.Web.HttpUtility.UrlEncode(contact.BusinessAddressCity);
+                            insertQr += "&contacts[" + ctr.ToString() + "][address1]=" + System.Web.HttpUtility.UrlEncode(contact.BusinessAddressStreet);
+                            insertQr += "&contacts[" + ctr.ToString() + "][address2]=" + System.Web.HttpUtility.UrlEncode(contact.HomeAddressStreet);
+                            insertQr += "&contacts[" + ctr.ToString() + "][jobTitle]=" + System.Web.HttpUtility.UrlEncode(contact.JobTitle);
+                            insertQr += "&contacts[" + ctr.ToString() + "][phone]=" + System.Web.HttpUtility.UrlEncode(contact.BusinessTelephoneNumber);
                             ctr += 1;
                         }
                     }

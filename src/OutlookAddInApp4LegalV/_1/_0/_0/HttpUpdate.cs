@@ -245,6 +245,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             catch (Exception ex)
             {
                 CLogger.WriteLog(ELogLevel.ERROR, "HttpUpdate.cs  - " + "WorkerMethodLoadingCheckForUpdate -- httpURL: " + HttpUrl + Environment.NewLine + "Exception ERROR==" + ex.StackTrace);
+                // WaitWindow.Show re-throws it, so the caller takes its error path.
+                throw;
             }
         }
 

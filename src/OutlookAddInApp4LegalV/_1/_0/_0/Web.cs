@@ -11,6 +11,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
+using System.Web;
 using System.Web.Script.Serialization;
 
 namespace OutlookAddInApp4LegalV._1._0._0
@@ -77,16 +78,17 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 }
                 NameValueCollection nvc = new NameValueCollection();
 
-                // A pair whose value contains '=' splits into more than two parts and is dropped.
-                // For example, "a=1&b=x=y&c" keeps only a. A repeated name keeps its last value.
-                // Nothing is URL-decoded, and '+' is removed rather than turned into a space.
+                // Each pair is split at its first '=', so a value may hold further '='. Callers
+                // URL-encode the values, and name and value are URL-decoded here. For example,
+                // "a=1&b=x%3dy%26z&c" gives a=1 and b=x=y&z; a part without '=' is dropped. A
+                // repeated name keeps its last value.
                 var elements = dataToPOST.Split('&');// split by '&' like item0=value0&item1=value1&item2=value2
                 for (int index = 0; index < elements.Length; index++)
                 {
-                    var element = elements[index].Split('=');
+                    var element = elements[index].Split(new[] { '=' }, 2);
                     if (element.Length == 2) //we have correct 1 name value pair
-                    {//trim and remove " and + characters
-                        nvc[element[0].Trim().Replace("\"", string.Empty).Replace("+", string.Empty)] = element[1].Trim().Replace("\"", string.Empty).Replace("+", string.Empty);
+                    {//URL-decode and trim
+                        nvc[HttpUtility.UrlDecode(element[0]).Trim()] = HttpUtility.UrlDecode(element[1]).Trim();
                     }
                 }
 
@@ -117,16 +119,16 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                 NameValueCollection nvc = new NameValueCollection();
 
-                // This parsing matches PostFormDataANDAddEmailAsNoteProcedure: a value holding '='
-                // is dropped, '"' and '+' are stripped, and a later duplicate name overwrites an
-                // earlier one.
+                // This parsing matches PostFormDataANDAddEmailAsNoteProcedure: each pair is split
+                // at its first '=', name and value are URL-decoded, and a later duplicate name
+                // overwrites an earlier one.
                 var elements = dataToPOST.Split('&');// split by '&' like item0=value0&item1=value1&item2=value2
                 for (int index = 0; index < elements.Length; index++)
                 {
-                    var element = elements[index].Split('=');
+                    var element = elements[index].Split(new[] { '=' }, 2);
                     if (element.Length == 2) //we have correct 1 name value pair
-                    {//trim and remove " and + characters
-                        nvc[element[0].Trim().Replace("\"", string.Empty).Replace("+", string.Empty)] = element[1].Trim().Replace("\"", string.Empty).Replace("+", string.Empty);
+                    {//URL-decode and trim
+                        nvc[HttpUtility.UrlDecode(element[0]).Trim()] = HttpUtility.UrlDecode(element[1]).Trim();
                     }
                 }
 
@@ -149,7 +151,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             using (WebClient wc = new WebClient())
             {
 
-                WebClient client = new WebClient();
+                WebClient client = wc;
 
                 // SecurityProtocol is process-wide and must be set before the request is made.
                 // Here it also affects later requests from the methods that do not set it
@@ -189,9 +191,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // example, "é" is 1 character but 2 bytes.
                 req.ContentLength = data.Length;
 
-                var stream = req.GetRequestStream();
-                stream.Write(data, 0, data.Length);
-                stream.Close();
+                using (var stream = req.GetRequestStream())
+                {
+                    stream.Write(data, 0, data.Length);
+                }
 
                 // HTTP error statuses make GetResponse throw, so only successful replies reach the
                 // body handling below. Error statuses end in the catch and return the exception
@@ -266,9 +269,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                 req.ContentLength = data.Length;
 
-                var stream = req.GetRequestStream();
-                stream.Write(data, 0, data.Length);
-                stream.Close();
+                using (var stream = req.GetRequestStream())
+                {
+                    stream.Write(data, 0, data.Length);
+                }
 
                 WebResponse res = req.GetResponse();
 
@@ -300,13 +304,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 req.Headers["X-api-key"] = ThisAddIn.userKey;
                 req.Headers["x-api-channel"] = "outlook";
 
-                var kygo = req.GetResponse();
-                Stream resStream = kygo.GetResponseStream();
-                StreamReader rdr = new StreamReader(resStream);
-                string resStr = rdr.ReadToEnd();
-                // Closing the response frees its connection for the next request to the server.
-                kygo.Close();
-               strResultStreamContent = resStr.ToString();
+                // Disposing the response frees its connection for the next request to the
+                // server, also when reading it fails.
+                using (var kygo = req.GetResponse())
+                using (StreamReader rdr = new StreamReader(kygo.GetResponseStream()))
+                {
+                    string resStr = rdr.ReadToEnd();
+                    strResultStreamContent = resStr.ToString();
+                }
 
                 //Procedure to check refresh_key_required
                 bool isRefreshTokenExpired_result = isRefreshTokenExpired(strResultStreamContent);
@@ -346,12 +351,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 req.Headers["X-api-key"] = ThisAddIn.userKey;
                 req.Headers["x-api-channel"] = "outlook";
 
-                var kygo = req.GetResponse();
-                Stream resStream = kygo.GetResponseStream();
-                StreamReader rdr = new StreamReader(resStream);
-                string resStr = rdr.ReadToEnd();
-                kygo.Close();
-                strResultStreamContent = resStr.ToString();
+                using (var kygo = req.GetResponse())
+                using (StreamReader rdr = new StreamReader(kygo.GetResponseStream()))
+                {
+                    string resStr = rdr.ReadToEnd();
+                    strResultStreamContent = resStr.ToString();
+                }
 
             }
             catch (Exception x)
@@ -394,6 +399,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 ftpRequest.Method = WebRequestMethods.Ftp.ListDirectory;
                 ftpRequest.Credentials = new NetworkCredential(user, password);
                 FtpWebResponse ftpResponse = (FtpWebResponse)ftpRequest.GetResponse();
+                ftpResponse.Close();
 
                 return true;
             }
