@@ -29,6 +29,8 @@ namespace Tests
             File.WriteAllText(brief, "The brief.");
             File.WriteAllText(draft, "The draft.");
             MailItem mail = TestEnvironment.SelectedMail(brief, draft);
+            // The draft, not picked, has no content id, as an ordinary attachment in Outlook.
+            ((AttachmentClass)mail.Attachments[2]).ContentId = null;
             using (var server = new ServerStandIn())
             {
                 string caseId = CreatedMatter(mail);
@@ -147,10 +149,13 @@ namespace Tests
                     Closed(window => window.Text == "A4O Licence");
                     Assert.False(ThisAddIn.isLicenced);
 
+                    Web.sendRequestToPostData(server.Url + "modules/api/companies/add/", "name=" + Uri.EscapeDataString("Smith \"Holdings\""));
                     // The server's default API version opens the newest company form (its own
-                    // licence check's message box closed with OK).
+                    // licence check's message box closed with OK); its page reads the lists as JSON.
                     TestEnvironment.ClickingOk(ManagementRibbon.CompanyForm_click);
-                    Closed(window => window is AddCompanyV8);
+                    string lists = null;
+                    Closed(window => window is AddCompanyV8 form && (lists = new AddCompanyV8.ScriptManager(form).MethodScriptGetJsonData()) != null);
+                    Assert.Equal(new[] { "Smith \"Holdings\"" }, JObject.Parse(lists)["Companies"].Select(company => (string)company["text"]));
                 }
                 finally
                 {

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Permissions;
+using System.Web;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using Newtonsoft.Json;
@@ -18,10 +19,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
         #region JsonData
 
         /// <summary>
-        /// Static, so it is shared by every open AddCompanyV8. Each load rebuilds it, and the page
-        /// reads whichever version was built last.
+        /// Each form's own lists, rebuilt on its load, so that the page of one open AddCompanyV8
+        /// never reads another's.
         /// </summary>
-        private static string LoadJsonData = string.Empty;
+        private string LoadJsonData = string.Empty;
         private static List<IdName> nationality = new List<IdName>();
         private static List<IdName> dataSourceShareWith1 = new List<IdName>();
         private static List<IdName> dataSourceSharecompanies = new List<IdName>();
@@ -105,13 +106,24 @@ namespace OutlookAddInApp4LegalV._1._0._0
             catch (Exception GetCompanyDatae)
             {
                 CLogger.WriteLog(ELogLevel.ERROR, "AddCompanyV8.cs - WorkerMethodGetCompanyData - Error:" + GetCompanyDatae.Message.ToString());
+                // The page is not shown with empty or partial lists: the form closes and the error
+                // is shown, as on the error paths above.
+                e.Window.Cancel();
+                this.Invoke(new Action(() =>
+                {
+                    Close();
+                    new OTAMessageBoxWebForm(GetCompanyDatae.Message, MessageTypeEnum.error).Show();
+                }));
+                return;
             }
 
             // The page is rewritten from the embedded resource on every load, so the file on disk
             // always matches the built-in copy before it is navigated to.
             string content = Properties.Resources.AddCompanyV8;
             System.IO.File.WriteAllText(ThisAddIn.WebResourcePath + "\\forms\\Companyv8.html", content);
-            webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\Companyv8.html");
+            // The worker runs off the UI thread, so the browser is navigated through Invoke, and
+            // not at all once the server error path of Fill_Data has closed the form.
+            if (!IsDisposed) this.Invoke(new Action(() => webBrowser1.Navigate(ThisAddIn.WebResourcePath + "\\forms\\Companyv8.html")));
         }
 
 
@@ -170,11 +182,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     foreach (var item in CompanyInfoVariablesData.data.Company_Legal_Types)
                     {
-                        // Entries with a null or empty name are skipped. Backslashes are stripped
-                        // because the text is pasted between quotes without escaping, where a
-                        // backslash would start a JSON escape.
+                        // Entries with a null or empty name are skipped. The name is escaped, as it
+                        // is pasted between quotes, where a quote or backslash would end the string
+                        // or start a JSON escape.
                         if (!string.IsNullOrEmpty(item.Value))
-                            LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + item.Value.Replace("\\", "") + "\" },";
+                            LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.Value) + "\" },";
                     }
                 }
                 // Each item ends with a comma, so the last one is trimmed before the list is
@@ -188,7 +200,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     foreach (var item in CompanyInfoVariablesData.data.Companies)
                     {
                         if (!string.IsNullOrEmpty(item.Value))
-                            LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + item.Value.Replace("\\", "") + "\" },";
+                            LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.Value) + "\" },";
                     }
                     LoadJsonData = LoadJsonData.TrimEnd(new Char[] { ',' });
                     LoadJsonData += "],";
@@ -200,7 +212,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     foreach (var item in CompanyInfoVariablesData.data.Countries)
                     {
                         if (!string.IsNullOrEmpty(item.Value))
-                            LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + item.Value.Replace("\\", "") + "\" },";
+                            LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.Value) + "\" },";
                     }
                     LoadJsonData = LoadJsonData.TrimEnd(new Char[] { ',' });
                     LoadJsonData += "],";
@@ -212,7 +224,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     foreach (var item in CompanyInfoVariablesData.data.Currencies)
                     {
                         if (!string.IsNullOrEmpty(item.Value))
-                            LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + item.Value.Replace("\\", "") + "\" },";
+                            LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.Value) + "\" },";
                     }
                     LoadJsonData = LoadJsonData.TrimEnd(new Char[] { ',' });
                     LoadJsonData += "],";
@@ -224,7 +236,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     foreach (var item in CompanyInfoVariablesData.data.company_categories)
                     {
                         if (!string.IsNullOrEmpty(item.Value))
-                            LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + item.Value.Replace("\\", "") + "\" },";
+                            LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.Value) + "\" },";
                     }
                     LoadJsonData = LoadJsonData.TrimEnd(new Char[] { ',' });
                     LoadJsonData += "],";
@@ -236,7 +248,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     foreach (var item in CompanyInfoVariablesData.data.company_sub_categories)
                     {
                         if (!string.IsNullOrEmpty(item.Value))
-                            LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + item.Value.Replace("\\", "") + "\" },";
+                            LoadJsonData += "{ \"id\": \"" + item.Key + "\", \"text\": \"" + HttpUtility.JavaScriptStringEncode(item.Value) + "\" },";
                     }
                     LoadJsonData = LoadJsonData.TrimEnd(new Char[] { ',' });
                     LoadJsonData += "],";
@@ -314,11 +326,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
 
             /// <summary>
-            /// Returns whatever Fill_Data last built. Before any load it is an empty string.
+            /// Returns what Fill_Data built for this form. Before its load it is an empty string.
             /// </summary>
             public string MethodScriptGetJsonData()
             {
-                return AddCompanyV8.LoadJsonData;
+                return mForm.LoadJsonData;
             }
 
             public void MethodScriptMoveWindow()

@@ -108,7 +108,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     {
                         if (ThisAddIn.isReactSupported)
                         {
-                            navigateToTaskPane("task");
+                            navigateToTaskPane("task?email=text");
                         }
                         else
                         {
@@ -3325,9 +3325,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    CLogger.WriteLog(ELogLevel.ERROR, "getOpenEmailItemInSingleWindow (ManagementRibbon class) - Begin");
+                    CLogger.WriteLog(ELogLevel.ERROR, "getOpenEmailItemInSingleWindow (ManagementRibbon class) - Error: " + ex.Message);
                 }
             }
             else
@@ -3696,7 +3696,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
         /// <summary>
         /// Starts whatever the control's Tag holds, for example a web address set in the ribbon
-        /// XML. Failures are dropped without a message or a log entry.
+        /// XML. A failure is logged.
         /// </summary>
         public void OnAction(IRibbonControl control)
         {
@@ -3714,8 +3714,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     System.Diagnostics.Process.Start(control.Tag);
                 }
 
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    CLogger.WriteLog(ELogLevel.ERROR, "OnAction (ManagementRibbon class) - Error: " + ex.Message);
                 }
             }
 
