@@ -93,6 +93,16 @@ namespace Tests
                 Assert.Equal("ann@example.com", (string)mail["From"]["emailAddress"]);
                 Assert.Equal("bob@example.com", (string)mail["To"][0]["emailAddress"]);
                 Assert.Equal("cy@example.com", (string)mail["CC"][0]["emailAddress"]);
+
+                // Each selected mail lists its own attachments, one without a content id among them.
+                string brief = Path.Combine(Path.GetTempPath(), "brief.txt"), draft = Path.Combine(Path.GetTempPath(), "draft.txt");
+                File.WriteAllText(brief, "Brief");
+                File.WriteAllText(draft, "Draft");
+                MailItem first = OutlookStandIn.Current.AddInboxMail("ann@example.com", "bob@example.com", "First", "One", null, null, null, brief);
+                MailItem second = OutlookStandIn.Current.AddInboxMail("ann@example.com", "bob@example.com", "Second", "Two", null, null, null, draft);
+                ((AttachmentClass)second.Attachments[1]).ContentId = null;
+                OutlookStandIn.Current.Select(first, second);
+                Assert.Equal(new[] { "brief.txt", "draft.txt" }, JObject.Parse(interop.getEmailContent())["dataList"].Select(m => (string)m["emailAttachments"][0]["name"]));
             }
             finally
             {

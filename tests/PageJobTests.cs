@@ -196,6 +196,13 @@ namespace Tests
                     }
                 }
 
+                // Asked again in the same minute, the archive holds the page's newer text.
+                JObject again = (JObject)JArray.Parse(page.zipLoggersFile("console: page reloaded")).Single();
+                using (ZipFile zip = ZipFile.Read(new MemoryStream(Convert.FromBase64String((string)again["file"]))))
+                {
+                    Assert.Contains("console: page reloaded", zip.Entries.Where(e => e.FileName.StartsWith("A4O-client-web-")).Select(e => new StreamReader(e.OpenReader()).ReadToEnd()));
+                }
+
                 JObject blob = (JObject)JArray.Parse(page.zipLoggersFileToBlob(null)).Single();
                 using (ZipFile zip = ZipFile.Read(new MemoryStream(Convert.FromBase64String((string)blob["file"]))))
                 {
@@ -272,10 +279,6 @@ namespace Tests
             {
                 Assert.True(pane.Visible);
                 new DomManipulationDotnetInterop().closeTaskPane();
-                for (int i = 0; i < 50 && pane.Visible; i++)
-                {
-                    Thread.Sleep(100);
-                }
                 Assert.False(pane.Visible);
             }
             finally
@@ -327,6 +330,19 @@ namespace Tests
 
             Assert.Equal(new[] { "brief.txt" }, Directory.GetFiles(ThisAddIn.pathTemporaryDirectory).Select(Path.GetFileName));
             Assert.Equal(new[] { "Contract review.eml" }, Directory.GetFiles(ThisAddIn.selectedEmailsTempPath).Select(Path.GetFileName));
+        }
+
+        [Fact]
+        public void StagedMailsWithoutASubjectAreEachReadAsTheirOwnMail()
+        {
+            OutlookStandIn outlook = OutlookStandIn.Reset();
+            outlook.Select(outlook.AddInboxMail("ann@example.com", "bob@example.com", "", "Hello."), outlook.AddInboxMail("dan@example.com", "bob@example.com", "", "Hello."));
+            DomManipulationDotnetInterop.SaveSelectedEmailsInTemp(MailItemHelper.GetSelectedEmails());
+
+            string[] mails = JArray.Parse(new DomManipulationDotnetInterop().getSelectedEmailsFromDirectory()).Select(m => Encoding.UTF8.GetString(Convert.FromBase64String((string)m["file"]))).ToArray();
+
+            Assert.Contains("From: <ann@example.com>", mails[0]);
+            Assert.Contains("From: <dan@example.com>", mails[1]);
         }
 
         [Fact]

@@ -65,6 +65,8 @@ namespace Tests
                 interop.TagEmail("{\"guid\":\"a1\",\"id\":\"" + taskId + "\",\"type\":\"task\"}");
                 interop.TagEmail("{\"guid\":\"a2\",\"id\":\"M" + caseId + "\",\"type\":\"matter\"}");
                 interop.TagEmail("{\"guid\":\"a3\",\"id\":\"" + contractId + "\",\"type\":\"contract\"}");
+                // One saved without a type is dropped; the others are still resolved.
+                interop.TagEmail("{\"guid\":\"a4\",\"id\":\"" + taskId + "\"}");
 
                 JArray activities = JArray.Parse(interop.getActivities());
 
@@ -199,6 +201,8 @@ namespace Tests
                 contact.Email1Address = person[2];
                 contact.Save();
             }
+            // A contact group shares the folder with the contacts.
+            ((DistListItem)ThisAddIn.m_Application.CreateItem(OlItemType.olDistributionListItem)).Save();
             DomManipulationDotnetInterop interop = new DomManipulationDotnetInterop();
             using (var server = new ServerStandIn())
             {
@@ -214,6 +218,7 @@ namespace Tests
                     Assert.Contains("-> 200 contact categories", LogLine(server, " GET /modules/api/contacts/add "));
                     string sent = LogLine(server, " POST /modules/api/contacts/bulk_add ");
                     Assert.Contains("contacts[0][contact_category_id]=1 contacts[0][firstName]=Dana contacts[0][lastName]=Ross contacts[0][email]=dana@example.com", sent);
+                    Assert.Contains("contacts[0][dateOfBirth]= contacts[0][website]=", sent);
                     Assert.Contains("-> 200 2 contact(s) added, 0 already there, 0 refused.", sent);
                 }
                 finally

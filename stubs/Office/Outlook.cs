@@ -12,7 +12,7 @@ namespace Microsoft.Office.Interop.Outlook
     public enum OlAddressEntryUserType { olExchangeUserAddressEntry = 0, olExchangeRemoteUserAddressEntry = 5, olSmtpAddressEntry = 30 }
     public enum OlAttachmentType { olByValue = 1 }
     public enum OlDefaultFolders { olFolderSentMail = 5, olFolderInbox = 6, olFolderCalendar = 9, olFolderContacts = 10, olFolderDrafts = 16 }
-    public enum OlItemType { olMailItem = 0, olAppointmentItem = 1, olContactItem = 2 }
+    public enum OlItemType { olMailItem = 0, olAppointmentItem = 1, olContactItem = 2, olDistributionListItem = 7 }
     public enum OlMailRecipientType { olTo = 1, olCC = 2 }
     public enum OlMeetingRecipientType { olRequired = 1 }
     public enum OlMeetingStatus { olNonMeeting = 0, olMeeting = 1 }
@@ -135,6 +135,9 @@ namespace Microsoft.Office.Interop.Outlook
         void Save();
     }
     public interface ContactItem : _ContactItem { }
+
+    public interface _DistListItem { string DLName { get; set; } void Save(); }
+    public interface DistListItem : _DistListItem { }
 
     public interface _AppointmentItem
     {

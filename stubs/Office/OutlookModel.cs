@@ -140,6 +140,7 @@ namespace Microsoft.Office.Interop.Outlook
                 case OlItemType.olMailItem: return new MailItemClass(this);
                 case OlItemType.olAppointmentItem: return new AppointmentItemClass(this);
                 case OlItemType.olContactItem: return new ContactItemClass(this);
+                case OlItemType.olDistributionListItem: return new DistListItemClass(this);
                 default: throw new ArgumentOutOfRangeException(nameof(type));
             }
         }
@@ -436,6 +437,14 @@ namespace Microsoft.Office.Interop.Outlook
         public string JobTitle { get; set; } = "";
         public string LastName { get; set; } = "";
         public string MobileTelephoneNumber { get; set; } = "";
+    }
+
+    /// <summary>A contact group: it is kept in the Contacts folder, among the contacts.</summary>
+    public class DistListItemClass : ItemBase, DistListItem
+    {
+        internal DistListItemClass(OutlookStandIn outlook) : base(outlook) { }
+        internal override FolderClass DefaultFolder => outlook.contacts;
+        public string DLName { get; set; } = "";
     }
 
     public class AppointmentItemClass : ItemBase, AppointmentItem

@@ -72,9 +72,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             data.ReceivedDateTime = A4O_MailItem_Class.MailItemHelper.reformatDate(item.ReceivedTime.ToString());
                             data.SenderEmailAddress = item.SenderEmailAddress;
                             data.SenderName = item.SenderName;
-                            // Called with no argument, so it does not take the current item; each
-                            // entry gets whatever list this method returns.
-                            data.emailAttachments = getEmailAttachmentList();
+                            data.emailAttachments = getEmailAttachmentList(item);
                             // Holds the attachment count, not a boolean, and is null when
                             // Attachments is null.
                             data.hasAttachment = item.Attachments?.Count;
@@ -107,15 +105,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             try
             {
-                // The pane is hidden from a new background thread rather than the calling thread;
-                // exceptions thrown inside it are not caught by this try block.
-                Thread newThread = new Thread(() =>
-                {
-                    // Close the Task Pane
-                    ManagementRibbon.myCustomTaskPane.Visible = false;
-                });
-                newThread.Start(); 
-                
+                // Close the Task Pane
+                ManagementRibbon.myCustomTaskPane.Visible = false;
             }
             catch (System.Exception e)
             {

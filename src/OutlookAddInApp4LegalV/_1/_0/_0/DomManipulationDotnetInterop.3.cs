@@ -19,7 +19,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             MailItem mailItem = null;
             Explorer explorerObj = Globals.ThisAddIn.Application.ActiveExplorer();
-            MAPIFolder defaultEmailFolder = Globals.ThisAddIn.Application.ActiveExplorer().CurrentFolder;
+            MAPIFolder defaultEmailFolder = explorerObj?.CurrentFolder;
 
             try
             {
@@ -106,9 +106,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     oMail.ReceivedDateTime = MailItemHelper.reformatDate(objMailItem.ReceivedTime.ToString());
                     oMail.SenderEmailAddress = objMailItem.SenderEmailAddress;
                     oMail.SenderName = objMailItem.SenderName;
-                    // Attachments come from getEmailAttachmentList, not from objMailItem, so they
-                    // may differ from the count in hasAttachment.
-                    oMail.emailAttachments = getEmailAttachmentList();
+                    oMail.emailAttachments = getEmailAttachmentList(objMailItem);
                     // Despite its name this holds the attachment count, not a bool, and is null
                     // when Attachments is null.
                     oMail.hasAttachment = objMailItem.Attachments?.Count;

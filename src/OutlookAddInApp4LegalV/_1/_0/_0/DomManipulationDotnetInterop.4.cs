@@ -123,7 +123,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                         // IsNullOrWhiteSpace already covers null and empty. A mail without a
                         // subject is read from the fixed name mail.eml, so every such mail maps to
-                        // the same path.
+                        // the same path, as do mails of the same subject.
                         if (string.IsNullOrEmpty(currentMail.Subject) || string.IsNullOrWhiteSpace(currentMail.Subject))
                         {
 
@@ -133,8 +133,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         {
                             currentMailPath = ThisAddIn.selectedEmailsTempPath + Helpers.getValidFileName(currentMail);
                         }
-                        // ReadAllBytes throws if the EML was not written under this path. The
-                        // catch then returns null for the whole batch, not a partial list.
+                        // Each mail is written there again just before it is read, so a shared
+                        // path holds this mail and not the last one saved. ReadAllBytes throws if
+                        // the EML was not written under this path. The catch then returns null for
+                        // the whole batch, not a partial list.
+                        Helpers.SaveEmailAsAttachmentReact(currentMail);
                         byte[] fileBytes = File.ReadAllBytes(currentMailPath);
                         string fileAsBase64 = Convert.ToBase64String(fileBytes);
 
@@ -229,16 +232,16 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
             return obj;
         }
-        public object getEmailAttachmentList()
+        public object getEmailAttachmentList(MailItem item = null)
         {
             dynamic obj = new ExpandoObject();
-            MailItem mail = null;
+            MailItem mail = item;
             Explorer explorer = Globals.ThisAddIn.Application.ActiveExplorer();
-            Microsoft.Office.Interop.Outlook.MAPIFolder currentFolder = Globals.ThisAddIn.Application.ActiveExplorer().CurrentFolder as Microsoft.Office.Interop.Outlook.MAPIFolder;
+            Microsoft.Office.Interop.Outlook.MAPIFolder currentFolder = explorer?.CurrentFolder as Microsoft.Office.Interop.Outlook.MAPIFolder;
 
             try
             {
-                if (ThisAddIn.Stat)
+                if (ThisAddIn.Stat && mail == null)
                 {
                     if (explorer != null && explorer.Selection != null && explorer.Selection.Count > 0
                     && explorer.Selection.Count == 1)
@@ -256,8 +259,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
 
             }
-            // Null when Stat is false, when the selection is not exactly one item, when the item
-            // is not a MailItem, or when the lookup threw.
+            // With no mail given, null when Stat is false, when the selection is not exactly one
+            // item, when the item is not a MailItem, or when the lookup threw.
             if (mail == null)
             {
                 return null;
@@ -273,15 +276,22 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     foreach (Attachment a in mail.Attachments)
                     {
                         PropertyAccessor pa = a.PropertyAccessor;
-                        string contentID = (string)pa.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3712001E");
+                        string contentID = "";
+                        try
+                        {
+                            contentID = (string)pa.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3712001E");
+                        }
+                        catch (System.Runtime.InteropServices.COMException)
+                        {
+                            // An attachment without a content id has no such property.
+                        }
                         // The id comes from the attachment's Index, not its content id. For
                         // example, the third attachment gets "email_3".
                         string tempCid = "email_" + a.Index.ToString();
                         string mimtype = MimeMapping.GetMimeMapping(Path.GetExtension(a.FileName));
                         // Contains("") is always true, so the contentID != "" test is what keeps
                         // attachments without a content id from being marked inline. A null
-                        // HTMLBody or contentID throws here, and the catch returns the empty
-                        // object.
+                        // HTMLBody throws here, and the catch returns the empty object.
                         if (mail.HTMLBody.Contains(contentID) && contentID != "")
                         {
 
@@ -330,10 +340,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     {
                         // The client log is written into the log folder after the newest logs were
                         // already chosen, so it is added on its own here. It stays in the folder
-                        // and can count toward the five newest on a later call.
-                        string jsPath = ThisAddIn.logFolderpath + "A4O-client-web-" + DateTime.Now.ToString("dd-MM-yyyy-hh-mm") + ".text";
+                        // and can count toward the five newest on a later call; one written in the
+                        // same minute is then in the archive already, and its entry is updated.
+                        string jsPath = ThisAddIn.logFolderpath + "A4O-client-web-" + DateTime.Now.ToString("dd-MM-yyyy-HH-mm") + ".text";
                         File.WriteAllText(jsPath, clientLogs);
-                        zip.AddFile(jsPath, "\\");
+                        zip.UpdateFile(jsPath, "\\");
 
                     }
 
@@ -385,9 +396,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                     if (!string.IsNullOrEmpty(clientLogs) && !string.IsNullOrWhiteSpace(clientLogs))
                     {
-                        string jsPath = ThisAddIn.logFolderpath + "A4O-client-web-" + DateTime.Now.ToString("dd-MM-yyyy-hh-mm") + ".text";
+                        string jsPath = ThisAddIn.logFolderpath + "A4O-client-web-" + DateTime.Now.ToString("dd-MM-yyyy-HH-mm") + ".text";
                         File.WriteAllText(jsPath, clientLogs);
-                        zip.AddFile(jsPath, "\\");
+                        zip.UpdateFile(jsPath, "\\");
 
                     }
 

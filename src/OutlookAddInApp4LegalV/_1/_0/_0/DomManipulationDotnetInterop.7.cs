@@ -29,8 +29,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // needed to find the id of "Not Categorized".
             string categoriesResult = await Web.sendRequestToGETtDataSync(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + App4Legal_API_Reference.addContactApi);
 
-            // An empty or null response ends the method without setting "stop", so a poller
-            // waiting on the running state keeps waiting.
+            // An empty or null response ends the method with "stop" set (the else at the end).
             if (categoriesResult?.Length > 0)
             {
                 dynamic categoriesResponse = JsonConvert.DeserializeObject<dynamic>(categoriesResult);
@@ -55,16 +54,16 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     int failed = 0;
                     int nonValid = 0;
 
-                    // The foreach casts every item to ContactItem, so a distribution list or other
-                    // item type in the folder throws here.
-                    foreach (Microsoft.Office.Interop.Outlook.ContactItem contact in contactItems)
+                    // Only contact items are taken; a distribution list or other item type in the
+                    // folder is passed over.
+                    foreach (Microsoft.Office.Interop.Outlook.ContactItem contact in contactItems.OfType<Microsoft.Office.Interop.Outlook.ContactItem>())
                     {
                         if (!string.IsNullOrEmpty(contact.FullName))
                         {
                             try
                             {
                                 // Only reached when FullName is non-empty, so this condition is
-                                // always true and nonValid never increases.
+                                // always true; contacts without a name are counted below.
                                 if (!(contact.FullName?.Length > 0 || contact.FirstName?.Length > 0 || contact.LastName?.Length > 0))
                                 {
                                     nonValid++;
@@ -88,9 +87,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             insertQr += "&contacts[" + ctr.ToString() + "][lastName]=" + contact.LastName;
                             insertQr += "&contacts[" + ctr.ToString() + "][email]=" + contact.Email1Address;
                             insertQr += "&contacts[" + ctr.ToString() + "][mobile]=" + contact.MobileTelephoneNumber;
-                            // Birthday is always formatted, so a contact with no birthday still
-                            // sends whatever date the property returns.
-                            insertQr += "&contacts[" + ctr.ToString() + "][dateOfBirth]=" + contact.Birthday.ToString("yyyy-MM-dd");
+                            // Outlook gives 4501-01-01 for a contact with no birthday; it is sent empty.
+                            insertQr += "&contacts[" + ctr.ToString() + "][dateOfBirth]=" + (contact.Birthday.Year == 4501 ? "" : contact.Birthday.ToString("yyyy-MM-dd"));
                             insertQr += "&contacts[" + ctr.ToString() + "][website]=" + contact.BusinessHomePage;
                             insertQr += "&contacts[" + ctr.ToString() + "][state]=" + contact.BusinessAddressState;
                             insertQr += "&contacts[" + ctr.ToString() + "][city]=" + contact.BusinessAddressCity;
@@ -99,6 +97,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             insertQr += "&contacts[" + ctr.ToString() + "][jobTitle]=" + contact.JobTitle;
                             insertQr += "&contacts[" + ctr.ToString() + "][phone]=" + contact.BusinessTelephoneNumber;
                             ctr += 1;
+                        }
+                        else
+                        {
+                            nonValid++;
                         }
                     }
 
@@ -138,6 +140,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     syncContactsRunningStateMsg = "stop";
                 }
             }
+            else
+            {
+                syncContactsRunningStateMsg = "stop";
+            }
         }
 
         private static string saveSelectedEmailsInTemp(Microsoft.Office.Interop.Outlook.Explorer currentExplorer)
@@ -150,14 +156,13 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 object selobj = currentExplorer.Selection[1];
                 if (selobj is Microsoft.Office.Interop.Outlook.MailItem)
                 {
-                    // If the single selected item is not a mail, currentSelectedMail keeps its
-                    // previous value, which is then saved.
+                    // If the single selected item is not a mail, nothing is saved.
                     currentSelectedMail = selobj as Microsoft.Office.Interop.Outlook.MailItem;
-                }
 
-                List<Microsoft.Office.Interop.Outlook.MailItem> msgLst = new List<Microsoft.Office.Interop.Outlook.MailItem>() { currentSelectedMail };
-                SaveSelectedEmailsInTemp(msgLst);
-                SaveEmailAttachmentInTemp(currentSelectedMail);
+                    List<Microsoft.Office.Interop.Outlook.MailItem> msgLst = new List<Microsoft.Office.Interop.Outlook.MailItem>() { currentSelectedMail };
+                    SaveSelectedEmailsInTemp(msgLst);
+                    SaveEmailAttachmentInTemp(currentSelectedMail);
+                }
                 // The returned query string tells the caller whether one or several emails were
                 // saved; attachments are saved only in the single case.
                 retuenValue = "?email=single";
