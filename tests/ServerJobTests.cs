@@ -67,6 +67,8 @@ namespace Tests
                 interop.TagEmail("{\"guid\":\"a1\",\"id\":\"" + taskId + "\",\"type\":\"task\"}");
                 interop.TagEmail("{\"guid\":\"a2\",\"id\":\"M" + caseId + "\",\"type\":\"matter\"}");
                 interop.TagEmail("{\"guid\":\"a3\",\"id\":\"" + contractId + "\",\"type\":\"contract\"}");
+                // One saved without a type is dropped; the others are still resolved.
+                interop.TagEmail("{\"guid\":\"a4\",\"id\":\"" + taskId + "\"}");
 
                 JArray activities = JArray.Parse(interop.getActivities());
 
@@ -205,6 +207,8 @@ namespace Tests
                 contact.JobTitle = person[3];
                 contact.Save();
             }
+            // A contact group shares the folder with the contacts.
+            ((DistListItem)ThisAddIn.m_Application.CreateItem(OlItemType.olDistributionListItem)).Save();
             DomManipulationDotnetInterop interop = new DomManipulationDotnetInterop();
             using (var server = new ServerStandIn())
             {
@@ -221,6 +225,7 @@ namespace Tests
                     string sent = LogLine(server, " POST /modules/api/contacts/bulk_add ");
                     Assert.Contains("contacts[0][contact_category_id]=1 contacts[0][firstName]=Dana contacts[0][lastName]=Ross contacts[0][email]=dana@example.com", sent);
                     Assert.Contains(" contacts[0][jobTitle]=Head of R&D + IP contacts[0][phone]= ", sent);
+                    Assert.Contains("contacts[0][dateOfBirth]= contacts[0][website]=", sent);
                     Assert.Contains("-> 200 2 contact(s) added, 0 already there, 0 refused.", sent);
                 }
                 finally
