@@ -276,15 +276,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     foreach (Attachment a in mail.Attachments)
                     {
                         PropertyAccessor pa = a.PropertyAccessor;
-                        string contentID = "";
-                        try
-                        {
-                            contentID = (string)pa.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3712001E");
-                        }
-                        catch (System.Runtime.InteropServices.COMException)
-                        {
-                            // An attachment without a content id has no such property.
-                        }
+                        string contentID = Helpers.GetAttachmentContentId(pa);
                         // The id comes from the attachment's Index, not its content id. For
                         // example, the third attachment gets "email_3".
                         string tempCid = "email_" + a.Index.ToString();

@@ -51,247 +51,247 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                                 try
                                 {
-                                    if (item != null)
+                                if (item != null)
+                                {
+                                    // This id is skipped outright, so it never appears in the
+                                    // output and never triggers a server call.
+                                    if (item.id == "0000000")
+                                        continue;
+
+                                    // Go get data once more when the saved activity is incomplete
+
+
+                                    string url = null;
+                                    string priority = String.Empty;
+                                    string dueDate = String.Empty;
+                                    string casen = String.Empty;
+                                    string caseName = String.Empty;
+                                    string subject = String.Empty;
+                                    string modifiedOn = String.Empty;
+                                    string createdOn = String.Empty;
+                                    string desc = String.Empty;
+                                    string guid = Guid.NewGuid().ToString();
+
+                                    MailItemApp4LegalData mail = null;
+
+                                    // The type is compared after lower-casing and trimming, so
+                                    // "Task " matches. A null type throws here, and the catch
+                                    // below drops this activity only.
+                                    if (item.type.ToLower().Trim() == "task")
                                     {
-                                        // This id is skipped outright, so it never appears in the
-                                        // output and never triggers a server call.
-                                        if (item.id == "0000000")
-                                            continue;
-
-                                        // Go get data once more when the saved activity is incomplete
 
 
-                                        string url = null;
-                                        string priority = String.Empty;
-                                        string dueDate = String.Empty;
-                                        string casen = String.Empty;
-                                        string caseName = String.Empty;
-                                        string subject = String.Empty;
-                                        string modifiedOn = String.Empty;
-                                        string createdOn = String.Empty;
-                                        string desc = String.Empty;
-                                        string guid = Guid.NewGuid().ToString();
-
-                                        MailItemApp4LegalData mail = null;
-
-                                        // The type is compared after lower-casing and trimming, so
-                                        // "Task " matches. A null type throws here, and the catch
-                                        // below drops this activity only.
-                                        if (item.type.ToLower().Trim() == "task")
+                                        if (!String.IsNullOrEmpty(item.subject) && !String.IsNullOrEmpty(item.date) && !String.IsNullOrEmpty(item.priority))
                                         {
-
-
-                                            if (!String.IsNullOrEmpty(item.subject) && !String.IsNullOrEmpty(item.date) && !String.IsNullOrEmpty(item.priority))
+                                            mail = new MailItemApp4LegalData
                                             {
-                                                mail = new MailItemApp4LegalData
-                                                {
-                                                    guid = item.guid != null ? item.guid : guid,
-                                                    date = item.date,
-                                                    id = item.id,
-                                                    type = item.type.Trim(),
-                                                    subject = item.subject,
-                                                    priority = item.priority,
-                                                    modifiedOn = item.date
-                                                };
-                                            }
-                                            else
-                                            {
-                                                // The server is called only when subject, date or
-                                                // priority is missing or empty. Each incomplete task
-                                                // costs one blocking GET, so a list of n incomplete
-                                                // items makes n sequential requests.
-                                                url = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/tasks/edit/" + item.id);
-
-                                                dynamic jurl = JToken.Parse(url);
-
-                                                dynamic json_url = jurl.success;
-
-
-                                                // Only the top-level "error" string decides whether to
-                                                // skip. A non-empty error drops this activity from the
-                                                // output, but the other activities are still
-                                                // processed.
-                                                string error = (string)jurl.error;
-
-                                                if (!String.IsNullOrEmpty(error))
-                                                {
-                                                    // A skipped activity gets no placeholder, so the
-                                                    // output can hold fewer entries than the input.
-                                                    continue;
-                                                }
-
-                                                dynamic res = json_url.data;
-
-                                                dynamic taskEdit = res.formData;
-                                                dynamic taskValues = taskEdit.priorities;
-                                                dynamic task = res.taskValues;
-
-                                                priority = String.Empty;
-                                                dueDate = task.dueDate;
-                                                priority = task.priority;
-                                                casen = task.caseArrivalDate;
-                                                modifiedOn = task.modifiedOn;
-                                                createdOn = task.createdOn;
-                                                // The task description becomes both subject and
-                                                // description. dueDate, caseArrivalDate and createdOn
-                                                // are read but not put into the output.
-                                                subject = task.description;
-
-                                                mail = new MailItemApp4LegalData
-                                                {
-                                                    guid = item.guid != null ? item.guid : guid,
-                                                    date = item.date,
-                                                    id = item.id,
-                                                    type = item.type.Trim(),
-                                                    subject = subject,
-                                                    priority = priority,
-                                                    modifiedOn = modifiedOn,
-                                                    description = subject
-                                                };
-
-                                            }
-
-                                        }
-                                        else if (item.type.ToLower().Trim() == "contract")
-                                        {
-
-                                            if (!String.IsNullOrEmpty(item.subject) && !String.IsNullOrEmpty(item.date) && !String.IsNullOrEmpty(item.priority))
-                                            {
-                                                mail = new MailItemApp4LegalData
-                                                {
-                                                    guid = item.guid != null ? item.guid : guid,
-                                                    date = item.date,
-                                                    id = item.id,
-                                                    type = item.type.Trim(),
-                                                    subject = item.subject,
-                                                    priority = item.priority,
-                                                    modifiedOn = item.date
-                                                };
-                                            }
-                                            else
-                                            {
-                                                url = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/contracts/edit/" + item.id);
-
-                                                dynamic jurl = JToken.Parse(url);
-
-                                                dynamic json_url = jurl.success;
-
-
-                                                string error = (string)jurl.error;
-
-                                                if (!String.IsNullOrEmpty(error))
-                                                {
-                                                    continue;
-                                                }
-
-                                                dynamic res = json_url.data;
-
-                                                // The contract fields may sit directly under
-                                                // data.contract or one level deeper under
-                                                // data.contract.contract. The first non-null value
-                                                // wins, and if both are missing the field stays null.
-                                                modifiedOn = res.contract?.modifiedOn ?? res.contract?.contract?.modifiedOn;
-                                                priority = res.contract?.priority ?? res.contract?.contract?.priority;
-                                                caseName = res.contract?.name ?? res.contract?.contract?.name;
-                                                // A contract uses its name as the subject, and its
-                                                // description stays empty.
-                                                subject = caseName;
-
-                                                mail = new MailItemApp4LegalData
-                                                {
-                                                    guid = item.guid != null ? item.guid : guid,
-                                                    date = item.date,
-                                                    id = item.id,
-                                                    type = item.type.Trim(),
-                                                    subject = subject,
-                                                    priority = priority,
-                                                    modifiedOn = modifiedOn,
-                                                    description = desc
-                                                };
-                                            }
-
+                                                guid = item.guid != null ? item.guid : guid,
+                                                date = item.date,
+                                                id = item.id,
+                                                type = item.type.Trim(),
+                                                subject = item.subject,
+                                                priority = item.priority,
+                                                modifiedOn = item.date
+                                            };
                                         }
                                         else
                                         {
-                                            // Any type other than "task" or "contract" falls through
-                                            // to the cases endpoint, so an unknown type is treated as
-                                            // a case.
-                                            string id2 = item.id;
-                                            // Case ids are stored with an "M" marker that the edit
-                                            // endpoint does not accept. Every "M" in the id is
-                                            // removed, not just a leading one, so "M12" becomes "12".
-                                            // The stripped id is also what goes into the output.
-                                            id2 = id2.Replace("M", "");
+                                            // The server is called only when subject, date or
+                                            // priority is missing or empty. Each incomplete task
+                                            // costs one blocking GET, so a list of n incomplete
+                                            // items makes n sequential requests.
+                                            url = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/tasks/edit/" + item.id);
 
-                                            if (!String.IsNullOrEmpty(item.date) && !String.IsNullOrEmpty(item.subject) && !String.IsNullOrEmpty(item.priority))
+                                            dynamic jurl = JToken.Parse(url);
+
+                                            dynamic json_url = jurl.success;
+
+
+                                            // Only the top-level "error" string decides whether to
+                                            // skip. A non-empty error drops this activity from the
+                                            // output, but the other activities are still
+                                            // processed.
+                                            string error = (string)jurl.error;
+
+                                            if (!String.IsNullOrEmpty(error))
                                             {
-                                                mail = new MailItemApp4LegalData
-                                                {
-                                                    guid = item.guid != null ? item.guid : guid,
-                                                    date = item.date,
-                                                    id = id2,
-                                                    type = item.type.Trim(),
-                                                    subject = item.subject,
-                                                    priority = item.priority,
-                                                    modifiedOn = item.date
-                                                };
+                                                // A skipped activity gets no placeholder, so the
+                                                // output can hold fewer entries than the input.
+                                                continue;
                                             }
-                                            else
+
+                                            dynamic res = json_url.data;
+
+                                            dynamic taskEdit = res.formData;
+                                            dynamic taskValues = taskEdit.priorities;
+                                            dynamic task = res.taskValues;
+
+                                            priority = String.Empty;
+                                            dueDate = task.dueDate;
+                                            priority = task.priority;
+                                            casen = task.caseArrivalDate;
+                                            modifiedOn = task.modifiedOn;
+                                            createdOn = task.createdOn;
+                                            // The task description becomes both subject and
+                                            // description. dueDate, caseArrivalDate and createdOn
+                                            // are read but not put into the output.
+                                            subject = task.description;
+
+                                            mail = new MailItemApp4LegalData
                                             {
-                                                url = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/cases/edit/" + id2);
+                                                guid = item.guid != null ? item.guid : guid,
+                                                date = item.date,
+                                                id = item.id,
+                                                type = item.type.Trim(),
+                                                subject = subject,
+                                                priority = priority,
+                                                modifiedOn = modifiedOn,
+                                                description = subject
+                                            };
 
-
-                                                dynamic jurl = JToken.Parse(url);
-
-                                                dynamic json_url = jurl.success;
-
-
-                                                string error = (string)jurl.error;
-
-                                                if (!String.IsNullOrEmpty(error))
-                                                {
-                                                    continue;
-                                                }
-
-                                                dynamic res = json_url.data;
-
-                                                dynamic formdata = res.formData;
-                                                dynamic priorities = formdata.priorities;
-                                                dynamic caseedit = res.caseValues;
-
-                                                priority = String.Empty;
-                                                desc = caseedit.description;
-                                                dueDate = caseedit.dueDate;
-                                                priority = caseedit.priority;
-                                                casen = caseedit.caseArrivalDate;
-                                                modifiedOn = caseedit.modifiedOn;
-                                                // A case takes its subject from caseValues.subject and
-                                                // its description from caseValues.description.
-                                                caseName = caseedit.subject;
-                                                createdOn = caseedit.createdOn;
-
-
-
-                                                mail = new MailItemApp4LegalData
-                                                {
-                                                    guid = item.guid != null ? item.guid : guid,
-                                                    date = item.date,
-                                                    id = id2,
-                                                    type = item.type.Trim(),
-                                                    subject = caseName,
-                                                    priority = priority,
-                                                    modifiedOn = modifiedOn,
-                                                    description = desc
-                                                };
-                                            }
                                         }
 
-                                        // Exactly one entry is added for every non-null item that is
-                                        // not skipped.
-                                        RenrabexMailUserPropertiesList.Add(mail);
+                                    }
+                                    else if (item.type.ToLower().Trim() == "contract")
+                                    {
+
+                                        if (!String.IsNullOrEmpty(item.subject) && !String.IsNullOrEmpty(item.date) && !String.IsNullOrEmpty(item.priority))
+                                        {
+                                            mail = new MailItemApp4LegalData
+                                            {
+                                                guid = item.guid != null ? item.guid : guid,
+                                                date = item.date,
+                                                id = item.id,
+                                                type = item.type.Trim(),
+                                                subject = item.subject,
+                                                priority = item.priority,
+                                                modifiedOn = item.date
+                                            };
+                                        }
+                                        else
+                                        {
+                                            url = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/contracts/edit/" + item.id);
+
+                                            dynamic jurl = JToken.Parse(url);
+
+                                            dynamic json_url = jurl.success;
+
+
+                                            string error = (string)jurl.error;
+
+                                            if (!String.IsNullOrEmpty(error))
+                                            {
+                                                continue;
+                                            }
+
+                                            dynamic res = json_url.data;
+
+                                            // The contract fields may sit directly under
+                                            // data.contract or one level deeper under
+                                            // data.contract.contract. The first non-null value
+                                            // wins, and if both are missing the field stays null.
+                                            modifiedOn = res.contract?.modifiedOn ?? res.contract?.contract?.modifiedOn;
+                                            priority = res.contract?.priority ?? res.contract?.contract?.priority;
+                                            caseName = res.contract?.name ?? res.contract?.contract?.name;
+                                            // A contract uses its name as the subject, and its
+                                            // description stays empty.
+                                            subject = caseName;
+
+                                            mail = new MailItemApp4LegalData
+                                            {
+                                                guid = item.guid != null ? item.guid : guid,
+                                                date = item.date,
+                                                id = item.id,
+                                                type = item.type.Trim(),
+                                                subject = subject,
+                                                priority = priority,
+                                                modifiedOn = modifiedOn,
+                                                description = desc
+                                            };
+                                        }
+
                                     }
                                     else
-                                        continue;
+                                    {
+                                        // Any type other than "task" or "contract" falls through
+                                        // to the cases endpoint, so an unknown type is treated as
+                                        // a case.
+                                        string id2 = item.id;
+                                        // Case ids are stored with an "M" marker that the edit
+                                        // endpoint does not accept. Every "M" in the id is
+                                        // removed, not just a leading one, so "M12" becomes "12".
+                                        // The stripped id is also what goes into the output.
+                                        id2 = id2.Replace("M", "");
+
+                                        if (!String.IsNullOrEmpty(item.date) && !String.IsNullOrEmpty(item.subject) && !String.IsNullOrEmpty(item.priority))
+                                        {
+                                            mail = new MailItemApp4LegalData
+                                            {
+                                                guid = item.guid != null ? item.guid : guid,
+                                                date = item.date,
+                                                id = id2,
+                                                type = item.type.Trim(),
+                                                subject = item.subject,
+                                                priority = item.priority,
+                                                modifiedOn = item.date
+                                            };
+                                        }
+                                        else
+                                        {
+                                            url = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/cases/edit/" + id2);
+
+
+                                            dynamic jurl = JToken.Parse(url);
+
+                                            dynamic json_url = jurl.success;
+
+
+                                            string error = (string)jurl.error;
+
+                                            if (!String.IsNullOrEmpty(error))
+                                            {
+                                                continue;
+                                            }
+
+                                            dynamic res = json_url.data;
+
+                                            dynamic formdata = res.formData;
+                                            dynamic priorities = formdata.priorities;
+                                            dynamic caseedit = res.caseValues;
+
+                                            priority = String.Empty;
+                                            desc = caseedit.description;
+                                            dueDate = caseedit.dueDate;
+                                            priority = caseedit.priority;
+                                            casen = caseedit.caseArrivalDate;
+                                            modifiedOn = caseedit.modifiedOn;
+                                            // A case takes its subject from caseValues.subject and
+                                            // its description from caseValues.description.
+                                            caseName = caseedit.subject;
+                                            createdOn = caseedit.createdOn;
+
+
+
+                                            mail = new MailItemApp4LegalData
+                                            {
+                                                guid = item.guid != null ? item.guid : guid,
+                                                date = item.date,
+                                                id = id2,
+                                                type = item.type.Trim(),
+                                                subject = caseName,
+                                                priority = priority,
+                                                modifiedOn = modifiedOn,
+                                                description = desc
+                                            };
+                                        }
+                                    }
+
+                                    // Exactly one entry is added for every non-null item that is
+                                    // not skipped.
+                                    RenrabexMailUserPropertiesList.Add(mail);
+                                }
+                                else
+                                    continue;
                                 }
                                 catch (System.Exception ex)
                                 {

@@ -33,15 +33,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             foreach (Attachment itmAttachment in mail.Attachments)
                             {
                                 var value = itmAttachment.PropertyAccessor;
-                                string cidBody = string.Empty;
-                                try
-                                {
-                                    cidBody = (string)value.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3712001E");
-                                }
-                                catch (COMException)
-                                {
-                                    // Outlook throws for an attachment without a content id: it has none.
-                                }
+                                string cidBody = Helpers.GetAttachmentContentId(value);
 
                                 string bodyName = "email_" + itmAttachment.Index; ;
                                 string attachmentFileName = GetAttachmentFileName(itmAttachment.FileName);

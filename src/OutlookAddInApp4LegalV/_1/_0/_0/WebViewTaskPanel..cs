@@ -76,15 +76,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         foreach (Microsoft.Office.Interop.Outlook.Attachment attachment in mailItem.Attachments)
                         {
                             Microsoft.Office.Interop.Outlook.PropertyAccessor att = attachment.PropertyAccessor;
-                            string id = string.Empty;
-                            try
-                            {
-                                id = (string)att.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3712001E");
-                            }
-                            catch (System.Runtime.InteropServices.COMException)
-                            {
-                                // Outlook throws for an attachment without a content id: it has none.
-                            }
+                            string id = Helpers.GetAttachmentContentId(att);
                             string index = "email_" + attachment.Index;
                             // Picked ids come from the page as "email_" plus the attachment's
                             // 1-based Outlook Index, for example "email_2" for the second
