@@ -235,6 +235,10 @@ namespace Tests
                     DomManipulationDotnetInterop.stepSyncNumber = 0;
                 }
             }
+
+            // With the server gone, the sync ends with "stop", and Outlook keeps running.
+            interop.AccessContacts();
+            Assert.Equal("stop", Awaited(() => interop.syncContactsRunningState() == "stop" ? "stop" : null));
         }
 
         /// <summary>The matter the add-in creates from the mail (it confirms with a message box, answered OK), and the case id it tags the mail with.</summary>

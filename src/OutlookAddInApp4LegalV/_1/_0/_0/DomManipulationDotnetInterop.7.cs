@@ -13,12 +13,15 @@ namespace OutlookAddInApp4LegalV._1._0._0
     public partial class DomManipulationDotnetInterop
     {
         /// <summary>
-        /// Runs as async void, so callers cannot await it and exceptions escape to the
-        /// synchronization context; progress is reported only through the static stepSyncNumber,
-        /// syncContactsRunningStateMsg and syncContactsUpdateResponse fields.
+        /// Runs as async void, so callers cannot await it; an error (e.g. an unreachable server,
+        /// whose error text does not parse) is logged and ends the sync with "stop". Progress is
+        /// reported only through the static stepSyncNumber, syncContactsRunningStateMsg and
+        /// syncContactsUpdateResponse fields.
         /// </summary>
         private static async void syncOutlookContactsToServer()
         {
+            try
+            {
             syncContactsUpdateResponse = "Fetching Outlook contacts";
 
             Microsoft.Office.Interop.Outlook.NameSpace outlookNamespace = ThisAddIn.m_Application.GetNamespace("MAPI");
@@ -142,6 +145,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
             }
             else
             {
+                syncContactsRunningStateMsg = "stop";
+            }
+            }
+            catch (System.Exception e)
+            {
+                CLogger.WriteLog(ELogLevel.ERROR, "Dom manipulation Dotnet Interop -  syncOutlookContactsToServer - Error: " + e.Message.ToString());
                 syncContactsRunningStateMsg = "stop";
             }
         }
