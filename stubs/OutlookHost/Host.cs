@@ -363,7 +363,7 @@ namespace OutlookHost
         {
             page = page ?? new DomManipulationDotnetInterop();
             IEnumerable<MethodInfo> methods = typeof(DomManipulationDotnetInterop).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
-                .Where(m => !m.IsSpecialName && m.GetParameters().All(p => PageTypes.Contains(p.ParameterType)));
+                .Where(m => !m.IsSpecialName && m.GetParameters().All(p => p.IsOptional || PageTypes.Contains(p.ParameterType)));
             if (args.Count == 0)
             {
                 foreach (MethodInfo m in methods.OrderBy(m => m.Name))
