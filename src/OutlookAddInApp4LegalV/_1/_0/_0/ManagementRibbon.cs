@@ -1636,8 +1636,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             }
                             else
                             {
-                                SetupWebForm settingsForm = new SetupWebForm();
-                                settingsForm.Show();
+                                SetupWebForm setupWebForm = new SetupWebForm();
+                                setupWebForm.Show();
                             }
                             break;
 
@@ -1894,8 +1894,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                     // count checked above includes items that are not mails, so
                                     // the list may hold fewer than the selected count.
                                     List<Microsoft.Office.Interop.Outlook.MailItem> items = A4O_MailItem_Class.MailItemHelper.GetSelectedEmails();
-                                    AddIntellectualPropertyCaseWebFormv2 AddContractWebForm = new AddIntellectualPropertyCaseWebFormv2(items, IsContextMenu);
-                                    Helpers.OpenForm(AddContractWebForm);
+                                    AddIntellectualPropertyCaseWebFormv2 AddIpCaseWebForm = new AddIntellectualPropertyCaseWebFormv2(items, IsContextMenu);
+                                    Helpers.OpenForm(AddIpCaseWebForm);
 
                                 }
                             }
@@ -2488,8 +2488,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         //multiple mailitem
                         {
                             List<Microsoft.Office.Interop.Outlook.MailItem> items = A4O_MailItem_Class.MailItemHelper.GetSelectedEmails();
-                            AddNoteToCaseWebForm AddLegalMatterWeb = new AddNoteToCaseWebForm(items, IsContextMenu);
-                            Helpers.OpenForm(AddLegalMatterWeb);
+                            AddNoteToCaseWebForm AddNoteToCaseWebForm = new AddNoteToCaseWebForm(items, IsContextMenu);
+                            Helpers.OpenForm(AddNoteToCaseWebForm);
 
                         }
 
@@ -3063,13 +3063,13 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 if (Helpers.IsNewerVersion("6.0", apiVersion))
                 {
 
-                    AddCompanyV8 AddContactForm = new AddCompanyV8();
-                    Helpers.OpenForm(AddContactForm);
+                    AddCompanyV8 AddCompanyForm = new AddCompanyV8();
+                    Helpers.OpenForm(AddCompanyForm);
                 }
                 else
                 {
-                    AddCompanySupportMultiAddress AddContactForm = new AddCompanySupportMultiAddress();
-                    Helpers.OpenForm(AddContactForm);
+                    AddCompanySupportMultiAddress AddCompanyForm = new AddCompanySupportMultiAddress();
+                    Helpers.OpenForm(AddCompanyForm);
                 }
             }
             catch (Exception exc)
