@@ -33,7 +33,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         /// fail if Office has not loaded the ribbon yet.
         /// </summary>
         public IRibbonUI ribbon;
-        private readonly Helpers hl;
+        private readonly Helpers helpers;
         /// <summary>
         /// Static and shared by all ribbon instances. Each link handler re-reads it from the config
         /// file before use, so the value read in the constructor is only a starting value.
@@ -46,7 +46,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         /// </summary>
         public ManagementRibbon()
         {
-            hl = new Helpers();
+            helpers = new Helpers();
             pathApp4Legal = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false);
         }
 
@@ -383,11 +383,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 string FTPP = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "FTPP", false);
                 string sourceFilename = "OutlookAddInApp4LegalV.1.0.0.vsto";
                 string destinationFilename = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "FTP", false) + "NEW.zip";
-                string value = hl.readRemoteVersion(FTP, sourceFilename, FTPU, FTPP);
+                string remoteVersion = helpers.readRemoteVersion(FTP, sourceFilename, FTPU, FTPP);
 
                 // Arguments are (installed, remote). An update is offered only when the remote
                 // version is newer than the running one.
-                if (Helpers.IsNewerVersion(ThisAddIn.version, value))
+                if (Helpers.IsNewerVersion(ThisAddIn.version, remoteVersion))
 
                 {
                     {
