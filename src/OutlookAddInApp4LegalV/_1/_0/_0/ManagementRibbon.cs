@@ -638,12 +638,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
 
         /// <summary>
-        /// Every control that uses this callback is always visible. The control argument is read
-        /// but not used.
+        /// Every control that uses this callback is always visible, whatever the control.
         /// </summary>
         public bool GetVisible(IRibbonControl control)
         {
-            var tag = control;
             return true;
         }
         /// <summary>
