@@ -18,29 +18,29 @@ namespace OutlookAddInApp4LegalV._1._0._0
             var isSupported = false;
             try
             {
-                string outlookVersion = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "webView2Rendering");
+                string webView2Rendering = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "webView2Rendering");
 
                 // Both checks run before the override is read, so the build number is still saved
                 // to the version file when the override decides the result.
                 var isOfficeCompatible = checkOfficeBuildVersionIsCompatible();
-                var isIEInstalled = WebViewIsInstalled();
+                var isWebViewInstalled = WebViewIsInstalled();
 
                 // A configured value of "edge" or "ie" (any case) overrides both checks, even
                 // though they have already run and logged. Any other non-empty value falls through
                 // to the automatic decision.
-                if (!string.IsNullOrEmpty(outlookVersion))
+                if (!string.IsNullOrEmpty(webView2Rendering))
                 {
-                    if (outlookVersion.ToLower() == "edge")
+                    if (webView2Rendering.ToLower() == "edge")
                     {
                         return true;
                     }
-                    else if (outlookVersion.ToLower() == "ie")
+                    else if (webView2Rendering.ToLower() == "ie")
                     {
                         return false;
                     }
                 }
 
-                if (isOfficeCompatible&& isIEInstalled)
+                if (isOfficeCompatible&& isWebViewInstalled)
                 {
                     isSupported=true;
                 }
@@ -118,20 +118,20 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
         private static bool WebViewIsInstalled()
         {
-            string version2 = null;
+            string browserVersion = null;
 
             try
             {
                 // Only WebView2RuntimeNotFoundException is caught; any other exception propagates
                 // to isWebView2Supported, whose catch returns false.
-                version2 = CoreWebView2Environment.GetAvailableBrowserVersionString();
+                browserVersion = CoreWebView2Environment.GetAvailableBrowserVersionString();
             }
             catch (WebView2RuntimeNotFoundException ex)
             {
                 CLogger.WriteLog(ELogLevel.ERROR, "WebViewIsInstalled - WebView2RuntimeNotFoundException - Error: " + ex.Message.ToString());
             }
 
-            if (version2 != null && CoreWebView2Environment.CompareBrowserVersions(version2, "100.0.0.0") >= 0)
+            if (browserVersion != null && CoreWebView2Environment.CompareBrowserVersions(browserVersion, "100.0.0.0") >= 0)
             {
                 return true;
             }
