@@ -63,7 +63,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             domManipulationDotnetInterop.TagEmail(jsonDataActivites, mailItem);
         }
 
-        public static void addComment(MailItem mailItem, ModuleType moudlyeType, string moduleId)
+        public static void addComment(MailItem mailItem, ModuleType moduleType, string moduleId)
         {
             DomManipulationDotnetInterop domManipulationDotnetInterop = new DomManipulationDotnetInterop();
             // Temp files are cleared before this e-mail and its attachments are saved. The
@@ -131,7 +131,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // A note is posted only for legal_matter, litigation and contract. Matters and
             // litigation share one endpoint keyed by case_id; contracts use their own endpoint
             // keyed by contract_id. Any other module type builds the string but sends nothing.
-            switch (moudlyeType)
+            switch (moduleType)
             {
                 case ModuleType.legal_matter:
                 case ModuleType.litigation:
@@ -271,10 +271,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // conversation finds it and takes the add-note path instead of creating again.
                 CreateNew.TagEmail(mailItem, mailItemApp4LegalData);
 
-                string is_body_attachment_saved = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "includeEmailAttachmentInAutomatedRules", false); 
+                string includeEmailAttachmentInAutomatedRules = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "includeEmailAttachmentInAutomatedRules", false); 
               
 
-                if (is_body_attachment_saved == "yes")
+                if (includeEmailAttachmentInAutomatedRules == "yes")
                 {
                     A4O_MailItem_Class.MailItemHelper.DeleteFilesInTempDirectory();
                     DomManipulationDotnetInterop.SaveEmailAttachmentInTemp(mailItem);

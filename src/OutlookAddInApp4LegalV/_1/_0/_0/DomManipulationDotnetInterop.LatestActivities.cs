@@ -17,7 +17,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         private string LatestResolveOldActivitySaved(string result)
         {
             CLogger.WriteLog(ELogLevel.INFO, "Dom Manipulatiom Interop - Latest Resolve Old Activity Saved in mail item - START::");
-            string str = null;
+            string activitiesJson = null;
             System.Collections.Generic.List<MailItemApp4LegalData> list = new System.Collections.Generic.List<MailItemApp4LegalData>();
             try
             {
@@ -227,7 +227,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         // "[]".
                         MailItemApp4LegalData[] array = list.ToArray();
                         dynamic serializedItems = array;
-                        str = JsonConvert.SerializeObject(serializedItems);
+                        activitiesJson = JsonConvert.SerializeObject(serializedItems);
                     }
                 }
                 CLogger.WriteLog(ELogLevel.INFO, "Dom Manipulatiom Interop - Latest Resolve Old Activity Saved in mail item - END::");
@@ -236,7 +236,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 CLogger.WriteLog(ELogLevel.ERROR, "Dom Manipulatiom Interop -Latest  Resolve Old Activity Saved in mail item - Error:: " + ex.Message);
             }
-            return str;
+            return activitiesJson;
         }
     }
 }

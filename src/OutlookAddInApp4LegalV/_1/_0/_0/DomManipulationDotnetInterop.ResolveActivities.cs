@@ -61,7 +61,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                     // Go get data once more when the saved activity is incomplete
 
 
-                                    string url = null;
+                                    string responseText = null;
                                     string priority = String.Empty;
                                     string dueDate = String.Empty;
                                     string casen = String.Empty;
@@ -100,9 +100,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                             // priority is missing or empty. Each incomplete task
                                             // costs one blocking GET, so a list of n incomplete
                                             // items makes n sequential requests.
-                                            url = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/tasks/edit/" + item.id);
+                                            responseText = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/tasks/edit/" + item.id);
 
-                                            dynamic jurl = JToken.Parse(url);
+                                            dynamic jurl = JToken.Parse(responseText);
 
                                             dynamic json_url = jurl.success;
 
@@ -170,9 +170,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                         }
                                         else
                                         {
-                                            url = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/contracts/edit/" + item.id);
+                                            responseText = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/contracts/edit/" + item.id);
 
-                                            dynamic jurl = JToken.Parse(url);
+                                            dynamic jurl = JToken.Parse(responseText);
 
                                             dynamic json_url = jurl.success;
 
@@ -216,12 +216,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                         // Any type other than "task" or "contract" falls through
                                         // to the cases endpoint, so an unknown type is treated as
                                         // a case.
-                                        string id2 = item.id;
+                                        string caseId = item.id;
                                         // Case ids are stored with an "M" marker that the edit
                                         // endpoint does not accept. Every "M" in the id is
                                         // removed, not just a leading one, so "M12" becomes "12".
                                         // The stripped id is also what goes into the output.
-                                        id2 = id2.Replace("M", "");
+                                        caseId = caseId.Replace("M", "");
 
                                         if (!String.IsNullOrEmpty(item.date) && !String.IsNullOrEmpty(item.subject) && !String.IsNullOrEmpty(item.priority))
                                         {
@@ -229,7 +229,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                             {
                                                 guid = item.guid != null ? item.guid : guid,
                                                 date = item.date,
-                                                id = id2,
+                                                id = caseId,
                                                 type = item.type.Trim(),
                                                 subject = item.subject,
                                                 priority = item.priority,
@@ -238,10 +238,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                         }
                                         else
                                         {
-                                            url = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/cases/edit/" + id2);
+                                            responseText = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/cases/edit/" + caseId);
 
 
-                                            dynamic jurl = JToken.Parse(url);
+                                            dynamic jurl = JToken.Parse(responseText);
 
                                             dynamic json_url = jurl.success;
 
@@ -276,7 +276,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                             {
                                                 guid = item.guid != null ? item.guid : guid,
                                                 date = item.date,
-                                                id = id2,
+                                                id = caseId,
                                                 type = item.type.Trim(),
                                                 subject = caseName,
                                                 priority = priority,

@@ -81,9 +81,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             // Picked ids come from the page as "email_" plus the attachment's
                             // 1-based Outlook Index, for example "email_2" for the second
                             // attachment. Attachments not listed are not saved.
-                            int indexx = Array.IndexOf(emailAttachmentsItArr, index);
+                            int selectedIndex = Array.IndexOf(emailAttachmentsItArr, index);
 
-                            if (indexx > -1)
+                            if (selectedIndex > -1)
                             {
                                 string attachmentPath = attachmentSavePath(attachment.FileName);
                                 if (attachmentPath == null)

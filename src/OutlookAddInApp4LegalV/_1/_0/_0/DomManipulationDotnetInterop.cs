@@ -319,7 +319,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // The progress form runs on its own thread with its own message loop, so it stays
                 // responsive independently of the host's UI thread. The call returns as soon as
                 // the thread starts.
-                Thread t2 = new Thread(() =>
+                Thread progressThread = new Thread(() =>
                 {
                     using (httpDownloadingProgressbar f = new httpDownloadingProgressbar())
                     {
@@ -328,8 +328,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 });
                 // Windows Forms needs a single-threaded apartment, and this must be set before
                 // Start. Exceptions thrown inside the thread are not caught by the catch below.
-                t2.SetApartmentState(ApartmentState.STA);
-                t2.Start();
+                progressThread.SetApartmentState(ApartmentState.STA);
+                progressThread.Start();
                 CLogger.WriteLog(ELogLevel.INFO, "DomManipulationDotnetInterop: startDownloadingNewVersion - END");
             }
             catch (System.Exception ex)

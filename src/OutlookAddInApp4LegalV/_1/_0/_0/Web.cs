@@ -306,8 +306,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                 // Disposing the response frees its connection for the next request to the
                 // server, also when reading it fails.
-                using (var kygo = req.GetResponse())
-                using (StreamReader rdr = new StreamReader(kygo.GetResponseStream()))
+                using (var response = req.GetResponse())
+                using (StreamReader rdr = new StreamReader(response.GetResponseStream()))
                 {
                     string resStr = rdr.ReadToEnd();
                     strResultStreamContent = resStr.ToString();
@@ -351,8 +351,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 req.Headers["X-api-key"] = ThisAddIn.userKey;
                 req.Headers["x-api-channel"] = "outlook";
 
-                using (var kygo = req.GetResponse())
-                using (StreamReader rdr = new StreamReader(kygo.GetResponseStream()))
+                using (var response = req.GetResponse())
+                using (StreamReader rdr = new StreamReader(response.GetResponseStream()))
                 {
                     string resStr = rdr.ReadToEnd();
                     strResultStreamContent = resStr.ToString();
