@@ -266,7 +266,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     Close();
 
-                    OTAMessageBoxWebForm oform4legal = new OTAMessageBoxWebForm(err.ToString(), MessageTypeEnum.error);
+                    OTAMessageBoxWebForm oform4legal = new OTAMessageBoxWebForm(err, MessageTypeEnum.error);
                     oform4legal.ShowDialog();
                 }));
             }

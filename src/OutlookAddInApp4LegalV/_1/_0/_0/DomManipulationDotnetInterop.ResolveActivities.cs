@@ -47,7 +47,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         {
                             for (int i = 0; i < cases.Count; i++)
                             {
-                                UrlName item = (UrlName)cases[i];
+                                UrlName item = cases[i];
 
                                 try
                                 {

@@ -32,7 +32,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             CLogger.WriteLog(ELogLevel.INFO, "START:: uploadEmailAttachments - START ");
             string message = null;
             dynamic jsonStructure = JObject.Parse(messageContentReceived);
-            string[] emailAttachmentsItArr = ((string[])jsonStructure.emailAttachmentSelectedIds.ToObject<string[]>());
+            string[] emailAttachmentsItArr = jsonStructure.emailAttachmentSelectedIds.ToObject<string[]>();
             string caseId = (string)jsonStructure.caseId;
             string type = (string)jsonStructure.type;
             bool includeEmail = (bool)jsonStructure.includeEmail;

@@ -199,7 +199,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // HTTP error statuses make GetResponse throw, so only successful replies reach the
                 // body handling below. Error statuses end in the catch and return the exception
                 // message.
-                HttpWebResponse response = (HttpWebResponse)req.GetResponse() as HttpWebResponse;
+                HttpWebResponse response = (HttpWebResponse)req.GetResponse();
                 if (response != null)
                 {
                     string responseContent = "";
@@ -464,7 +464,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // The POST has no body; its length is sent as 0.
                 req.ContentLength = 0;
 
-                HttpWebResponse response = (HttpWebResponse)req.GetResponse() as HttpWebResponse;
+                HttpWebResponse response = (HttpWebResponse)req.GetResponse();
                 if (response != null)
                 {
                     string responseContent = "";
