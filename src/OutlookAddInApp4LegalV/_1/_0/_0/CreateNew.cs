@@ -57,8 +57,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
         public static void TagEmail(MailItem mailItem, MailItemApp4LegalData mailItemApp4LegalData)
         {
-            MailItemApp4LegalData objEmailData = mailItemApp4LegalData;
-            string jsonDataActivites = JsonConvert.SerializeObject(objEmailData);
+            string jsonDataActivites = JsonConvert.SerializeObject(mailItemApp4LegalData);
             DomManipulationDotnetInterop domManipulationDotnetInterop = new DomManipulationDotnetInterop();
             domManipulationDotnetInterop.TagEmail(jsonDataActivites, mailItem);
         }
@@ -155,10 +154,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
         /// </summary>
         private static string ReplaceBRwithNewline(string txtVal)
         {
-            string result = "";
             Regex re = new Regex(@"(<br />|<br/>|</ br>|</br>)");
-            result = re.Replace(txtVal, "\r\n");
-            return result;
+            return re.Replace(txtVal, "\r\n");
         }
 
 

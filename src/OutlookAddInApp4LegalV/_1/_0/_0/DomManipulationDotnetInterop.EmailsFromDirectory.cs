@@ -34,7 +34,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
             string resObj = null;
             try
             {
-                dynamic obj = new ExpandoObject();
                 List<EmailAttachmentClass> list = new List<EmailAttachmentClass>();
                 var tempPath = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "AttachmentsTemporaryDirectoryPath");
                 // Every file in the folder is returned, whichever mail wrote it. A missing folder
@@ -51,9 +50,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     // apart from getEmailAttachmentsFromDirectory.
                     list.Add(new EmailAttachmentClass { id = fileName, hasAttachment = 0, name = fileName, file = fileAsBase64, type = mimtype, inline = false });
                 }
-                obj = list.ToArray();
                 // send object to javascript
-                resObj = JsonConvert.SerializeObject(obj);
+                resObj = JsonConvert.SerializeObject(list.ToArray());
 
             }
             catch (Exception ex)
@@ -73,7 +71,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
             string resObj = null;
             try
             {
-                dynamic obj = new ExpandoObject();
                 List<EmailAttachmentClass> list = new List<EmailAttachmentClass>();
                 var tempPath = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "AttachmentsTemporaryDirectoryPath");
                 string[] filePaths = Directory.GetFiles(tempPath);
@@ -86,9 +83,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     string fileAsBase64 = Convert.ToBase64String(fileBytes);
                     list.Add(new EmailAttachmentClass { id = fileName, name = fileName, file = fileAsBase64, type = mimtype, inline = false });
                 }
-                obj = list.ToArray();
                 // send object to javascript
-                resObj = JsonConvert.SerializeObject(obj);
+                resObj = JsonConvert.SerializeObject(list.ToArray());
                 CLogger.WriteLog(ELogLevel.INFO, "DomManipulationDotnetInterop - getEmailAttachmentsFromDirectory - END");
 
             }
@@ -107,7 +103,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             CLogger.WriteLog(ELogLevel.INFO, "DomManipulationDotnetInterop - getSelectedEmailsFromDirectory - START:");
 
-            dynamic obj = new ExpandoObject();
             List<EmailAttachmentClass> list = new List<EmailAttachmentClass>();
             string resObj = null;
             try
@@ -186,9 +181,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                 }
 
-                obj = list.ToArray();
                 // send object to javascript
-                resObj = JsonConvert.SerializeObject(obj);
+                resObj = JsonConvert.SerializeObject(list.ToArray());
                 CLogger.WriteLog(ELogLevel.INFO, "DomManipulationDotnetInterop - getSelectedEmailsFromDirectory - END");
 
             }
@@ -296,8 +290,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             list.Add(new EmailAttachmentClass { id = tempCid, name = a.DisplayName, inline = false, type = mimtype });
                         }
                     }
-                    EmailAttachmentClass[] attachments = list.ToArray();
-                    emailAttachments = attachments;
+                    emailAttachments = list.ToArray();
                 }
                 // send object to javascript
 
@@ -345,7 +338,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     zip.Save(debuggerPath);
 
                 }
-                dynamic emailAttachments = new ExpandoObject();
                 List<EmailAttachmentClass> list = new List<EmailAttachmentClass>();
                 string fileName = Path.GetFileName(debuggerPath);
                 // The MIME type is looked up from the ".zip" extension.
@@ -354,12 +346,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 string fileAsBase64 = Convert.ToBase64String(fileBytes);
 
                 list.Add(new EmailAttachmentClass { id = fileName, name = fileName, file = fileAsBase64, type = mimtype });
-                EmailAttachmentClass[] attachments = list.ToArray();
-                emailAttachments = attachments;
-
-
-
-                return JsonConvert.SerializeObject(emailAttachments);
+                return JsonConvert.SerializeObject(list.ToArray());
             }
             catch (Exception ex)
             {
@@ -398,7 +385,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     zip.Save(debuggerPath);
 
                 }
-                dynamic emailAttachments = new ExpandoObject();
                 List<EmailAttachmentClass> list = new List<EmailAttachmentClass>();
                 string fileName = Path.GetFileName(debuggerPath);
                 string mimtype = MimeMapping.GetMimeMapping(Path.GetExtension(debuggerFileName));
@@ -406,12 +392,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 string fileAsBase64 = Convert.ToBase64String(fileBytes);
 
                 list.Add(new EmailAttachmentClass { id = fileName, name = fileName, file = fileAsBase64, type = mimtype });
-                EmailAttachmentClass[] attachments = list.ToArray();
-                emailAttachments = attachments;
-
-
-
-                return JsonConvert.SerializeObject(emailAttachments);
+                return JsonConvert.SerializeObject(list.ToArray());
             }
             catch (Exception ex)
             {

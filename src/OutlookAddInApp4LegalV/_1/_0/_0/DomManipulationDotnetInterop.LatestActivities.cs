@@ -225,9 +225,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         }
                         // This runs even when the list is empty, so an empty data array yields
                         // "[]".
-                        MailItemApp4LegalData[] array = list.ToArray();
-                        dynamic serializedItems = array;
-                        activitiesJson = JsonConvert.SerializeObject(serializedItems);
+                        activitiesJson = JsonConvert.SerializeObject(list.ToArray());
                     }
                 }
                 CLogger.WriteLog(ELogLevel.INFO, "Dom Manipulatiom Interop - Latest Resolve Old Activity Saved in mail item - END::");

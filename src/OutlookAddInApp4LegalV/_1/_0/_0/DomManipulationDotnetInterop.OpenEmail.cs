@@ -60,9 +60,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // The list comes from getEmailAttachmentList, not from the selected mailItem, which is
             // used only to decide whether to return null.
             attachments.emailAttachments = getEmailAttachmentList();
-            string stringJson = JsonConvert.SerializeObject(attachments);
-
-            return stringJson;
+            return JsonConvert.SerializeObject(attachments);
         }
         /// <summary>
         /// Builds {"dataList":[mail]} for openEmailItemThread with a single element. Returns null

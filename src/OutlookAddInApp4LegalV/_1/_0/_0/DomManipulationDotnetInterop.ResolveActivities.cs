@@ -302,17 +302,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             }
                         }
 
-                        dynamic mailActivities = new ExpandoObject();
-
-                        RenrabexMailUserPropertiesList.ToArray();
-
-                        var arr = RenrabexMailUserPropertiesList.ToArray();
-
-                        mailActivities = arr;
-
                         // The list is serialized as a bare JSON array of MailItemApp4LegalData. An
                         // empty input array gives "[]", not null.
-                        RenrabexMailUserPropertiesArray = JsonConvert.SerializeObject(mailActivities);
+                        RenrabexMailUserPropertiesArray = JsonConvert.SerializeObject(RenrabexMailUserPropertiesList.ToArray());
                     }
                 }
 

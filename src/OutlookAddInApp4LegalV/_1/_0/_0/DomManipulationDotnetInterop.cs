@@ -105,8 +105,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 CLogger.WriteLog(ELogLevel.INFO, "DomManipulationDotnetInterop -  UpdateUrl: " + updateUrl.ToString());
                 // The string from the update check is passed to the page as is. Any exception,
                 // including a missing update URL, returns null instead.
-                string updateSystem = update.SettingCheckForUpdates(updateUrl, false);
-                return updateSystem;
+                return update.SettingCheckForUpdates(updateUrl, false);
             }
             catch (System.Exception ex)
             {
@@ -134,8 +133,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
         public string getRulesData()
         {
-            string jsonData = XMLParser.ReadTextNode(ThisAddIn.pathXMLSettingsApp, "rules", false);
-            return jsonData;
+            return XMLParser.ReadTextNode(ThisAddIn.pathXMLSettingsApp, "rules", false);
         }
 
         public bool setRulesData(string newRule)

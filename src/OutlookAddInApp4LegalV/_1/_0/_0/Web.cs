@@ -148,10 +148,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
             // This sends no X-api-key header and catches nothing, so network and HTTP errors reach
             // the caller as exceptions.
-            using (WebClient wc = new WebClient())
+            using (WebClient client = new WebClient())
             {
-
-                WebClient client = wc;
 
                 // SecurityProtocol is process-wide and must be set before the request is made.
                 // Here it also affects later requests from the methods that do not set it
@@ -279,8 +277,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 using (var resStream = res.GetResponseStream())
                 {
                     StreamReader rdr = new StreamReader(resStream);
-                    string resStr = rdr.ReadToEnd();
-                    strResultStreamContent =   resStr.ToString();
+                    strResultStreamContent = rdr.ReadToEnd();
                 }
 
             }
@@ -309,8 +306,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 using (var response = req.GetResponse())
                 using (StreamReader rdr = new StreamReader(response.GetResponseStream()))
                 {
-                    string resStr = rdr.ReadToEnd();
-                    strResultStreamContent = resStr.ToString();
+                    strResultStreamContent = rdr.ReadToEnd();
                 }
 
                 //Procedure to check refresh_key_required
@@ -354,8 +350,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 using (var response = req.GetResponse())
                 using (StreamReader rdr = new StreamReader(response.GetResponseStream()))
                 {
-                    string resStr = rdr.ReadToEnd();
-                    strResultStreamContent = resStr.ToString();
+                    strResultStreamContent = rdr.ReadToEnd();
                 }
 
             }
