@@ -44,7 +44,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             MailItem conversationMailItem = conversationItem as MailItem;
                             Folder folder =
                                 conversationMailItem.Parent as Folder;
-                            string str = conversationMailItem.Subject +
+                            string subjectInFolder = conversationMailItem.Subject +
                                 " in folder " + folder.Name;
                             DomManipulationDotnetInterop domManipulationDotnetInterop = new DomManipulationDotnetInterop();
                             resultOfActivities = domManipulationDotnetInterop.getActivities(conversationMailItem);

@@ -64,7 +64,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                     string responseText = null;
                                     string priority = String.Empty;
                                     string dueDate = String.Empty;
-                                    string casen = String.Empty;
+                                    string caseArrivalDate = String.Empty;
                                     string caseName = String.Empty;
                                     string subject = String.Empty;
                                     string modifiedOn = String.Empty;
@@ -102,16 +102,16 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                             // items makes n sequential requests.
                                             responseText = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/tasks/edit/" + item.id);
 
-                                            dynamic jurl = JToken.Parse(responseText);
+                                            dynamic response = JToken.Parse(responseText);
 
-                                            dynamic json_url = jurl.success;
+                                            dynamic success = response.success;
 
 
                                             // Only the top-level "error" string decides whether to
                                             // skip. A non-empty error drops this activity from the
                                             // output, but the other activities are still
                                             // processed.
-                                            string error = (string)jurl.error;
+                                            string error = (string)response.error;
 
                                             if (!String.IsNullOrEmpty(error))
                                             {
@@ -120,7 +120,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                                 continue;
                                             }
 
-                                            dynamic res = json_url.data;
+                                            dynamic res = success.data;
 
                                             dynamic taskEdit = res.formData;
                                             dynamic taskValues = taskEdit.priorities;
@@ -129,7 +129,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                             priority = String.Empty;
                                             dueDate = task.dueDate;
                                             priority = task.priority;
-                                            casen = task.caseArrivalDate;
+                                            caseArrivalDate = task.caseArrivalDate;
                                             modifiedOn = task.modifiedOn;
                                             createdOn = task.createdOn;
                                             // The task description becomes both subject and
@@ -172,19 +172,19 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                         {
                                             responseText = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/contracts/edit/" + item.id);
 
-                                            dynamic jurl = JToken.Parse(responseText);
+                                            dynamic response = JToken.Parse(responseText);
 
-                                            dynamic json_url = jurl.success;
+                                            dynamic success = response.success;
 
 
-                                            string error = (string)jurl.error;
+                                            string error = (string)response.error;
 
                                             if (!String.IsNullOrEmpty(error))
                                             {
                                                 continue;
                                             }
 
-                                            dynamic res = json_url.data;
+                                            dynamic res = success.data;
 
                                             // The contract fields may sit directly under
                                             // data.contract or one level deeper under
@@ -241,19 +241,19 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                             responseText = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/cases/edit/" + caseId);
 
 
-                                            dynamic jurl = JToken.Parse(responseText);
+                                            dynamic response = JToken.Parse(responseText);
 
-                                            dynamic json_url = jurl.success;
+                                            dynamic success = response.success;
 
 
-                                            string error = (string)jurl.error;
+                                            string error = (string)response.error;
 
                                             if (!String.IsNullOrEmpty(error))
                                             {
                                                 continue;
                                             }
 
-                                            dynamic res = json_url.data;
+                                            dynamic res = success.data;
 
                                             dynamic formdata = res.formData;
                                             dynamic priorities = formdata.priorities;
@@ -263,7 +263,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                             desc = caseedit.description;
                                             dueDate = caseedit.dueDate;
                                             priority = caseedit.priority;
-                                            casen = caseedit.caseArrivalDate;
+                                            caseArrivalDate = caseedit.caseArrivalDate;
                                             modifiedOn = caseedit.modifiedOn;
                                             // A case takes its subject from caseValues.subject and
                                             // its description from caseValues.description.
