@@ -44,7 +44,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             MailItem conversationMailItem = conversationItem as MailItem;
                             Folder folder =
                                 conversationMailItem.Parent as Folder;
-                            string str = conversationMailItem.Subject +
+                            string subjectInFolder = conversationMailItem.Subject +
                                 " in folder " + folder.Name;
                             DomManipulationDotnetInterop domManipulationDotnetInterop = new DomManipulationDotnetInterop();
                             resultOfActivities = domManipulationDotnetInterop.getActivities(conversationMailItem);
@@ -57,13 +57,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
         public static void TagEmail(MailItem mailItem, MailItemApp4LegalData mailItemApp4LegalData)
         {
-            MailItemApp4LegalData objEmailData = mailItemApp4LegalData;
-            string jsonDataActivites = JsonConvert.SerializeObject(objEmailData);
+            string jsonDataActivites = JsonConvert.SerializeObject(mailItemApp4LegalData);
             DomManipulationDotnetInterop domManipulationDotnetInterop = new DomManipulationDotnetInterop();
             domManipulationDotnetInterop.TagEmail(jsonDataActivites, mailItem);
         }
 
-        public static void addComment(MailItem mailItem, ModuleType moudlyeType, string moduleId)
+        public static void addComment(MailItem mailItem, ModuleType moduleType, string moduleId)
         {
             DomManipulationDotnetInterop domManipulationDotnetInterop = new DomManipulationDotnetInterop();
             // Temp files are cleared before this e-mail and its attachments are saved. The
@@ -131,7 +130,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // A note is posted only for legal_matter, litigation and contract. Matters and
             // litigation share one endpoint keyed by case_id; contracts use their own endpoint
             // keyed by contract_id. Any other module type builds the string but sends nothing.
-            switch (moudlyeType)
+            switch (moduleType)
             {
                 case ModuleType.legal_matter:
                 case ModuleType.litigation:
@@ -155,10 +154,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
         /// </summary>
         private static string ReplaceBRwithNewline(string txtVal)
         {
-            string result = "";
             Regex re = new Regex(@"(<br />|<br/>|</ br>|</br>)");
-            result = re.Replace(txtVal, "\r\n");
-            return result;
+            return re.Replace(txtVal, "\r\n");
         }
 
 
@@ -271,10 +268,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // conversation finds it and takes the add-note path instead of creating again.
                 CreateNew.TagEmail(mailItem, mailItemApp4LegalData);
 
-                string is_body_attachment_saved = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "includeEmailAttachmentInAutomatedRules", false); 
+                string includeEmailAttachmentInAutomatedRules = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "includeEmailAttachmentInAutomatedRules", false); 
               
 
-                if (is_body_attachment_saved == "yes")
+                if (includeEmailAttachmentInAutomatedRules == "yes")
                 {
                     A4O_MailItem_Class.MailItemHelper.DeleteFilesInTempDirectory();
                     DomManipulationDotnetInterop.SaveEmailAttachmentInTemp(mailItem);

@@ -105,8 +105,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 CLogger.WriteLog(ELogLevel.INFO, "DomManipulationDotnetInterop -  UpdateUrl: " + updateUrl.ToString());
                 // The string from the update check is passed to the page as is. Any exception,
                 // including a missing update URL, returns null instead.
-                string updateSystem = update.SettingCheckForUpdates(updateUrl, false);
-                return updateSystem;
+                return update.SettingCheckForUpdates(updateUrl, false);
             }
             catch (System.Exception ex)
             {
@@ -134,8 +133,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
         public string getRulesData()
         {
-            string jsonData = XMLParser.ReadTextNode(ThisAddIn.pathXMLSettingsApp, "rules", false);
-            return jsonData;
+            return XMLParser.ReadTextNode(ThisAddIn.pathXMLSettingsApp, "rules", false);
         }
 
         public bool setRulesData(string newRule)
@@ -319,7 +317,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // The progress form runs on its own thread with its own message loop, so it stays
                 // responsive independently of the host's UI thread. The call returns as soon as
                 // the thread starts.
-                Thread t2 = new Thread(() =>
+                Thread progressThread = new Thread(() =>
                 {
                     using (httpDownloadingProgressbar f = new httpDownloadingProgressbar())
                     {
@@ -328,8 +326,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 });
                 // Windows Forms needs a single-threaded apartment, and this must be set before
                 // Start. Exceptions thrown inside the thread are not caught by the catch below.
-                t2.SetApartmentState(ApartmentState.STA);
-                t2.Start();
+                progressThread.SetApartmentState(ApartmentState.STA);
+                progressThread.Start();
                 CLogger.WriteLog(ELogLevel.INFO, "DomManipulationDotnetInterop: startDownloadingNewVersion - END");
             }
             catch (System.Exception ex)

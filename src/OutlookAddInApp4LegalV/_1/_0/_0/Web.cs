@@ -148,10 +148,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
             // This sends no X-api-key header and catches nothing, so network and HTTP errors reach
             // the caller as exceptions.
-            using (WebClient wc = new WebClient())
+            using (WebClient client = new WebClient())
             {
-
-                WebClient client = wc;
 
                 // SecurityProtocol is process-wide and must be set before the request is made.
                 // Here it also affects later requests from the methods that do not set it
@@ -199,7 +197,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // HTTP error statuses make GetResponse throw, so only successful replies reach the
                 // body handling below. Error statuses end in the catch and return the exception
                 // message.
-                HttpWebResponse response = (HttpWebResponse)req.GetResponse() as HttpWebResponse;
+                HttpWebResponse response = (HttpWebResponse)req.GetResponse();
                 if (response != null)
                 {
                     string responseContent = "";
@@ -279,8 +277,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 using (var resStream = res.GetResponseStream())
                 {
                     StreamReader rdr = new StreamReader(resStream);
-                    string resStr = rdr.ReadToEnd();
-                    strResultStreamContent =   resStr.ToString();
+                    strResultStreamContent = rdr.ReadToEnd();
                 }
 
             }
@@ -306,11 +303,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                 // Disposing the response frees its connection for the next request to the
                 // server, also when reading it fails.
-                using (var kygo = req.GetResponse())
-                using (StreamReader rdr = new StreamReader(kygo.GetResponseStream()))
+                using (var response = req.GetResponse())
+                using (StreamReader rdr = new StreamReader(response.GetResponseStream()))
                 {
-                    string resStr = rdr.ReadToEnd();
-                    strResultStreamContent = resStr.ToString();
+                    strResultStreamContent = rdr.ReadToEnd();
                 }
 
                 //Procedure to check refresh_key_required
@@ -351,11 +347,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 req.Headers["X-api-key"] = ThisAddIn.userKey;
                 req.Headers["x-api-channel"] = "outlook";
 
-                using (var kygo = req.GetResponse())
-                using (StreamReader rdr = new StreamReader(kygo.GetResponseStream()))
+                using (var response = req.GetResponse())
+                using (StreamReader rdr = new StreamReader(response.GetResponseStream()))
                 {
-                    string resStr = rdr.ReadToEnd();
-                    strResultStreamContent = resStr.ToString();
+                    strResultStreamContent = rdr.ReadToEnd();
                 }
 
             }
@@ -464,7 +459,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 // The POST has no body; its length is sent as 0.
                 req.ContentLength = 0;
 
-                HttpWebResponse response = (HttpWebResponse)req.GetResponse() as HttpWebResponse;
+                HttpWebResponse response = (HttpWebResponse)req.GetResponse();
                 if (response != null)
                 {
                     string responseContent = "";

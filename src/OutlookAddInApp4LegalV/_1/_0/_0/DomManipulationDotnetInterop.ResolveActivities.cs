@@ -47,7 +47,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         {
                             for (int i = 0; i < cases.Count; i++)
                             {
-                                UrlName item = (UrlName)cases[i];
+                                UrlName item = cases[i];
 
                                 try
                                 {
@@ -61,10 +61,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                     // Go get data once more when the saved activity is incomplete
 
 
-                                    string url = null;
+                                    string responseText = null;
                                     string priority = String.Empty;
                                     string dueDate = String.Empty;
-                                    string casen = String.Empty;
+                                    string caseArrivalDate = String.Empty;
                                     string caseName = String.Empty;
                                     string subject = String.Empty;
                                     string modifiedOn = String.Empty;
@@ -100,18 +100,18 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                             // priority is missing or empty. Each incomplete task
                                             // costs one blocking GET, so a list of n incomplete
                                             // items makes n sequential requests.
-                                            url = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/tasks/edit/" + item.id);
+                                            responseText = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/tasks/edit/" + item.id);
 
-                                            dynamic jurl = JToken.Parse(url);
+                                            dynamic response = JToken.Parse(responseText);
 
-                                            dynamic json_url = jurl.success;
+                                            dynamic success = response.success;
 
 
                                             // Only the top-level "error" string decides whether to
                                             // skip. A non-empty error drops this activity from the
                                             // output, but the other activities are still
                                             // processed.
-                                            string error = (string)jurl.error;
+                                            string error = (string)response.error;
 
                                             if (!String.IsNullOrEmpty(error))
                                             {
@@ -120,7 +120,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                                 continue;
                                             }
 
-                                            dynamic res = json_url.data;
+                                            dynamic res = success.data;
 
                                             dynamic taskEdit = res.formData;
                                             dynamic taskValues = taskEdit.priorities;
@@ -129,7 +129,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                             priority = String.Empty;
                                             dueDate = task.dueDate;
                                             priority = task.priority;
-                                            casen = task.caseArrivalDate;
+                                            caseArrivalDate = task.caseArrivalDate;
                                             modifiedOn = task.modifiedOn;
                                             createdOn = task.createdOn;
                                             // The task description becomes both subject and
@@ -170,21 +170,21 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                         }
                                         else
                                         {
-                                            url = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/contracts/edit/" + item.id);
+                                            responseText = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/contracts/edit/" + item.id);
 
-                                            dynamic jurl = JToken.Parse(url);
+                                            dynamic response = JToken.Parse(responseText);
 
-                                            dynamic json_url = jurl.success;
+                                            dynamic success = response.success;
 
 
-                                            string error = (string)jurl.error;
+                                            string error = (string)response.error;
 
                                             if (!String.IsNullOrEmpty(error))
                                             {
                                                 continue;
                                             }
 
-                                            dynamic res = json_url.data;
+                                            dynamic res = success.data;
 
                                             // The contract fields may sit directly under
                                             // data.contract or one level deeper under
@@ -216,12 +216,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                         // Any type other than "task" or "contract" falls through
                                         // to the cases endpoint, so an unknown type is treated as
                                         // a case.
-                                        string id2 = item.id;
+                                        string caseId = item.id;
                                         // Case ids are stored with an "M" marker that the edit
                                         // endpoint does not accept. Every "M" in the id is
                                         // removed, not just a leading one, so "M12" becomes "12".
                                         // The stripped id is also what goes into the output.
-                                        id2 = id2.Replace("M", "");
+                                        caseId = caseId.Replace("M", "");
 
                                         if (!String.IsNullOrEmpty(item.date) && !String.IsNullOrEmpty(item.subject) && !String.IsNullOrEmpty(item.priority))
                                         {
@@ -229,7 +229,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                             {
                                                 guid = item.guid != null ? item.guid : guid,
                                                 date = item.date,
-                                                id = id2,
+                                                id = caseId,
                                                 type = item.type.Trim(),
                                                 subject = item.subject,
                                                 priority = item.priority,
@@ -238,22 +238,22 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                         }
                                         else
                                         {
-                                            url = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/cases/edit/" + id2);
+                                            responseText = Web.sendRequestToGETtData(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + "modules/api/cases/edit/" + caseId);
 
 
-                                            dynamic jurl = JToken.Parse(url);
+                                            dynamic response = JToken.Parse(responseText);
 
-                                            dynamic json_url = jurl.success;
+                                            dynamic success = response.success;
 
 
-                                            string error = (string)jurl.error;
+                                            string error = (string)response.error;
 
                                             if (!String.IsNullOrEmpty(error))
                                             {
                                                 continue;
                                             }
 
-                                            dynamic res = json_url.data;
+                                            dynamic res = success.data;
 
                                             dynamic formdata = res.formData;
                                             dynamic priorities = formdata.priorities;
@@ -263,7 +263,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                             desc = caseedit.description;
                                             dueDate = caseedit.dueDate;
                                             priority = caseedit.priority;
-                                            casen = caseedit.caseArrivalDate;
+                                            caseArrivalDate = caseedit.caseArrivalDate;
                                             modifiedOn = caseedit.modifiedOn;
                                             // A case takes its subject from caseValues.subject and
                                             // its description from caseValues.description.
@@ -276,7 +276,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                             {
                                                 guid = item.guid != null ? item.guid : guid,
                                                 date = item.date,
-                                                id = id2,
+                                                id = caseId,
                                                 type = item.type.Trim(),
                                                 subject = caseName,
                                                 priority = priority,
@@ -302,17 +302,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             }
                         }
 
-                        dynamic mailActivities = new ExpandoObject();
-
-                        RenrabexMailUserPropertiesList.ToArray();
-
-                        var arr = RenrabexMailUserPropertiesList.ToArray();
-
-                        mailActivities = arr;
-
                         // The list is serialized as a bare JSON array of MailItemApp4LegalData. An
                         // empty input array gives "[]", not null.
-                        RenrabexMailUserPropertiesArray = JsonConvert.SerializeObject(mailActivities);
+                        RenrabexMailUserPropertiesArray = JsonConvert.SerializeObject(RenrabexMailUserPropertiesList.ToArray());
                     }
                 }
 
