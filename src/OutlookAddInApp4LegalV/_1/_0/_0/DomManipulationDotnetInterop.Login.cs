@@ -19,12 +19,12 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 //Login data are storing data in config file  = config.xml file (user email, user token)
                 string userId = obj.data.userId;
-                String Username_1 = obj.data.username;
-                String Key_1 = obj.data.key;
+                String username = obj.data.username;
+                String key = obj.data.key;
                 string token = obj.data.token;
                 // Password may be absent; the null-conditional plus ?? stores an empty string
                 // instead of failing.
-                String Password_1 = (string)obj.data?.password ?? "";
+                String password = (string)obj.data?.password ?? "";
                 string instanceType = obj.data.instanceType;
                 String Url = obj.data.url;
 
@@ -32,15 +32,15 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "App4LegalURL", Url, false);
                 // When no key is sent, the token is stored as the access key; line 38 must use the
                 // same fallback so memory and file agree.
-                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", Key_1 ?? token, false);
-                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Email", Username_1, true);
-                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Password", Password_1, true);
+                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", key ?? token, false);
+                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Email", username, true);
+                XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Password", password, true);
                 XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "InstanceType", instanceType, false);
 
                 XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalLoginUserID", userId, false);
 
                 ThisAddIn.userId = userId;
-                ThisAddIn.userKey = Key_1 ?? token;
+                ThisAddIn.userKey = key ?? token;
 
                 // Marks the session signed in only after every settings write above has succeeded.
                 ThisAddIn.Stat = true;

@@ -124,7 +124,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             // the new files.
             A4O_MailItem_Class.MailItemHelper.DeleteFilesInTempDirectory();
             A4O_MailItem_Class.MailItemHelper.DeleteSelectedEmailInTempDirectory();
-            string retuenValue = "?email=no";
+            string emailParam = "?email=no";
 
             try
             {
@@ -158,14 +158,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                         {
                                             currentSelectedMail = selectItem as Outlook.MailItem;
                                         }
-                                        List<Outlook.MailItem> _currenItems = new List<Outlook.MailItem>();
-                                        _currenItems.Add(currentSelectedMail);
-                                        SaveSelectedEmailsInTemp(_currenItems);
+                                        List<Outlook.MailItem> mailItems = new List<Outlook.MailItem>();
+                                        mailItems.Add(currentSelectedMail);
+                                        SaveSelectedEmailsInTemp(mailItems);
                                         // SaveSelectedEmailsInTemp already saves each item's
                                         // attachments, so this call writes them to the same paths
                                         // a second time.
                                         SaveEmailAttachmentInTemp(currentSelectedMail);
-                                        retuenValue = "?email=single";
+                                        emailParam = "?email=single";
                                     }
                                     else
                                     {
@@ -175,9 +175,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                         currentSelectedMails = Items;
 
                                         SaveSelectedEmailsInTemp(Items);
-                                        retuenValue = "?email=multi";
+                                        emailParam = "?email=multi";
                                     }
-                                    return retuenValue;
+                                    return emailParam;
                                 };
                                 var result = task();
                                 return result;
@@ -221,7 +221,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 CLogger.WriteLog(ELogLevel.ERROR, "Dom manipulation Dotnet Interop -  checkEmailItemSelected - Error: " + ex.Message.ToString());
                 CLogger.WriteLog(ELogLevel.ERROR, "Dom manipulation Dotnet Interop  -  checkEmailItemSelected - Error: " + ex.StackTrace.ToString());
-                return retuenValue;
+                return emailParam;
             }
 
         }
@@ -235,18 +235,18 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             A4O_MailItem_Class.MailItemHelper.DeleteFilesInTempDirectory();
             A4O_MailItem_Class.MailItemHelper.DeleteSelectedEmailInTempDirectory();
-            string retuenValue = "?email=no";
+            string emailParam = "?email=no";
 
             try
             {
                 Language language = new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage"));
                 CLogger.WriteLog(ELogLevel.INFO, "checkEmailItemOpened Selected - Begin");
 
-                List<Outlook.MailItem> _currenItems = new List<Outlook.MailItem>();
-                _currenItems.Add(openMailItem);
-                SaveSelectedEmailsInTemp(_currenItems);
+                List<Outlook.MailItem> mailItems = new List<Outlook.MailItem>();
+                mailItems.Add(openMailItem);
+                SaveSelectedEmailsInTemp(mailItems);
                 SaveEmailAttachmentInTemp(openMailItem);
-                retuenValue = "?email=open";
+                emailParam = "?email=open";
 
 
             }
@@ -256,7 +256,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 CLogger.WriteLog(ELogLevel.ERROR, "Dom manipulation Dotnet Interop  -  checkEmailItemOpened - Error: " + ex.StackTrace.ToString());
 
             }
-            return retuenValue;
+            return emailParam;
         }
 
      
@@ -382,7 +382,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
 
 
-            string innvoce_ = string.Empty;
+            string emailParams = string.Empty;
             try
             {
                 switch (page)
@@ -408,10 +408,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         {
 
                             string selectedParams = checkEmailItemSelected();
-                            innvoce_ = selectedParams?.Replace('?', '&');
+                            emailParams = selectedParams?.Replace('?', '&');
                         }
 
-                        else innvoce_ = checkEmailItemSelected();
+                        else emailParams = checkEmailItemSelected();
                         break;
                 }
 
@@ -422,7 +422,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 CLogger.WriteLog(ELogLevel.ERROR, "Dom manipulation Dotnet Interop -  GetParams - Error: " + ex.Message.ToString());
                 CLogger.WriteLog(ELogLevel.ERROR, "Dom manipulation Dotnet Interop  -  GetParams - Error: " + ex.StackTrace.ToString());
             }
-            return innvoce_;
+            return emailParams;
         }
 
         /// <summary>
@@ -433,7 +433,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
 
 
-            string openEmailThread_ = string.Empty;
+            string emailParams = string.Empty;
             try
             {
                 switch (page)
@@ -456,10 +456,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         {
 
                             string openedParams = checkEmailItemOpened(openMailItem);
-                            openEmailThread_ = openedParams?.Replace('?', '&');
+                            emailParams = openedParams?.Replace('?', '&');
                         }
 
-                        else openEmailThread_ = checkEmailItemOpened(openMailItem);
+                        else emailParams = checkEmailItemOpened(openMailItem);
                         break;
                 }
 
@@ -470,7 +470,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 CLogger.WriteLog(ELogLevel.ERROR, "Dom manipulation Dotnet Interop -  GetParams - Error: " + ex.Message.ToString());
                 CLogger.WriteLog(ELogLevel.ERROR, "Dom manipulation Dotnet Interop  -  GetParams - Error: " + ex.StackTrace.ToString());
             }
-            return openEmailThread_;
+            return emailParams;
         }
 
 
