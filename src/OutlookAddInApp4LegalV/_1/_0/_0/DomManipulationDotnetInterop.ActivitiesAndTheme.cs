@@ -354,7 +354,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             return ThisAddIn.newVersion;
         }
-        public string deleteActivity(string acticityId, string emailType = null)
+        public string deleteActivity(string activityId, string emailType = null)
         {
             UserProperties userProperties = null;
             try
@@ -371,11 +371,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     // The list is rebuilt from the activities stored on this mail. If the mail has
                     // none, reading the property throws, and the catch returns "Error" with nothing
                     // saved.
-                    List<MailItemApp4LegalData> deserializedProduct = JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>("[" + oldNoteProperty.Value + "]");
-                    // Every entry whose guid equals acticityId is dropped, so duplicates go
+                    List<MailItemApp4LegalData> storedActivities = JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>("[" + oldNoteProperty.Value + "]");
+                    // Every entry whose guid equals activityId is dropped, so duplicates go
                     // together. An unknown id leaves the list unchanged, but it is still written
                     // back.
-                    List<MailItemApp4LegalData> allOtherActivities = deserializedProduct.Where(note => note.guid != acticityId).ToList();
+                    List<MailItemApp4LegalData> allOtherActivities = storedActivities.Where(note => note.guid != activityId).ToList();
                     MailItemApp4LegalData[] activityArray = allOtherActivities.ToArray();
                     // Serializing an array always yields at least "[]", so the two removals below
                     // always have brackets to strip.
@@ -444,14 +444,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                     // Clearing writes an empty string rather than removing the property. The get
                     // methods treat "" as having no activities.
-                    Microsoft.Office.Interop.Outlook.UserProperty outlookcolorNoteProperty = userProperties.Add("OTACases", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, 1);
-                    if (outlookcolorNoteProperty != null)
+                    Microsoft.Office.Interop.Outlook.UserProperty clearedNoteProperty = userProperties.Add("OTACases", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, 1);
+                    if (clearedNoteProperty != null)
                     {
                         // The icon is always cleared here, before the value is emptied and the
                         // mail is saved.
                         Helpers.removeOTJMailIcon(mailItem);
 
-                        outlookcolorNoteProperty.Value = "";
+                        clearedNoteProperty.Value = "";
 
                         mailItem.Save();
                     }

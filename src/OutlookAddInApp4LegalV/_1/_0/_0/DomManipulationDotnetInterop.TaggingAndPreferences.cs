@@ -89,18 +89,18 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
             string activityOfEmail = string.Empty;
             activityOfEmail = null;
-            Explorer sender = Globals.ThisAddIn.Application.ActiveExplorer();
-            sender = Globals.ThisAddIn.Application.ActiveExplorer();
+            Explorer explorer = Globals.ThisAddIn.Application.ActiveExplorer();
+            explorer = Globals.ThisAddIn.Application.ActiveExplorer();
             // The 'is' test already returns false for null (also with no explorer), so the inner
             // null check never changes the outcome.
-            if (sender?.ActiveInlineResponse is MailItem)
+            if (explorer?.ActiveInlineResponse is MailItem)
             {
-                if (sender.ActiveInlineResponse != null)
+                if (explorer.ActiveInlineResponse != null)
                 {
                     // The mail item is taken from the explorer selection, not from
                     // ActiveInlineResponse. The activity is therefore looked up for the selected
                     // email that the inline reply belongs to.
-                    MailItem newEmail = (MailItem)sender.Selection[1];
+                    MailItem newEmail = (MailItem)explorer.Selection[1];
                     activityOfEmail = getLasetActivityForDocs(newEmail);
                 }
             }
@@ -116,11 +116,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
             try
             {
-                Explorer sender = Globals.ThisAddIn.Application.ActiveExplorer();
-                sender = Globals.ThisAddIn.Application.ActiveExplorer();
-                if (sender.ActiveInlineResponse is MailItem)
+                Explorer explorer = Globals.ThisAddIn.Application.ActiveExplorer();
+                explorer = Globals.ThisAddIn.Application.ActiveExplorer();
+                if (explorer.ActiveInlineResponse is MailItem)
                 {
-                    if (sender.ActiveInlineResponse != null)
+                    if (explorer.ActiveInlineResponse != null)
                     {
                         isInlineCompose = true;
                     }
