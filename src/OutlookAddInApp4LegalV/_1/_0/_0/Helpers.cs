@@ -319,8 +319,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                 System.Web.Script.Serialization.JavaScriptSerializer js = new System.Web.Script.Serialization.JavaScriptSerializer();
                 
-                string js1 = Web.serializeJson(myResult);
-                App4legal.Model.Classes.GetUrl credentials = js.Deserialize<App4legal.Model.Classes.GetUrl>(js1);
+                string responseJson = Web.serializeJson(myResult);
+                App4legal.Model.Classes.GetUrl credentials = js.Deserialize<App4legal.Model.Classes.GetUrl>(responseJson);
        
                 return credentials.data.ToString();
             }
@@ -418,8 +418,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     foreach (Microsoft.Office.Interop.Outlook.Attachment att in item.Attachments)
                     {
                         Microsoft.Office.Interop.Outlook.PropertyAccessor accessor = att.PropertyAccessor;
-                        string ss = GetAttachmentContentId(accessor);
-                        if (item.HTMLBody.Contains(ss) && ss != "")
+                        string contentId = GetAttachmentContentId(accessor);
+                        if (item.HTMLBody.Contains(contentId) && contentId != "")
                         {
                             att.SaveAsFile(ThisAddIn.pathTemporaryDirectory + "/" + att.FileName);
                         }
@@ -442,8 +442,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
 
                     Microsoft.Office.Interop.Outlook.PropertyAccessor accessor = att.PropertyAccessor;
-                    string ss = GetAttachmentContentId(accessor);
-                    if (item.HTMLBody.Contains(ss) && ss != "")
+                    string contentId = GetAttachmentContentId(accessor);
+                    if (item.HTMLBody.Contains(contentId) && contentId != "")
                     {
 
                     }
@@ -458,7 +458,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         // return a List of Fildnames and displayname of the mailItem
         public static List<App4legal.Model.Classes.VA> AttachGetListOfDisPlayNameAndFileName(Microsoft.Office.Interop.Outlook.MailItem item)
         {
-            List<App4legal.Model.Classes.VA> elem = new List<App4legal.Model.Classes.VA>();
+            List<App4legal.Model.Classes.VA> attachmentNames = new List<App4legal.Model.Classes.VA>();
             if (item.Attachments.Count > 0)
             {
 
@@ -466,14 +466,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
 
                     Microsoft.Office.Interop.Outlook.PropertyAccessor accessor = att.PropertyAccessor;
-                    string ss = GetAttachmentContentId(accessor);
-                    if (item.HTMLBody.Contains(ss) && ss != "")
+                    string contentId = GetAttachmentContentId(accessor);
+                    if (item.HTMLBody.Contains(contentId) && contentId != "")
                     {
 
                     }
                     else
                     {
-                        elem.Add(new App4legal.Model.Classes.VA
+                        attachmentNames.Add(new App4legal.Model.Classes.VA
                         {
                             val = att.DisplayName,
                             attach = att.FileName
@@ -482,7 +482,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 }
             }
 
-            return elem;
+            return attachmentNames;
         }
         //get mail sender email address
         public string GetSenderSMTPAddress(Microsoft.Office.Interop.Outlook.MailItem mail)
@@ -577,18 +577,18 @@ namespace OutlookAddInApp4LegalV._1._0._0
         // Clean Temporary Files
         public static void CleanCacheBatch()
         {
-            string str = Path.GetTempFileName() + ".bat";
-            if (System.IO.Directory.Exists(str))
+            string batchFilePath = Path.GetTempFileName() + ".bat";
+            if (System.IO.Directory.Exists(batchFilePath))
             {
-                System.IO.File.Delete(str);
+                System.IO.File.Delete(batchFilePath);
             }
     
-            System.IO.File.WriteAllText(str, OutlookAddInApp4LegalV._1._0._0.Properties.Resources.CleanCache);
+            System.IO.File.WriteAllText(batchFilePath, OutlookAddInApp4LegalV._1._0._0.Properties.Resources.CleanCache);
             Process process = new Process();
             process.StartInfo.UseShellExecute = false;
             process.StartInfo.CreateNoWindow = true;
             process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-            process.StartInfo.FileName = str;
+            process.StartInfo.FileName = batchFilePath;
             process.Start();
         }
 
@@ -612,8 +612,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 if (name != null && name.ToString() == "Outlook To JalreTec")
                 {
                     ServiceComfiguration.CommandPrompt cmd = new ServiceComfiguration.CommandPrompt();
-                    var ff = System.Web.HttpUtility.UrlPathEncode(uninstallstringupdate);
-                    cmd.commandtorun("VSTOInstaller.exe /Silent /Uninstall \"" + ff.Replace("\"", "%22") + "\"");
+                    var encodedUpdateUrl = System.Web.HttpUtility.UrlPathEncode(uninstallstringupdate);
+                    cmd.commandtorun("VSTOInstaller.exe /Silent /Uninstall \"" + encodedUpdateUrl.Replace("\"", "%22") + "\"");
 
                     return;
 
@@ -631,10 +631,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     File.Delete(pathToStoreIcon);
                 }
 
-                Icon iconn = global::OutlookAddInApp4LegalV._1._0._0.Properties.Resources.Logo31;
+                Icon icon = global::OutlookAddInApp4LegalV._1._0._0.Properties.Resources.Logo31;
                 using (FileStream fs = new FileStream(pathToStoreIcon, FileMode.Create, FileAccess.Write))
                 {
-                    iconn.Save(fs);
+                    icon.Save(fs);
                 }
 
                 if (!File.Exists(pathToStoreIcon)) return;
@@ -825,8 +825,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 HtmlElement.SetAttribute("src", ThisAddIn.WebResourcePath.Replace("\\", "/") + "/aui/images/clearicon.png");
                 HtmlElement.AttachEventHandler("onclick", (se, ar) =>
                 {
-                    HtmlElement HtmlElement1 = webBrowser.Document.GetElementById(_select2_id);
-                    if (HtmlElement1 != null)
+                    HtmlElement selectElement = webBrowser.Document.GetElementById(_select2_id);
+                    if (selectElement != null)
                     {
                         CallJavaScriptFunc(webBrowser, javascriptFun, _select2_id);
                     }
@@ -1934,8 +1934,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             try
             {
-                var soundFx = global::OutlookAddInApp4LegalV._1._0._0.Properties.Resources.webresources;
-                File.WriteAllBytes(ThisAddIn.WebResourcePath + ".zip", soundFx);
+                var webResourcesZip = global::OutlookAddInApp4LegalV._1._0._0.Properties.Resources.webresources;
+                File.WriteAllBytes(ThisAddIn.WebResourcePath + ".zip", webResourcesZip);
                 using (var zip = Ionic.Zip.ZipFile.Read(ThisAddIn.WebResourcePath + ".zip"))
                 {
                     // Need to give a destination path
@@ -2415,8 +2415,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 if (responseJosnData.Contains("error"))
                 {
-                    System.Web.Script.Serialization.JavaScriptSerializer js1 = new System.Web.Script.Serialization.JavaScriptSerializer();
-                    errors e = js1.Deserialize<errors>(responseJosnData);
+                    System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
+                    errors e = serializer.Deserialize<errors>(responseJosnData);
                     if (e.error != "")
                     {
                         response = false;
@@ -2582,11 +2582,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", empty_userKey, false);
                 ThisAddIn.userKey = empty_userKey;
          
-                SetupWebForm wndw1 = new SetupWebForm();
-                wndw1.Show();
-                wndw1.TopMost = true;
+                SetupWebForm setupForm = new SetupWebForm();
+                setupForm.Show();
+                setupForm.TopMost = true;
 
-                wndw1.TopMost = false;
+                setupForm.TopMost = false;
             }
             catch (Exception ex)
             {
@@ -2687,13 +2687,13 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             try
             {
-                string v = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false);
-                if (!string.IsNullOrEmpty(v) && !string.IsNullOrWhiteSpace(v))
+                string appUrl = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false);
+                if (!string.IsNullOrEmpty(appUrl) && !string.IsNullOrWhiteSpace(appUrl))
                 {
-                    if (v.Contains("casehub.example/site/"))
+                    if (appUrl.Contains("casehub.example/site/"))
                     {
-                        var nurl = v.Replace("https://www.casehub.example/site/", "https://site.casehub.example/");
-                        XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "App4LegalURL", nurl, false);
+                        var migratedUrl = appUrl.Replace("https://www.casehub.example/site/", "https://site.casehub.example/");
+                        XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "App4LegalURL", migratedUrl, false);
                     }
                 }
             }
