@@ -173,10 +173,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 if (mailItem != null)
                 {
-                    Microsoft.Office.Interop.Outlook.MailItem mailItem2 = mailItem;
-                    if (mailItem2 != null)
+                    if (mailItem != null)
                     {
-                        string mailactivitydata = Helpers.GetUserProperty(mailItem2, "OTACases");
+                        string mailactivitydata = Helpers.GetUserProperty(mailItem, "OTACases");
                         if (!mailactivitydata.Equals(""))
                         {
                             mailItemdata = ResolveOldActivitySaved(mailactivitydata);
@@ -291,10 +290,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 if (mailItem != null)
                 {
-                    Microsoft.Office.Interop.Outlook.MailItem mailItem2 = mailItem;
-                    if (mailItem2 != null)
+                    if (mailItem != null)
                     {
-                        string mailactivitydata = Helpers.GetUserProperty(mailItem2, "OTACases");
+                        string mailactivitydata = Helpers.GetUserProperty(mailItem, "OTACases");
                         if (!mailactivitydata.Equals(""))
                         {
                             mailItemdata = LatestResolveOldActivitySaved(mailactivitydata);
@@ -495,7 +493,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     {
                         // Outlook collections are 1-based, so index 1 is the first and only
                         // selected item.
-                        Object selectedItem = activeExplorer.Selection[1]; ;
+                        Object selectedItem = activeExplorer.Selection[1];
                         // A selected meeting, contact or other non-mail item fails this test and
                         // leaves the result null.
                         if (selectedItem is Microsoft.Office.Interop.Outlook.MailItem)

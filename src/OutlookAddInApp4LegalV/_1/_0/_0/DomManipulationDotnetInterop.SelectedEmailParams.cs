@@ -131,7 +131,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 Language language = new Language(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "SelectedLanguage"));
                 CLogger.WriteLog(ELogLevel.INFO, "checkEmailItems Selected - Begin");
                 // With no explorer, the folder stays null and the null test below shows the warning.
-                Outlook.Explorer currentExplorer = Globals.ThisAddIn.Application.ActiveExplorer() as Outlook.Explorer;
+                Outlook.Explorer currentExplorer = Globals.ThisAddIn.Application.ActiveExplorer();
                 Outlook.MAPIFolder currentFolder = Globals.ThisAddIn.Application.ActiveExplorer()?.CurrentFolder;
                 if (currentExplorer != null)
                 {
@@ -179,8 +179,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                     }
                                     return emailParam;
                                 };
-                                var result = task();
-                                return result;
+                                return task();
                             }
                             else
                             {

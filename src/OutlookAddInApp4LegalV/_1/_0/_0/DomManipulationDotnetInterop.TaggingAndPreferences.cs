@@ -332,8 +332,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             CLogger.WriteLog(ELogLevel.INFO, "Dom Manipulatiom Interop -  getOutlookTheme - START:: ");
             try
             {
-                var xmlTagValue = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "outlookTheme", false);
-                return xmlTagValue;
+                return XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "outlookTheme", false);
             }
             catch (Exception e)
             {

@@ -814,7 +814,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         }
         public static void CallJavaScriptFunc(WebBrowser webBrowser, string javascriptFun, string id)
         {
-            object[] ParamArray = { (object)id };
+            object[] ParamArray = { id };
             webBrowser.Document.InvokeScript(javascriptFun, ParamArray);
         }
         public static void ClearAUIIconClick(WebBrowser webBrowser, string javascriptFun, string _clear_id, string _select2_id)
@@ -1955,7 +1955,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 Microsoft.Office.Interop.Outlook.Application ThisOutlookVersionApplication = new Microsoft.Office.Interop.Outlook.Application();
 
-                var ThisOutlookVersionString = ThisOutlookVersionApplication.Version.ToString().Split('.')[0];// 16.0.9330.2048 
+                var ThisOutlookVersionString = ThisOutlookVersionApplication.Version.Split('.')[0];// 16.0.9330.2048 
                 
                 switch (ThisOutlookVersionString)
                 {
@@ -2041,7 +2041,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 @"FeatureControl\" + feature,
                 RegistryKeyPermissionCheck.ReadWriteSubTree))
             {
-                key.SetValue(appName, (UInt32)value, RegistryValueKind.DWord);
+                key.SetValue(appName, value, RegistryValueKind.DWord);
             }
         }
 
