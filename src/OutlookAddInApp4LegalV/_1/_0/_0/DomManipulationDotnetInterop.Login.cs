@@ -30,7 +30,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
 
                 XMLParser.ChangeXmlNode(ThisAddIn.pathConfigFile, "App4LegalURL", Url, false);
-                // When no key is sent, the token is stored as the access key; line 38 must use the
+                // When no key is sent, the token is stored as the access key; the in-memory key below uses the
                 // same fallback so memory and file agree.
                 XMLParser.ChangeXmlNode(ThisAddIn.pathXMLFile, "App4LegalKey", key ?? token, false);
                 XMLParser.ChangeXmlNode(ThisAddIn.pathXMLCredentals, "Email", username, true);
