@@ -183,8 +183,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                             }
                             else
                             {
-                                OTAMessageBoxWebForm otaMessageBoxWebForm1 = new OTAMessageBoxWebForm(language.get("msg_CantUploadMoreThanTenEmails"), MessageTypeEnum.warning, null, null);
-                                otaMessageBoxWebForm1.Show();
+                                OTAMessageBoxWebForm warningForm = new OTAMessageBoxWebForm(language.get("msg_CantUploadMoreThanTenEmails"), MessageTypeEnum.warning, null, null);
+                                warningForm.Show();
                                 return null;
                             }
                                 
@@ -193,16 +193,16 @@ namespace OutlookAddInApp4LegalV._1._0._0
                         }
                         else
                         {
-                            OTAMessageBoxWebForm otaMessageBoxWebForm2 = new OTAMessageBoxWebForm(language.get("PleaseSelectAnEmail"), MessageTypeEnum.warning, null, null);
-                            otaMessageBoxWebForm2.Show();
+                            OTAMessageBoxWebForm warningForm = new OTAMessageBoxWebForm(language.get("PleaseSelectAnEmail"), MessageTypeEnum.warning, null, null);
+                            warningForm.Show();
                             return null;
                         }
                     }
                     else
                     {
                         // Act when no file is selected
-                        OTAMessageBoxWebForm otaMessageBoxWebForm2 = new OTAMessageBoxWebForm(language.get("PleaseSelectAnEmail"), MessageTypeEnum.warning, null, null);
-                        otaMessageBoxWebForm2.Show();
+                        OTAMessageBoxWebForm warningForm = new OTAMessageBoxWebForm(language.get("PleaseSelectAnEmail"), MessageTypeEnum.warning, null, null);
+                        warningForm.Show();
                         return null;
                     }
 
@@ -210,8 +210,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 else
                 {
                     // Act when no file is selected
-                    OTAMessageBoxWebForm otaMessageBoxWebForm2 = new OTAMessageBoxWebForm(language.get("PleaseSelectAnEmail"), MessageTypeEnum.warning, null, null);
-                    otaMessageBoxWebForm2.Show();
+                    OTAMessageBoxWebForm warningForm = new OTAMessageBoxWebForm(language.get("PleaseSelectAnEmail"), MessageTypeEnum.warning, null, null);
+                    warningForm.Show();
                     return null;
                 }
 

@@ -100,8 +100,8 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     // The mail item is taken from the explorer selection, not from
                     // ActiveInlineResponse. The activity is therefore looked up for the selected
                     // email that the inline reply belongs to.
-                    MailItem newEmail = (MailItem)explorer.Selection[1];
-                    activityOfEmail = getLasetActivityForDocs(newEmail);
+                    MailItem selectedEmail = (MailItem)explorer.Selection[1];
+                    activityOfEmail = getLasetActivityForDocs(selectedEmail);
                 }
             }
             // Returns null, not an empty string, when there is no inline response.
