@@ -243,7 +243,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
         public void TagEmail(string propertyData, string emailType = null)
         {
             CLogger.WriteLog(ELogLevel.INFO, "Dom Manipulatiom Interop -TagEmail-  Tag Selected Email - START:: ");            
-            string mailItemEntry = propertyData;
             try
             {
                 MailItem mailItemToUse = GetMailItemToBeUsed(emailType);
@@ -251,7 +250,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     // The same "OTACases" property name is used by every tagging path, so all of
                     // them write one shared user property per email.
-                    Helpers.AddUserProperty(mailItemToUse, "OTACases", mailItemEntry);
+                    Helpers.AddUserProperty(mailItemToUse, "OTACases", propertyData);
                     Helpers.SetOTJMailIcon(mailItemToUse);
                 }
                 else if (emailType == "multi")
@@ -259,7 +258,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     List<MailItem> selectedEmails = A4O_MailItem_Class.MailItemHelper.GetSelectedEmails();
                     foreach (MailItem item in selectedEmails)
                     {
-                        Helpers.AddUserProperty(item, "OTACases", mailItemEntry);
+                        Helpers.AddUserProperty(item, "OTACases", propertyData);
                         Helpers.SetOTJMailIcon(item);
                     }
                 }  
@@ -275,7 +274,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
         public void TagEmail(string propertyData, MailItem mailItem)
         {
             CLogger.WriteLog(ELogLevel.INFO, "Dom Manipulatiom Interop -  TagEmail With Mail item- START:: ");
-            string mailItemEntry = propertyData;
             try
             {
                 // Tagging a given item happens only while ThisAddIn.Stat is true. Otherwise the
@@ -284,7 +282,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     if (mailItem != null)
                     {
-                        Helpers.AddUserProperty(mailItem, "OTACases", mailItemEntry);
+                        Helpers.AddUserProperty(mailItem, "OTACases", propertyData);
                         Helpers.SetOTJMailIcon(mailItem);
                     }
                 }

@@ -1113,11 +1113,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
 
                 //operating system forbid using special characters in folder name
-                string rgInvalidPath =  invalidPathString;
-
-                for (int idx = 0; idx < rgInvalidPath.Length; idx++)
+                for (int idx = 0; idx < invalidPathString.Length; idx++)
                 {
-                    char chInvalid = rgInvalidPath[idx];
+                    char chInvalid = invalidPathString[idx];
                     subject = subject.Replace(chInvalid.ToString(), "");
                 }
             }
