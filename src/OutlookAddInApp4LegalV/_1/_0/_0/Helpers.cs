@@ -941,16 +941,16 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 if (mail == null) return;
 
                 mailUserProperties = mail.UserProperties;
-                var UserPropertied = mailUserProperties.Find(UserPropertyName);
+                var existingProperty = mailUserProperties.Find(UserPropertyName);
                 oUP = mailUserProperties.Add(UserPropertyName, Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, 1);
-                if (UserPropertied == null)
+                if (existingProperty == null)
                 {
                     oUP.Value = UserPropertValue;
                     mail.Save();
                 }
                 else
                 {
-                    string UPVal = UserPropertied.Value;
+                    string UPVal = existingProperty.Value;
                     string[] UpV = UPVal.Split(',');
                     for (int i = 0; i < UpV.Length; i++)
                     {
@@ -987,10 +987,10 @@ namespace OutlookAddInApp4LegalV._1._0._0
             try
             {
                 mailUserProperties = mail.UserProperties;
-                var UserPropertied = mailUserProperties.Find(UserPropertyName);
-                if (UserPropertied != null)
+                var existingProperty = mailUserProperties.Find(UserPropertyName);
+                if (existingProperty != null)
                 {
-                    string value = UserPropertied.Value;
+                    string value = existingProperty.Value;
                     return "{\"success\":{\"data\":[" + value + "]}}";
                 }
                 else
