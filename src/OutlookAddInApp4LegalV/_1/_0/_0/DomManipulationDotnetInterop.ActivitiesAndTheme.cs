@@ -173,10 +173,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 if (mailItem != null)
                 {
-                    Microsoft.Office.Interop.Outlook.MailItem mailItem2 = mailItem;
-                    if (mailItem2 != null)
+                    if (mailItem != null)
                     {
-                        string mailactivitydata = Helpers.GetUserProperty(mailItem2, "OTACases");
+                        string mailactivitydata = Helpers.GetUserProperty(mailItem, "OTACases");
                         if (!mailactivitydata.Equals(""))
                         {
                             mailItemdata = ResolveOldActivitySaved(mailactivitydata);
@@ -291,10 +290,9 @@ namespace OutlookAddInApp4LegalV._1._0._0
             {
                 if (mailItem != null)
                 {
-                    Microsoft.Office.Interop.Outlook.MailItem mailItem2 = mailItem;
-                    if (mailItem2 != null)
+                    if (mailItem != null)
                     {
-                        string mailactivitydata = Helpers.GetUserProperty(mailItem2, "OTACases");
+                        string mailactivitydata = Helpers.GetUserProperty(mailItem, "OTACases");
                         if (!mailactivitydata.Equals(""))
                         {
                             mailItemdata = LatestResolveOldActivitySaved(mailactivitydata);
@@ -354,7 +352,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
         {
             return ThisAddIn.newVersion;
         }
-        public string deleteActivity(string acticityId, string emailType = null)
+        public string deleteActivity(string activityId, string emailType = null)
         {
             UserProperties userProperties = null;
             try
@@ -371,11 +369,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     // The list is rebuilt from the activities stored on this mail. If the mail has
                     // none, reading the property throws, and the catch returns "Error" with nothing
                     // saved.
-                    List<MailItemApp4LegalData> deserializedProduct = JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>("[" + oldNoteProperty.Value + "]");
-                    // Every entry whose guid equals acticityId is dropped, so duplicates go
+                    List<MailItemApp4LegalData> storedActivities = JsonConvert.DeserializeObject<List<MailItemApp4LegalData>>("[" + oldNoteProperty.Value + "]");
+                    // Every entry whose guid equals activityId is dropped, so duplicates go
                     // together. An unknown id leaves the list unchanged, but it is still written
                     // back.
-                    List<MailItemApp4LegalData> allOtherActivities = deserializedProduct.Where(note => note.guid != acticityId).ToList();
+                    List<MailItemApp4LegalData> allOtherActivities = storedActivities.Where(note => note.guid != activityId).ToList();
                     MailItemApp4LegalData[] activityArray = allOtherActivities.ToArray();
                     // Serializing an array always yields at least "[]", so the two removals below
                     // always have brackets to strip.
@@ -444,14 +442,14 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
                     // Clearing writes an empty string rather than removing the property. The get
                     // methods treat "" as having no activities.
-                    Microsoft.Office.Interop.Outlook.UserProperty outlookcolorNoteProperty = userProperties.Add("OTACases", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, 1);
-                    if (outlookcolorNoteProperty != null)
+                    Microsoft.Office.Interop.Outlook.UserProperty clearedNoteProperty = userProperties.Add("OTACases", Microsoft.Office.Interop.Outlook.OlUserPropertyType.olText, false, 1);
+                    if (clearedNoteProperty != null)
                     {
                         // The icon is always cleared here, before the value is emptied and the
                         // mail is saved.
                         Helpers.removeOTJMailIcon(mailItem);
 
-                        outlookcolorNoteProperty.Value = "";
+                        clearedNoteProperty.Value = "";
 
                         mailItem.Save();
                     }
@@ -495,7 +493,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     {
                         // Outlook collections are 1-based, so index 1 is the first and only
                         // selected item.
-                        Object selectedItem = activeExplorer.Selection[1]; ;
+                        Object selectedItem = activeExplorer.Selection[1];
                         // A selected meeting, contact or other non-mail item fails this test and
                         // leaves the result null.
                         if (selectedItem is Microsoft.Office.Interop.Outlook.MailItem)

@@ -89,19 +89,19 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
             string activityOfEmail = string.Empty;
             activityOfEmail = null;
-            Explorer sender = Globals.ThisAddIn.Application.ActiveExplorer();
-            sender = Globals.ThisAddIn.Application.ActiveExplorer();
+            Explorer explorer = Globals.ThisAddIn.Application.ActiveExplorer();
+            explorer = Globals.ThisAddIn.Application.ActiveExplorer();
             // The 'is' test already returns false for null (also with no explorer), so the inner
             // null check never changes the outcome.
-            if (sender?.ActiveInlineResponse is MailItem)
+            if (explorer?.ActiveInlineResponse is MailItem)
             {
-                if (sender.ActiveInlineResponse != null)
+                if (explorer.ActiveInlineResponse != null)
                 {
                     // The mail item is taken from the explorer selection, not from
                     // ActiveInlineResponse. The activity is therefore looked up for the selected
                     // email that the inline reply belongs to.
-                    MailItem newEmail = (MailItem)sender.Selection[1];
-                    activityOfEmail = getLasetActivityForDocs(newEmail);
+                    MailItem selectedEmail = (MailItem)explorer.Selection[1];
+                    activityOfEmail = getLasetActivityForDocs(selectedEmail);
                 }
             }
             // Returns null, not an empty string, when there is no inline response.
@@ -116,11 +116,11 @@ namespace OutlookAddInApp4LegalV._1._0._0
 
             try
             {
-                Explorer sender = Globals.ThisAddIn.Application.ActiveExplorer();
-                sender = Globals.ThisAddIn.Application.ActiveExplorer();
-                if (sender.ActiveInlineResponse is MailItem)
+                Explorer explorer = Globals.ThisAddIn.Application.ActiveExplorer();
+                explorer = Globals.ThisAddIn.Application.ActiveExplorer();
+                if (explorer.ActiveInlineResponse is MailItem)
                 {
-                    if (sender.ActiveInlineResponse != null)
+                    if (explorer.ActiveInlineResponse != null)
                     {
                         isInlineCompose = true;
                     }
@@ -243,7 +243,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
         public void TagEmail(string propertyData, string emailType = null)
         {
             CLogger.WriteLog(ELogLevel.INFO, "Dom Manipulatiom Interop -TagEmail-  Tag Selected Email - START:: ");            
-            string mailItemEntry = propertyData;
             try
             {
                 MailItem mailItemToUse = GetMailItemToBeUsed(emailType);
@@ -251,7 +250,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     // The same "OTACases" property name is used by every tagging path, so all of
                     // them write one shared user property per email.
-                    Helpers.AddUserProperty(mailItemToUse, "OTACases", mailItemEntry);
+                    Helpers.AddUserProperty(mailItemToUse, "OTACases", propertyData);
                     Helpers.SetOTJMailIcon(mailItemToUse);
                 }
                 else if (emailType == "multi")
@@ -259,7 +258,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                     List<MailItem> selectedEmails = A4O_MailItem_Class.MailItemHelper.GetSelectedEmails();
                     foreach (MailItem item in selectedEmails)
                     {
-                        Helpers.AddUserProperty(item, "OTACases", mailItemEntry);
+                        Helpers.AddUserProperty(item, "OTACases", propertyData);
                         Helpers.SetOTJMailIcon(item);
                     }
                 }  
@@ -275,7 +274,6 @@ namespace OutlookAddInApp4LegalV._1._0._0
         public void TagEmail(string propertyData, MailItem mailItem)
         {
             CLogger.WriteLog(ELogLevel.INFO, "Dom Manipulatiom Interop -  TagEmail With Mail item- START:: ");
-            string mailItemEntry = propertyData;
             try
             {
                 // Tagging a given item happens only while ThisAddIn.Stat is true. Otherwise the
@@ -284,7 +282,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
                 {
                     if (mailItem != null)
                     {
-                        Helpers.AddUserProperty(mailItem, "OTACases", mailItemEntry);
+                        Helpers.AddUserProperty(mailItem, "OTACases", propertyData);
                         Helpers.SetOTJMailIcon(mailItem);
                     }
                 }
@@ -332,8 +330,7 @@ namespace OutlookAddInApp4LegalV._1._0._0
             CLogger.WriteLog(ELogLevel.INFO, "Dom Manipulatiom Interop -  getOutlookTheme - START:: ");
             try
             {
-                var xmlTagValue = XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "outlookTheme", false);
-                return xmlTagValue;
+                return XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "outlookTheme", false);
             }
             catch (Exception e)
             {
