@@ -87,9 +87,9 @@ namespace A4O_MailItem_Class
                         var checkboxAttribute = webbrowser.Document.GetElementById(currentMailItemCheckboxID).GetAttribute("checked").ToString().ToLower();
                         if (checkboxAttribute == "true")
                         {
-                            string aa = Helpers.getValidFileName(mailItem);
+                            string mailItemName = Helpers.getValidFileName(mailItem);
 
-                            if (aa == emailName)
+                            if (mailItemName == emailName)
                             {
                                 Helpers.SaveEmailAsAttachmentWeb(mailItem);
                                 if (webbrowser.Document.GetElementById("include-emails-attachment-chkbox").GetAttribute("checked").ToString().ToLower() == "true")
@@ -190,7 +190,7 @@ namespace A4O_MailItem_Class
         {
             List<requestResponseObj> requestResponse = new List<requestResponseObj>();
 
-            bool isTrue = false;
+            bool noteAdded = false;
             string response = string.Empty;
 
             string emailName = string.Empty;
@@ -237,8 +237,8 @@ namespace A4O_MailItem_Class
 
 
                             //---------- Save/Choose MailItems
-                            string emailsName = Helpers.getValidFileName(MailItemsSelected[i]);
-                            SaveSelectedMailItem(webbrowser, MailItemsSelected, emailsName);
+                            string mailItemName = Helpers.getValidFileName(MailItemsSelected[i]);
+                            SaveSelectedMailItem(webbrowser, MailItemsSelected, mailItemName);
 
                             //--------- check selected emails or not
                             string currentMailItemCheckboxID = MailItemsSelected[i].EntryID;
@@ -261,13 +261,13 @@ namespace A4O_MailItem_Class
                             {
                                 response = Web.sendRequestToPostFormDataAddEmailAsNote(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + App4Legal_API_Reference.NewAddNoteApi, pathSaveAttachemnt, AddNoteparameters);
 
-                                JavaScriptSerializer jArray = new JavaScriptSerializer();
+                                JavaScriptSerializer serializer = new JavaScriptSerializer();
 
                                 ///////// check error
-                                errorSave errorsave = jArray.Deserialize<errorSave>(response);
+                                errorSave errorsave = serializer.Deserialize<errorSave>(response);
                                 if (errorsave.error.ToString().Length == 0)
                                 {
-                                    isTrue = true;
+                                    noteAdded = true;
                                     requestResponse.Add(new requestResponseObj
                                     {
                                         status = true,
@@ -305,11 +305,11 @@ namespace A4O_MailItem_Class
                                         int j = 0;
                                         foreach (JToken x in jsonError.Children())
                                         {
-                                            string temp2 = "{" + x.ToString() + "}";
+                                            string errorJson = "{" + x.ToString() + "}";
 
-                                            Dictionary<string, dynamic> jsonError1 = jArray.Deserialize<Dictionary<string, dynamic>>(temp2);
+                                            Dictionary<string, dynamic> errorFields = serializer.Deserialize<Dictionary<string, dynamic>>(errorJson);
 
-                                            foreach (var item in jsonError1)
+                                            foreach (var item in errorFields)
                                             {
                                                 j = j + 1;
                                                 if (item.Value is ArrayList)
@@ -378,7 +378,7 @@ namespace A4O_MailItem_Class
 
 
 
-            return Tuple.Create(isTrue, requestResponse);
+            return Tuple.Create(noteAdded, requestResponse);
 
         }
 
