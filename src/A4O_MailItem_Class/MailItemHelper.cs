@@ -385,12 +385,9 @@ namespace A4O_MailItem_Class
         //--------------------- change Date format
         public static string reformatDate(string dateAsString)
         {
-            string date = string.Empty;
-
             try
             {
-                date = Convert.ToDateTime(dateAsString).ToString("yyyy-MM-dd HH:mm:ss");
-                return date;
+                return Convert.ToDateTime(dateAsString).ToString("yyyy-MM-dd HH:mm:ss");
             }
             catch (System.Exception e)
             {
