@@ -20,10 +20,10 @@ namespace A4O_MailItem_Class
         {
             List<MailItem> MailItemsSelected = new List<MailItem>();           
             //----------------- Get selected emails
-            Type outlook;
-            outlook = Type.GetTypeFromCLSID(new Guid("0006F03A-0000-0000-C000-000000000046"));
-            Application ap = (Application)Activator.CreateInstance(outlook);
-            Explorer e = ap.ActiveExplorer();
+            Type outlookType;
+            outlookType = Type.GetTypeFromCLSID(new Guid("0006F03A-0000-0000-C000-000000000046"));
+            Application outlookApp = (Application)Activator.CreateInstance(outlookType);
+            Explorer e = outlookApp.ActiveExplorer();
             Selection s = e.Selection;
 
             //----------------- Get only Mail items -----------------------
