@@ -20,10 +20,10 @@ namespace A4O_MailItem_Class
         {
             List<MailItem> MailItemsSelected = new List<MailItem>();           
             //----------------- Get selected emails
-            Type outlook;
-            outlook = Type.GetTypeFromCLSID(new Guid("0006F03A-0000-0000-C000-000000000046"));
-            Application ap = (Application)Activator.CreateInstance(outlook);
-            Explorer e = ap.ActiveExplorer();
+            Type outlookType;
+            outlookType = Type.GetTypeFromCLSID(new Guid("0006F03A-0000-0000-C000-000000000046"));
+            Application outlookApp = (Application)Activator.CreateInstance(outlookType);
+            Explorer e = outlookApp.ActiveExplorer();
             Selection s = e.Selection;
 
             //----------------- Get only Mail items -----------------------
@@ -87,9 +87,9 @@ namespace A4O_MailItem_Class
                         var checkboxAttribute = webbrowser.Document.GetElementById(currentMailItemCheckboxID).GetAttribute("checked").ToString().ToLower();
                         if (checkboxAttribute == "true")
                         {
-                            string aa = Helpers.getValidFileName(mailItem);
+                            string mailItemName = Helpers.getValidFileName(mailItem);
 
-                            if (aa == emailName)
+                            if (mailItemName == emailName)
                             {
                                 Helpers.SaveEmailAsAttachmentWeb(mailItem);
                                 if (webbrowser.Document.GetElementById("include-emails-attachment-chkbox").GetAttribute("checked").ToString().ToLower() == "true")
@@ -190,7 +190,7 @@ namespace A4O_MailItem_Class
         {
             List<requestResponseObj> requestResponse = new List<requestResponseObj>();
 
-            bool isTrue = false;
+            bool noteAdded = false;
             string response = string.Empty;
 
             string emailName = string.Empty;
@@ -237,8 +237,8 @@ namespace A4O_MailItem_Class
 
 
                             //---------- Save/Choose MailItems
-                            string emailsName = Helpers.getValidFileName(MailItemsSelected[i]);
-                            SaveSelectedMailItem(webbrowser, MailItemsSelected, emailsName);
+                            string mailItemName = Helpers.getValidFileName(MailItemsSelected[i]);
+                            SaveSelectedMailItem(webbrowser, MailItemsSelected, mailItemName);
 
                             //--------- check selected emails or not
                             string currentMailItemCheckboxID = MailItemsSelected[i].EntryID;
@@ -261,13 +261,13 @@ namespace A4O_MailItem_Class
                             {
                                 response = Web.sendRequestToPostFormDataAddEmailAsNote(XMLParser.ReadTextNode(ThisAddIn.pathConfigFile, "App4LegalURL", false) + App4Legal_API_Reference.NewAddNoteApi, pathSaveAttachemnt, AddNoteparameters);
 
-                                JavaScriptSerializer jArray = new JavaScriptSerializer();
+                                JavaScriptSerializer serializer = new JavaScriptSerializer();
 
                                 ///////// check error
-                                errorSave errorsave = jArray.Deserialize<errorSave>(response);
+                                errorSave errorsave = serializer.Deserialize<errorSave>(response);
                                 if (errorsave.error.ToString().Length == 0)
                                 {
-                                    isTrue = true;
+                                    noteAdded = true;
                                     requestResponse.Add(new requestResponseObj
                                     {
                                         status = true,
@@ -305,11 +305,11 @@ namespace A4O_MailItem_Class
                                         int j = 0;
                                         foreach (JToken x in jsonError.Children())
                                         {
-                                            string temp2 = "{" + x.ToString() + "}";
+                                            string errorJson = "{" + x.ToString() + "}";
 
-                                            Dictionary<string, dynamic> jsonError1 = jArray.Deserialize<Dictionary<string, dynamic>>(temp2);
+                                            Dictionary<string, dynamic> errorFields = serializer.Deserialize<Dictionary<string, dynamic>>(errorJson);
 
-                                            foreach (var item in jsonError1)
+                                            foreach (var item in errorFields)
                                             {
                                                 j = j + 1;
                                                 if (item.Value is ArrayList)
@@ -378,19 +378,16 @@ namespace A4O_MailItem_Class
 
 
 
-            return Tuple.Create(isTrue, requestResponse);
+            return Tuple.Create(noteAdded, requestResponse);
 
         }
 
         //--------------------- change Date format
         public static string reformatDate(string dateAsString)
         {
-            string date = string.Empty;
-
             try
             {
-                date = Convert.ToDateTime(dateAsString).ToString("yyyy-MM-dd HH:mm:ss");
-                return date;
+                return Convert.ToDateTime(dateAsString).ToString("yyyy-MM-dd HH:mm:ss");
             }
             catch (System.Exception e)
             {
