@@ -146,40 +146,36 @@ namespace OutlookAddInApp4LegalV._1._0._0
                                 // The save work runs on the calling thread, which Outlook's
                                 // objects need, so this method returns only after the files are
                                 // written. Exceptions from it reach the catch below.
-                                Func<string> task = () =>
+                                if (currentExplorer.Selection.Count == 1)
                                 {
-                                    if (currentExplorer.Selection.Count == 1)
+                                    var selectItem = currentExplorer.Selection[1];
+                                    // When the single selected item is not a MailItem,
+                                    // currentSelectedMail stays null and a list holding null
+                                    // is passed on. Both save methods skip null items.
+                                    if (selectItem is Outlook.MailItem)
                                     {
-                                        var selectItem = currentExplorer.Selection[1];
-                                        // When the single selected item is not a MailItem,
-                                        // currentSelectedMail stays null and a list holding null
-                                        // is passed on. Both save methods skip null items.
-                                        if (selectItem is Outlook.MailItem)
-                                        {
-                                            currentSelectedMail = selectItem as Outlook.MailItem;
-                                        }
-                                        List<Outlook.MailItem> mailItems = new List<Outlook.MailItem>();
-                                        mailItems.Add(currentSelectedMail);
-                                        SaveSelectedEmailsInTemp(mailItems);
-                                        // SaveSelectedEmailsInTemp already saves each item's
-                                        // attachments, so this call writes them to the same paths
-                                        // a second time.
-                                        SaveEmailAttachmentInTemp(currentSelectedMail);
-                                        emailParam = "?email=single";
+                                        currentSelectedMail = selectItem as Outlook.MailItem;
                                     }
-                                    else
-                                    {
-                                        // For multiple items, only currentSelectedMails is set and
-                                        // currentSelectedMail stays null.
-                                        List<Outlook.MailItem> Items = MailItemHelper.GetSelectedEmails();
-                                        currentSelectedMails = Items;
+                                    List<Outlook.MailItem> mailItems = new List<Outlook.MailItem>();
+                                    mailItems.Add(currentSelectedMail);
+                                    SaveSelectedEmailsInTemp(mailItems);
+                                    // SaveSelectedEmailsInTemp already saves each item's
+                                    // attachments, so this call writes them to the same paths
+                                    // a second time.
+                                    SaveEmailAttachmentInTemp(currentSelectedMail);
+                                    emailParam = "?email=single";
+                                }
+                                else
+                                {
+                                    // For multiple items, only currentSelectedMails is set and
+                                    // currentSelectedMail stays null.
+                                    List<Outlook.MailItem> Items = MailItemHelper.GetSelectedEmails();
+                                    currentSelectedMails = Items;
 
-                                        SaveSelectedEmailsInTemp(Items);
-                                        emailParam = "?email=multi";
-                                    }
-                                    return emailParam;
-                                };
-                                return task();
+                                    SaveSelectedEmailsInTemp(Items);
+                                    emailParam = "?email=multi";
+                                }
+                                return emailParam;
                             }
                             else
                             {
